@@ -1,6 +1,5 @@
 using FairyGUI;
 using LitJson;
-using SmartWindow.Scripts.ChildForm;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,13 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using FairyGUI;
-using XGameComm.Utils;
-using said;
 using System;
-using XGameComm;
 using LitJson;
 using System.Collections.Generic;
-using XGameHttp;
 
 namespace dorronor
 {

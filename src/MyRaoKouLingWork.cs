@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using FairyGUI;
-using XGameComm.Utils;
-using XGameComm;
 using System;
 using LitJson;
 using System.Collections.Generic;
-using XGameHttp;
 
 namespace dorronor
 {

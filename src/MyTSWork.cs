@@ -5,7 +5,6 @@ using System;
 using System.Text.RegularExpressions;
 using FairyGUI;
 using LitJson;
-using XmlSzUtility;
 
 namespace dorronor{
     public class MyTSWork : FGUI

@@ -7,8 +7,6 @@ using ZXing;
 using ZXing.QrCode;
 using System.Text.RegularExpressions;
 using UnityEngine.UI;
-using UnityEngine.Android;
-using UnityEngine.Purchasing.MiniJSON;
 
 namespace dorronor
 {

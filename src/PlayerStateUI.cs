@@ -1,5 +1,4 @@
 using FairyGUI;
-using FairyGUI.Utils;
 using LitJson;
 using System;
 using System.Text.RegularExpressions;

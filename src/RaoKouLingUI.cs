@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using FairyGUI;
-using FairyGUI.Utils;
 using UnityEngine.UI;
 using System.Linq;
 using LitJson;

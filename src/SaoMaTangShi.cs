@@ -1,6 +1,5 @@
 using FairyGUI;
 using LitJson;
-using ParaCraft;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

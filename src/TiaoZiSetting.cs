@@ -1,5 +1,4 @@
 using System.ComponentModel.Design;
-using DG.Tweening;
 using FairyGUI;
 using LitJson;
 using UnityEngine;

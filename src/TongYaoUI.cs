@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using FairyGUI;

@@ -1,6 +1,7 @@
 using FairyGUI;
 using LitJson;
 using UnityEngine;
+using dorronor;
 
 namespace SZ
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using FairyGUI;
-using FairyGUI.Utils;
+using dorronor;
 
 namespace SZ
 {
