@@ -250,7 +250,7 @@ public class AchievementUI : FGUI
                     (AchieveOpen.GetChild ("Loader_Img").asLoader as MyGLoader).texture = new NTexture (loader.GetTextureData ("chengjiu/pic/" + jd ["Data"].ValueAsArray () [index - 1] ["Id"] + "_1.png", false));
                 }, null, false, true);
             }
-            AchieveOpen.GetChild ("Btn_Close").onClick.Add (delegate {
+            AchieveOpen.GetChild ("Btn_Close").onClick.Add (delegate () {
                 RemoveAllFarme ();
                 // The loader is disposed before its parent so the loaded texture goes with it.
                 AchieveOpen.GetChild ("Loader_Img").asLoader.Dispose ();

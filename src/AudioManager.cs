@@ -74,7 +74,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     /// <param name="audioClip">添加音效</param>
     /// <param name="dealyTime">延时多少秒后播放</param>
-    public static void AddAudioEffectBAudio(AudioClip audioClip,float dealyTime,Action action = null)
+    public static void AddAudioEffectBAudio(AudioClip audioClip,float dealyTime = 0,Action action = null)
     {
         // Throws if this clip is already queued.
         _AudioEffectBDic.Add(audioClip,dealyTime);

@@ -147,9 +147,7 @@ namespace dorronor
 				if (name == "Btn_Return")
 				{
 					this.isReturnClick = true;
-					// This cancels "OnMpePlayDone", not "OnMp3PlayDone", so it does not stop a
-					// pending auto-advance; the Dispose below ends it instead.
-					base.CancelInvoke("OnMpePlayDone");
+					base.CancelInvoke("OnMp3PlayDone");
 					GlobalData.Instance.StopAllCoroutines();
 					SZPublicLoader.StopAllPublicLoad();
 					for (int i = 0; i < this.List_Story.numChildren; i++)

@@ -527,7 +527,7 @@ namespace dorronor
 
             // Continue and the end of the transition both dispose the game, and either one leads
             // OnDestroy to open Game2 through isNextClick.
-            Game2Turn.GetChild("Btn_Continue").onClick.Add(delegate
+            Game2Turn.GetChild("Btn_Continue").onClick.Add(delegate ()
             {
                 GRoot.inst.DisableSound();
                 GRoot.inst.EnableSound();

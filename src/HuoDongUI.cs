@@ -39,7 +39,7 @@ namespace dorronor
 
             AddGuiToScreen("HuoDongUI", "HuoDongUI");
             contentPane.GetChild("Loader_Img").asLoader.texture = new NTexture(loader.GetTextureData("https://lib.kidsapp.example/info/" + GlobalData.HuoDongCount + ".png"));//初始化宣传图片
-            contentPane.GetChild("Btn_Return").onClick.Add(delegate
+            contentPane.GetChild("Btn_Return").onClick.Add(delegate ()
             {
                 Dispose();
             });

@@ -783,10 +783,10 @@ namespace dorronor
                                     BuildWeiXin.width = contentPane.width;
                                     BuildWeiXin.height = contentPane.height;
                                     contentPane.AddChild(BuildWeiXin);
-                                    BuildWeiXin.GetChild("Btn_Close").onClick.Add(delegate {
+                                    BuildWeiXin.GetChild("Btn_Close").onClick.Add(delegate () {
                                         BuildWeiXin.Dispose();
                                     });
-                                    BuildWeiXin.GetChild("Btn_BuildWeiXin").onClick.Add(delegate {
+                                    BuildWeiXin.GetChild("Btn_BuildWeiXin").onClick.Add(delegate () {
                                         OnWeinXinLogin();
                                     });
                                 }

@@ -207,7 +207,7 @@ namespace dorronor
             try {
                 ws = new ClientWebSocket();
                 CancellationToken ct = new CancellationToken();
-                Uri PostScoreUri = new Uri("ws://203.0.113.28:8181");
+                Uri PostScoreUri = new Uri(GlobalData.SocketServer);
                 
                 await ws.ConnectAsync(PostScoreUri, ct);
                 await ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(content)), WebSocketMessageType.Text, true, ct);

@@ -38,7 +38,7 @@ namespace dorronor
                 loader.AddList(LoadFileType.AssetBundles, GlobalData.WebAndroidServer + "vipui.unity3d", "vipui");
                 loader.StartLoad(() =>
                 {
-                    AddGuiResByStream(loader.GetAssetBundle(GlobalData.WebAndroidServer + "vipui.unity3d"));
+                    AddGuiResByStream(loader.GetAssetBundle("vipui"));
                     ShowUI();
                 }, () =>
                 {
@@ -52,7 +52,7 @@ namespace dorronor
                   loader.AddList(LoadFileType.AssetBundles, GlobalData.WebIosServer + "vipui.unity3d", "vipui");
                 loader.StartLoad(() =>
                 {
-                    AddGuiResByStream(loader.GetAssetBundle(GlobalData.WebIosServer + "vipui.unity3d"));
+                    AddGuiResByStream(loader.GetAssetBundle("vipui"));
                     ShowUI();
                 }, () =>
                 {
@@ -124,7 +124,7 @@ namespace dorronor
                                 j["Data"]["pdesc"].ValueAsString(), "db",
                                 j["Data"]["order"].ValueAsString(),
                                 j["Data"]["extra"].ValueAsString());
-                        }, () => Dispose(false), isDelLoad: false, isAutoLoad: true);
+                        }, () => Dispose(false), isShowPro: false, isshowProTwo: true);
                     }
                     else if (GlobalData.Platform == "hwtv")
                     {
@@ -160,7 +160,7 @@ namespace dorronor
                         }, () =>
                         {
                             GlobalData.Instance.popTip.Show("网络错误，检查网络后重新尝试", PopType.POPTYPE_RIGTH_CLOSE);
-                        }, isDelLoad: false, isAutoLoad: true);
+                        }, isShowPro: false, isshowProTwo: true);
                     }
                     else
                     {
@@ -252,7 +252,7 @@ namespace dorronor
                             GlobalData.Instance.popTip.Show(jd["Msg"].ValueAsString(),
                                 PopType.POPTYPE_RIGTH_CLOSE);
                         }
-                    }, isDelLoad: false, isAutoLoad: true);
+                    }, isShowPro: false, isshowProTwo: true);
                 }
                 else
                 {
@@ -278,7 +278,7 @@ namespace dorronor
                     GlobalData.Instance.popTip.Show(jd["Msg"].ValueAsString(),
                         PopType.POPTYPE_RIGTH_CLOSE);
                 }
-            }, isDelLoad: true, isAutoLoad: false);
+            }, isShowPro: true, isshowProTwo: false);
         }
 
         public void HuaWeiPayRequest(string data)
@@ -318,7 +318,7 @@ namespace dorronor
             {
                 GlobalData.Instance.popTip.Show("网络错误，请检查网络后重新尝试！",
                     PopType.POPTYPE_RIGTH_CLOSE);
-            }, isDelLoad: false, isAutoLoad: true);
+            }, isShowPro: false, isshowProTwo: true);
 
         }
 
@@ -361,7 +361,7 @@ namespace dorronor
 
         private void RefreshVip()
         {
-            // Each poll reuses the shared loader with isAutoLoad false, so the request only runs
+            // Each poll reuses the shared loader, so the request only runs
             // through the StartLoad call below; a slow reply can overlap with the next 2-second
             // tick on the same loader.
             XmlCommand.QrCodePayStatus(PayType, loader);
@@ -405,7 +405,7 @@ namespace dorronor
                 // A network failure while polling disposes the whole VIP screen, which also ends
                 // the repeating poll with the component.
                 Dispose(false);
-            }, isDelLoad: false, isAutoLoad: false);
+            }, isShowPro: false, isshowProTwo: false);
         }
 
         private void ChoiceUIShow()
@@ -459,7 +459,7 @@ namespace dorronor
                     }, () =>
                     {
                         Dispose(false);
-                    }, isDelLoad: true, isAutoLoad: false);
+                    }, isShowPro: true, isshowProTwo: false);
                 }
                 else
                 {
@@ -493,7 +493,7 @@ namespace dorronor
                     }, () =>
                     {
                         Dispose(false);
-                    }, isDelLoad: true, isAutoLoad: false);
+                    }, isShowPro: true, isshowProTwo: false);
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace dorronor
                         }, () =>
                         {
                             Dispose(false);
-                        }, isDelLoad: false, isAutoLoad: true);
+                        }, isShowPro: false, isshowProTwo: true);
                     }
                 }
                 else
@@ -656,7 +656,7 @@ namespace dorronor
                 }, () =>
                 {
                     Dispose(false);
-                }, isDelLoad: true, isAutoLoad: false);
+                }, isShowPro: true, isshowProTwo: false);
             });
             ForgetWordPanelUI.width = contentPane.width;
             ForgetWordPanelUI.height = contentPane.height;
