@@ -140,7 +140,7 @@ namespace dorronor
         /// 登记焦点对象
         /// </summary>
         /// <param name="obj">可选中的对象</param>
-        /// <param name="isShow">是否立即把框放到它上面</param>
+        /// <param name="isShow">是否立即把框放到它上面（本界面同时开始响应遥控器）</param>
         /// <param name="x">框相对对象的偏移</param>
         /// <param name="y">框相对对象的偏移</param>
         public void AddFarme(GObject obj, bool isShow = false, float x = 0, float y = 0)
@@ -158,10 +158,7 @@ namespace dorronor
             {
                 raycom = obj;
             }
-            if (isShow)
-            {
-                ShowAllFarme();
-            }
+            ShowAllFarme();
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace dorronor
                     LoginBack("TokenLogin", false);
                 }, () =>
                 {
-                    LoginPanelShow();
+                    ShowStart();
                 }, false, true);
             }
             else
@@ -168,6 +168,7 @@ namespace dorronor
             {
                 AddFarme(Input_Tel, false, 0, 0);
                 AddFarme(Input_Pwd, false, 0, 0);
+                AddFarme(contentPane.GetChild("Btn_GetCode"), false, 0, 0);
                 AddFarme(contentPane.GetChild("Btn_Login"), false, 0, 0);
                 AddFarme(contentPane.GetChild("Btn_Forget"), false, 0, 0);
                 AddFarme(Btn_Agree, false, 0, 0);
@@ -178,6 +179,7 @@ namespace dorronor
                     AddFarme(contentPane.GetChild("Btn_Back"), false, 0, 0);
                 }
             }
+            ShowAllFarme();
         }
 
         void ShowTVKey(GTextField gText)
@@ -203,7 +205,7 @@ namespace dorronor
                     }
                     if (string.IsNullOrEmpty(Input_Pwd.text))
                     {
-                        ShowTip("请输入密码!");
+                        ShowTip("请输入密码或验证码!");
                         return;
                     }
                     if (!Btn_Agree.selected)
@@ -219,6 +221,13 @@ namespace dorronor
                         return;
                     }
                     Login();
+                    break;
+                case "Btn_GetCode":
+                    // 验证码登录: 验证码填在密码框里登录(新号码用验证码登录即注册)
+                    PlayClickSound();
+                    Btn_SendCode = contentPane.GetChild("Btn_GetCode").asButton;
+                    Text_RegNum = contentPane.GetChild("Text_CodeTime").asTextField;
+                    SendSmsCode(Input_Tel.text);
                     break;
                 case "Btn_Forget":
                     PlayClickSound();
@@ -293,7 +302,7 @@ namespace dorronor
         void LoginBack(string key, bool isShowMsg)
         {
             JsonData jd = JsonMapper.ToObject(loader.GetString(key, true));
-            if (jd["Code"] == null || jd["Code"].ValueAsInt() != 0)
+            if (!Has(jd, "Code") || jd["Code"].ValueAsInt() != 0)
             {
                 if (!isShowMsg)
                 {
@@ -302,12 +311,13 @@ namespace dorronor
                     ShowStart();
                     return;
                 }
-                ShowTip(jd["Msg"] != null ? jd["Msg"].ValueAsString() : "登录失败");
+                ShowTip(Has(jd, "Msg") ? jd["Msg"].ValueAsString() : "登录失败");
                 return;
             }
-            GlobalData.Uid = jd["Data"]["Uid"].ValueAsString();
-            GlobalData.Token = jd["Data"]["Token"].ValueAsString();
-            if (jd["Data"]["IsFirstLogin"] != null)
+            // 自动登录的返回没有Uid/Token时沿用保存的
+            GlobalData.Uid = Has(jd["Data"], "Uid") ? jd["Data"]["Uid"].ValueAsString() : PlayerPrefs.GetString("Uid", "");
+            GlobalData.Token = Has(jd["Data"], "Token") ? jd["Data"]["Token"].ValueAsString() : PlayerPrefs.GetString("Token", "");
+            if (Has(jd["Data"], "IsFirstLogin"))
             {
                 GlobalData.ISFirstLogin = jd["Data"]["IsFirstLogin"].ValueAsBoolean();
             }
@@ -328,9 +338,9 @@ namespace dorronor
         public void GetUserInfo()
         {
             JsonData jd = JsonMapper.ToObject(loader.GetString("GetUserInfo", true));
-            if (jd["Code"] == null || jd["Code"].ValueAsInt() != 0)
+            if (!Has(jd, "Code") || jd["Code"].ValueAsInt() != 0)
             {
-                GlobalData.Instance.popTip.Show(jd["Msg"] != null ? jd["Msg"].ValueAsString() : "网络错误", PopType.POPTYPE_RIGTH_CLOSE);
+                GlobalData.Instance.popTip.Show(Has(jd, "Msg") ? jd["Msg"].ValueAsString() : "网络错误", PopType.POPTYPE_RIGTH_CLOSE);
                 PlayerPrefs.SetString("Token", "");
                 GlobalData.Uid = "";
                 GlobalData.Token = "";
@@ -338,9 +348,9 @@ namespace dorronor
                 return;
             }
             JsonData data = jd["Data"];
-            if (data["NickName"] != null) GlobalData.UserBbName = data["NickName"].ValueAsString();
+            if (Has(data, "NickName")) GlobalData.UserBbName = data["NickName"].ValueAsString();
             // IsFace 不为0时才有自定义头像
-            if (data["IsFace"] != null && data["IsFace"].ValueAsInt() >= 1 && data["Face"] != null)
+            if (Has(data, "IsFace") && data["IsFace"].ValueAsInt() >= 1 && Has(data, "Face"))
             {
                 GlobalData.Face = data["Face"].ValueAsString();
             }
@@ -348,26 +358,26 @@ namespace dorronor
             {
                 GlobalData.Face = "";
             }
-            if (data["Province"] != null) GlobalData.UserProvince = data["Province"].ValueAsString();
-            if (data["City"] != null) GlobalData.UserCity = data["City"].ValueAsString();
-            if (data["Area"] != null) GlobalData.UserTown = data["Area"].ValueAsString();
-            if (data["Sex"] != null) GlobalData.UserSex = data["Sex"].ValueAsString();
-            if (data["IsUpdatePassword"] != null) GlobalData.IsUpdatePassword = data["IsUpdatePassword"].ValueAsBoolean();
-            if (data["Birthday"] != null)
+            if (Has(data, "Province")) GlobalData.UserProvince = data["Province"].ValueAsString();
+            if (Has(data, "City")) GlobalData.UserCity = data["City"].ValueAsString();
+            if (Has(data, "Area")) GlobalData.UserTown = data["Area"].ValueAsString();
+            if (Has(data, "Sex")) GlobalData.UserSex = data["Sex"].ValueAsString();
+            if (Has(data, "IsUpdatePassword")) GlobalData.IsUpdatePassword = data["IsUpdatePassword"].ValueAsBoolean();
+            if (Has(data, "Birthday"))
             {
                 GlobalData.Birthday = data["Birthday"].ValueAsString();
                 GlobalData.Age = GetAge(GlobalData.Birthday);
             }
-            if (data["PassPort"] != null) GlobalData.UserAccount = data["PassPort"].ValueAsString();
+            if (Has(data, "PassPort")) GlobalData.UserAccount = data["PassPort"].ValueAsString();
             PlayerPrefs.SetString("UserAccount", GlobalData.UserAccount);
-            if (data["zuopin"] != null) GlobalData.ZPCount = data["zuopin"].ValueAsInt();
-            if (data["IsVIP"] != null) GlobalData.IsVIP = data["IsVIP"].ValueAsBoolean();
-            if (data["VipEndTime"] != null) GlobalData.VipEndTime = data["VipEndTime"].ValueAsString();
-            if (data["Zan"] != null) GlobalData.Zan = data["Zan"].ValueAsInt();
-            if (data["WeixinZan"] != null) GlobalData.WXZan = data["WeixinZan"].ValueAsInt();
-            if (data["IsWeixin"] != null) GlobalData.isBuildWeiXin = data["IsWeixin"].ValueAsBoolean();
+            if (Has(data, "zuopin")) GlobalData.ZPCount = data["zuopin"].ValueAsInt();
+            if (Has(data, "IsVIP")) GlobalData.IsVIP = data["IsVIP"].ValueAsBoolean();
+            if (Has(data, "VipEndTime")) GlobalData.VipEndTime = data["VipEndTime"].ValueAsString();
+            if (Has(data, "Zan")) GlobalData.Zan = data["Zan"].ValueAsInt();
+            if (Has(data, "WeixinZan")) GlobalData.WXZan = data["WeixinZan"].ValueAsInt();
+            if (Has(data, "IsWeixin")) GlobalData.isBuildWeiXin = data["IsWeixin"].ValueAsBoolean();
             // 手机号不为空就算已经绑定手机
-            if (data["Tel"] != null && !string.IsNullOrEmpty(data["Tel"].ValueAsString()))
+            if (Has(data, "Tel") && !string.IsNullOrEmpty(data["Tel"].ValueAsString()))
             {
                 GlobalData.PhoneNum = data["Tel"].ValueAsString();
                 GlobalData.IsPhoneNumberConfirmed = true;
@@ -375,6 +385,12 @@ namespace dorronor
             RemoveAllFarme();
             Dispose(false);
             GlobalData.Instance.gameObject.AddComponent<MainUI>();
+        }
+
+        //服务器没给的字段按没有处理
+        static bool Has(JsonData jd, string key)
+        {
+            return jd != null && jd.IsObject && ((System.Collections.IDictionary)jd).Contains(key) && jd[key] != null;
         }
 
         /// <summary>
@@ -426,28 +442,7 @@ namespace dorronor
             Btn_SendCode.onClick.Add(() =>
             {
                 PlayClickSound();
-                if (!GlobalData.isInterger(Input_Phone.text) || Input_Phone.text.Length != 11)
-                {
-                    ShowTip("请输入正确的手机号码!");
-                    return;
-                }
-                XmlCommand.GetUnLoginSmsCode(Input_Phone.text, 0, loader);
-                loader.StartLoad(() =>
-                {
-                    JsonData jd = JsonMapper.ToObject(loader.GetString("GetUnLoginSmsCode", true));
-                    // 这个接口失败时Code为1
-                    if (jd["Code"].ValueAsInt() == 1)
-                    {
-                        ShowTip(jd["Msg"].ValueAsString());
-                    }
-                    else
-                    {
-                        Btn_SendCode.grayed = true;
-                        Btn_SendCode.touchable = false;
-                        count = 0;
-                        InvokeRepeating("TimeInvoke", 0, 1f);
-                    }
-                }, null, false, true);
+                SendSmsCode(Input_Phone.text);
             });
             Com_Forget.GetChild("Btn_Confirm").onClick.Add(() =>
             {
@@ -492,11 +487,44 @@ namespace dorronor
             AddFarme(Input_Password, false, 0, 0);
             AddFarme(Com_Forget.GetChild("Btn_Confirm"), false, 0, 0);
             AddFarme(Com_Forget.GetChild("Btn_Close"), false, 0, 0);
+            ShowAllFarme();
+        }
+
+        //获取未登录的验证码, 成功后60秒内不能再点
+        void SendSmsCode(string tel)
+        {
+            if (!GlobalData.isInterger(tel) || tel.Length != 11)
+            {
+                ShowTip("请输入正确的手机号码!");
+                return;
+            }
+            XmlCommand.GetUnLoginSmsCode(tel, 0, loader);
+            loader.StartLoad(() =>
+            {
+                JsonData jd = JsonMapper.ToObject(loader.GetString("GetUnLoginSmsCode", true));
+                // 这个接口失败时Code为1
+                if (jd["Code"].ValueAsInt() == 1)
+                {
+                    ShowTip(jd["Msg"].ValueAsString());
+                }
+                else
+                {
+                    Btn_SendCode.grayed = true;
+                    Btn_SendCode.touchable = false;
+                    count = 0;
+                    InvokeRepeating("TimeInvoke", 0, 1f);
+                }
+            }, null, false, true);
         }
 
         void CloseForgetPanel()
         {
             CancelInvoke("TimeInvoke");
+            // 登录面板的获取验证码按钮恢复
+            Btn_SendCode = contentPane.GetChild("Btn_GetCode").asButton;
+            Btn_SendCode.grayed = false;
+            Btn_SendCode.touchable = true;
+            contentPane.GetChild("Text_CodeTime").text = "";
             RemoveAllFarme();
             Com_Forget.Dispose();
             Com_Forget = null;

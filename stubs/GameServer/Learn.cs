@@ -1,0 +1,221 @@
+// Stands in for the game server's learning part: daily lessons, groups, character library, review tests, wrong characters, check-in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        /// <summary>
+        /// 第 day 天（1..360）对应的组号：181–270 天为 501–590，271 天起为 901 起
+        /// </summary>
+        public static int DayToZuId(int day)
+        {
+            return day <= 180 ? day : day <= 270 ? day + 320 : day + 630;
+        }
+
+        JsonObject Group(int zuid)
+        {
+            return (Data["groups"] as JsonObject)?[zuid.ToString()] as JsonObject;
+        }
+
+        string GroupTitle(int zuid)
+        {
+            JsonObject g = Group(zuid);
+            if (g == null) return "";
+            foreach (string k in new[] { "biaoti", "ShiCiName", "Title", "StoryName" })
+            {
+                if (g[k] != null) return S(g, k);
+            }
+            return "";
+        }
+
+        /// <summary>组的全部字段 + ZuId</summary>
+        JsonObject GroupData(int zuid)
+        {
+            JsonObject g = Group(zuid)?.DeepClone().AsObject();
+            if (g == null) return null;
+            g["ZuId"] = zuid;
+            return g;
+        }
+
+        List<int> Days()
+        {
+            return Arr("days").Select(n => n.GetValue<int>()).ToList();
+        }
+
+        void RegisterLearn()
+        {
+            // 今天的学习组：今天已学完则为刚学完的组（IsTodayTask 为 true），否则为下一组；全部学完 Data 为 null
+            Route("/api/Home/LearnWords", r =>
+            {
+                User u = r.User;
+                int zuid;
+                bool today = u.Finished.Count > 0 && u.LastFinish.Date == DateTime.Today;
+                if (today)
+                {
+                    zuid = u.Finished[u.Finished.Count - 1];
+                }
+                else
+                {
+                    List<int> next = Days().Where(d => !u.Finished.Contains(d)).ToList();
+                    if (next.Count == 0) return Ok(null, "全部学完");
+                    zuid = next[0];
+                }
+                JsonObject d = GroupData(zuid) ?? new JsonObject { ["ZuId"] = zuid };
+                d["IsTodayTask"] = today;
+                d["IsFuXi"] = u.Setting["FuXi"]?.GetValue<bool>() == true && u.CuoZi.Count > 0;
+                return Ok(d);
+            });
+            Route("/api/Home/GetZuWordInfo", r =>
+            {
+                JsonObject d = GroupData(r.Int("ZuId"));
+                return d == null ? Fail(1, "没有找到该组内容！") : Ok(d);
+            });
+            Route("/api/Home/FinishWords", r =>
+            {
+                User u = r.User;
+                int zuid = r.Int("ZuId");
+                if (Group(zuid) == null) return Fail(1, "没有找到该组内容！");
+                if (!u.Finished.Contains(zuid))
+                {
+                    u.Finished.Add(zuid);
+                    u.LastFinish = DateTime.Now;
+                }
+                // 学完的组数达到 FinishCount 的奖章
+                foreach (JsonNode b in Arr("badges"))
+                {
+                    int need = I(b, "FinishCount");
+                    if (need > 0 && u.Finished.Count >= need && !u.JiangZhang.Contains(I(b, "Id")))
+                    {
+                        u.JiangZhang.Add(I(b, "Id"));
+                        u.DongTai.Add(new Activity { UserId = u.Id, JiangZhang = S(b, "Name"), AddTime = DateTime.Now });
+                    }
+                }
+                return Ok(null, "学习完成");
+            });
+            Route("/api/Home/PunchClock", r =>
+            {
+                if (!r.User.Finished.Contains(r.Int("ZuId"))) return Fail(1, "完成今天的学习后才能打卡！");
+                if (!r.User.PunchClock.Contains(r.Int("ZuId"))) r.User.PunchClock.Add(r.Int("ZuId"));
+                return Ok(null, "打卡成功");
+            });
+            // 字库：一张地图 90 组（season 为地图号 1..4；0 按 1 处理）
+            Route("/api/Home/WordList", r =>
+            {
+                int season = Math.Clamp(r.Int("season"), 1, 4);
+                JsonArray list = new JsonArray();
+                for (int day = (season - 1) * 90 + 1; day <= season * 90; day++)
+                {
+                    int zuid = DayToZuId(day);
+                    JsonObject g = GroupData(zuid) ?? new JsonObject { ["ZuId"] = zuid, ["Word"] = "", ["WordId"] = "", ["XWord"] = "", ["XWordId"] = "", ["ShiCiName"] = "", ["Zuozhe"] = "", ["content"] = "$" };
+                    list.Add(g);
+                }
+                return Ok(list);
+            });
+            Route("/api/Home/UpdateTiaoZi", r =>
+            {
+                int id = r.Int("WordId");
+                if (!r.User.TiaoZi.Remove(id)) r.User.TiaoZi.Add(id);
+                return Ok(null, "设置成功");
+            });
+            // 学过的组（该地图）
+            Route("/api/Home/GetHistoryWordList", r =>
+            {
+                int season = Math.Clamp(r.Int("season"), 1, 4);
+                JsonArray list = new JsonArray();
+                foreach (int zuid in r.User.Finished)
+                {
+                    int day = zuid <= 180 ? zuid : zuid <= 590 ? zuid - 320 : zuid - 630;
+                    if ((day - 1) / 90 + 1 == season) list.Add(GroupData(zuid) ?? new JsonObject { ["ZuId"] = zuid });
+                }
+                return Ok(list);
+            });
+            // 最近学过的四组
+            Route("/api/Home/GetZuiJingWordList", r =>
+            {
+                JsonObject d = new JsonObject();
+                List<int> last = r.User.Finished.Skip(Math.Max(0, r.User.Finished.Count - 4)).ToList();
+                for (int i = 0; i < last.Count; i++)
+                {
+                    d["group" + (i + 1)] = GroupData(last[i]) ?? new JsonObject { ["ZuId"] = last[i] };
+                }
+                return Ok(d);
+            });
+
+            // 复习：单元列表（数据文件 units 按地图），附上最近一次成绩
+            Route("/api/Review/GetUnitList", r =>
+            {
+                JsonArray list = new JsonArray();
+                foreach (JsonNode n in (Data["units"]?[r.Int("season").ToString()] as JsonArray) ?? new JsonArray())
+                {
+                    JsonObject unit = n.DeepClone().AsObject();
+                    ReviewRecord last = r.User.Reviews.LastOrDefault(x => x.UnitId == I(n, "Id"));
+                    if (last != null)
+                    {
+                        unit["AddTime"] = Time(last.AddTime);
+                        unit["YTime"] = last.YTime;
+                        unit["Score"] = last.Score;
+                    }
+                    list.Add(unit);
+                }
+                return Ok(list);
+            });
+            // 复习完成：客户端发送的 Id 为单元序号减一（ReserveStartUI.Num = Id - 1）
+            Route("/api/Review/CompleteReview", r =>
+            {
+                User u = r.User;
+                u.Reviews.Add(new ReviewRecord { UnitId = r.Int("Id") + 1, Score = r.Int("Score"), YTime = (int)Math.Round(r.Body["YTime"]?.GetValue<double>() ?? 0), AddTime = DateTime.Now });
+                string[] words = r.Str("CuoZi").Split('|', StringSplitOptions.RemoveEmptyEntries);
+                string[] ids = r.Str("CuoZiId").Split('|', StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < ids.Length; i++)
+                {
+                    if (int.TryParse(ids[i], out int wid) && !u.CuoZi.Any(c => c.WordId == wid))
+                    {
+                        u.CuoZi.Add(new CuoZi { WordId = wid, Word = i < words.Length ? words[i] : "", AddTime = DateTime.Now });
+                    }
+                }
+                return Ok(null, "提交成功");
+            });
+            Route("/api/Review/GetMyHistory", r =>
+            {
+                JsonArray list = new JsonArray();
+                foreach (ReviewRecord h in r.User.Reviews.Where(x => x.UnitId == r.Int("Id")).Reverse())
+                {
+                    list.Add(new JsonObject { ["AddTime"] = Time(h.AddTime), ["YTime"] = h.YTime, ["Score"] = h.Score });
+                }
+                return Ok(list);
+            });
+            // 排行：每人该单元的最好成绩，分高在前，同分用时短在前
+            Route("/api/Review/GetRankingList", r =>
+            {
+                int unit = r.Int("Id");
+                JsonArray list = new JsonArray();
+                var best = Users.Values.Select(u => new { u, h = u.Reviews.Where(x => x.UnitId == unit).OrderByDescending(x => x.Score).ThenBy(x => x.YTime).FirstOrDefault() })
+                    .Where(x => x.h != null).OrderByDescending(x => x.h.Score).ThenBy(x => x.h.YTime);
+                foreach (var b in best)
+                {
+                    list.Add(new JsonObject { ["UserId"] = b.u.Id, ["NickName"] = b.u.NickName, ["Birthday"] = b.u.Birthday, ["Face"] = b.u.Face, ["IsFace"] = b.u.Face != "" ? 1 : 0, ["Score"] = b.h.Score, ["YTime"] = b.h.YTime, ["AddTime"] = Time(b.h.AddTime) });
+                }
+                return Ok(list);
+            });
+            Route("/api/Review/GetMyCuoZi", r =>
+            {
+                JsonArray items = new JsonArray();
+                foreach (CuoZi c in r.User.CuoZi)
+                {
+                    items.Add(new JsonObject { ["WordId"] = c.WordId.ToString(), ["Word"] = c.Word, ["AddTime"] = Time(c.AddTime) });
+                }
+                return Ok(new JsonObject { ["total"] = items.Count, ["item"] = items });
+            });
+            Route("/api/Review/RemoveCuoZi", r =>
+            {
+                HashSet<string> ids = new HashSet<string>(r.Str("CuoZiId").Split('|', StringSplitOptions.RemoveEmptyEntries));
+                int removed = r.User.CuoZi.RemoveAll(c => ids.Contains(c.WordId.ToString()));
+                return Ok(removed, "已清除");
+            });
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stands in for the payment host: every pay call answers unpaid, in the shape the client reads as a failure.
+using System;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        void RegisterPay()
+        {
+            // App 支付下单：没有可用的支付渠道
+            foreach (string p in new[] { "/WeChatPay/AppPay", "/Alipay/AppPay", "/HuaWei/AppPay", "/XiaoMi/AppPay", "/OPPO/AppPay" })
+            {
+                Route(p, r => Fail(1, "支付未完成，请稍后再试！"));
+            }
+            // 当贝：客户端不看 Code，直接用订单字段调起支付（支付在原生端失败）；订单状态为未支付
+            Route("/DangBei/AppPay", r => Ok(new JsonObject
+            {
+                ["pid"] = r.Str("pid"),
+                ["pname"] = "VIP会员",
+                ["Total_fee"] = 0.0,
+                ["pdesc"] = "VIP会员",
+                ["order"] = "DB" + r.User.Id + "_" + NewId(),
+                ["extra"] = r.User.Id.ToString(),
+            }, "未支付"));
+            // 苹果收据、华为确认：未付费
+            Route("/Apple/AppPay", r => Fail(1, "支付未完成！"));
+            Route("/HuaWei/ConfirmPurchase", r => Fail(1, "支付未完成！"));
+            // 二维码支付状态：1 为已付（只有测试调用 MarkPaid 后才会是 1）
+            Route("/Alipay/QrCodePayStatus", r => Ok(r.User.IsVIP ? 1 : 0, r.User.IsVIP ? "已支付" : "未支付"));
+        }
+    }
+}

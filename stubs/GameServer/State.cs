@@ -1,0 +1,101 @@
+// Stands in for the game server's database: the in-memory state of one run (accounts, settings, progress, works, follows, messages).
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public class User
+    {
+        public int Id;
+        public string PassPort = "";
+        public string Password = "";
+        public string Tel = "";
+        public string NickName = "";
+        public string Sex = "男";
+        public string Birthday = "2018-01-01 00:00:00";
+        public string Province = "";
+        public string City = "";
+        public string Area = "";
+        public string Token = "";
+        public string Face = "";
+        public bool IsWeixin;
+        public bool IsVIP;                 // 只有测试自己的调用（MarkPaid）能设为 true
+        public string VipEndTime = "";
+        public int Zan;
+        public int WeixinZan;
+        public bool HasLoggedIn;           // 首次登录时为 false
+        public bool IsUpdatePassword;
+        public JsonObject Setting;
+        public List<int> Finished = new List<int>();     // 已学完的组 ZuId（按顺序）
+        public DateTime LastFinish = DateTime.MinValue;
+        public List<int> TiaoZi = new List<int>();       // 跳过的字 WordId
+        public List<CuoZi> CuoZi = new List<CuoZi>();
+        public List<ReviewRecord> Reviews = new List<ReviewRecord>();
+        public HashSet<int> Follows = new HashSet<int>();
+        public List<int> JiangZhang = new List<int>();   // 获得的奖章 Id
+        public HashSet<int> ReadJiangZhang = new HashSet<int>();
+        public HashSet<int> ReadTangShi = new HashSet<int>();
+        public List<int> PunchClock = new List<int>();
+        public List<Activity> DongTai = new List<Activity>();
+        public List<string> Feedback = new List<string>();
+    }
+
+    public class CuoZi
+    {
+        public int WordId;
+        public string Word = "";
+        public DateTime AddTime;
+    }
+
+    public class ReviewRecord
+    {
+        public int UnitId;
+        public int Score;
+        public int YTime;
+        public DateTime AddTime;
+    }
+
+    public class Activity
+    {
+        public int UserId;
+        public string Zuopin = "";
+        public string JiangZhang = "";
+        public DateTime AddTime;
+    }
+
+    public class Work
+    {
+        public int Id;
+        public int UserId;
+        public int ZuId;
+        public int Type;
+        public string FileUrl = "";
+        public string biaoti = "";
+        public DateTime AddTime;
+        public int GoodRate;
+        public bool IsLingDu;
+        public bool IsSelf;                // 精选（SelfZuoPin）
+        public bool Deleted;
+        public List<Flower> Flowers = new List<Flower>();
+        public HashSet<int> Zans = new HashSet<int>();
+        public List<Message> Messages = new List<Message>();
+    }
+
+    public class Flower
+    {
+        public int UserId;
+        public int Stars;
+        public DateTime AddTime;
+    }
+
+    public class Message
+    {
+        public int Id;
+        public int FromUserId;
+        public int ToUserId;               // 留言给用户（GetUserMessage）时使用
+        public int WorkId;                 // 作品留言时使用
+        public string Text = "";
+        public DateTime AddTime;
+    }
+}

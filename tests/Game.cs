@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using FairyGUI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using dorronor;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// One run of the game as the player starts it: a fresh server stand-in on a free loopback port,
+    /// a fresh data folder, the scene built, and the frame loop driven by the test.
+    /// </summary>
+    public sealed class Game : IDisposable
+    {
+        public readonly GameServer.Server Server = new GameServer.Server();
+
+        public Game(string platform = "android", string unityPlatform = "Android")
+        {
+            PlayerLoop.Reset();
+            UIPackage.RemoveAllPackages();
+            WebRequestDownloadItem.DownLoadStr.Clear();
+            WebRequestDownloadItem.LearnSetupClear();
+            string url = Server.StartOnFreePort();
+            Environment.SetEnvironmentVariable("GAME_SERVER", url);
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
+            Environment.SetEnvironmentVariable("UNITY_PLATFORM", unityPlatform);
+            Environment.SetEnvironmentVariable("UNITY_DATA", Path.Combine(Path.GetTempPath(), "dorronor-test-" + Guid.NewGuid().ToString("N")));
+            Player.Scene.ApplySettings();
+            SceneManager.sceneBuilder = Player.Scene.Build;
+            Player.Scene.Build();
+        }
+
+        /// <summary>Runs the game until the named object is on screen (or fails after the time).</summary>
+        public GObject WaitFor(string name, float seconds = 30)
+        {
+            GObject found = null;
+            PlayerLoop.RunUntil(() => (found = GObject.FindTopmost(name)) != null, seconds);
+            Assert.True(found != null, name + " did not show; screen:\n" + Player.Program.Screen());
+            return found;
+        }
+
+        public void Click(string name)
+        {
+            WaitFor(name).SimulateClick();
+            PlayerLoop.Run(0.2f);
+        }
+
+        public void Type(string name, string text)
+        {
+            WaitFor(name).asTextInput.SimulateType(text);
+        }
+
+        public T Screen<T>() where T : Component
+        {
+            return GlobalData.Instance.GetComponent<T>();
+        }
+
+        public string PopUp()
+        {
+            return PopTip.popTipPanel == null ? null : PopTip.popTipPanel.GetChild("content").asTextField.text;
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+            PlayerLoop.Reset();
+        }
+    }
+}
