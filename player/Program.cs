@@ -38,6 +38,11 @@ namespace Player
                 {
                     Console.WriteLine("> " + line);
                     Console.Write(Execute(line));
+                    foreach (Exception e in PlayerLoop.Exceptions)
+                    {
+                        Console.Error.WriteLine("script error: " + e);
+                    }
+                    PlayerLoop.Exceptions.Clear();
                 }
                 catch (Exception e)
                 {
@@ -146,7 +151,7 @@ namespace Player
 
         static void Print(GObject obj, int depth, StringBuilder sb)
         {
-            if (!obj.visible)
+            if (!obj.visible || (obj.group != null && !obj.group.visible))
             {
                 return;
             }

@@ -1395,8 +1395,11 @@ namespace dorronor
         public static JsonData GetJsonData()
         {
             // A new object on every call, so keys set for one request never appear in the body of
-            // another. No key is added here.
-            return new JsonData();
+            // another. No key is added here; it is an object from the start, so a request with no
+            // fields sends "{}".
+            JsonData jsonData = new JsonData();
+            jsonData.SetJsonType(JsonType.Object);
+            return jsonData;
         }
 
     }

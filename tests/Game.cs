@@ -18,8 +18,9 @@ namespace Tests
     {
         public readonly GameServer.Server Server = new GameServer.Server();
 
-        public Game(string platform = "android", string unityPlatform = "Android")
+        public Game(string platform = "android", string unityPlatform = "Android", [System.Runtime.CompilerServices.CallerFilePath] string here = "")
         {
+            Environment.SetEnvironmentVariable("PROJECT_ROOT", Path.GetDirectoryName(Path.GetDirectoryName(here)));
             PlayerLoop.Reset();
             UIPackage.RemoveAllPackages();
             WebRequestDownloadItem.DownLoadStr.Clear();
@@ -39,7 +40,7 @@ namespace Tests
         {
             GObject found = null;
             PlayerLoop.RunUntil(() => (found = GObject.FindTopmost(name)) != null, seconds);
-            Assert.True(found != null, name + " did not show; screen:\n" + Player.Program.Screen());
+            Assert.True(found != null, name + " did not show; screen:\n" + Player.Program.Screen() + string.Join("\n", PlayerLoop.Exceptions));
             return found;
         }
 
