@@ -146,6 +146,14 @@ namespace Player
             {
                 sb.Append("[pop-up] " + PopTip.popTipPanel.GetChild("content").asTextField.text + "\n");
             }
+            //正在播放的音效（人听到的）：片段名
+            foreach (AudioSource source in new[] { AudioManager._AudioSource_AudioEffectA, AudioManager._AudioSource_AudioEffectB })
+            {
+                if (source != null && source.isPlaying && source.clip != null)
+                {
+                    sb.Append("[sound] " + source.clip.name + "\n");
+                }
+            }
             return sb.ToString();
         }
 
@@ -157,6 +165,12 @@ namespace Player
             }
             string text = obj.asTextField != null ? obj.asTextField.text : obj.asButton != null ? obj.asButton.title : null;
             string kind = obj.GetType().Name;
+            //遥控器焦点框：说出它框着的对象
+            FGUI owner = GlobalData.Instance == null ? null : GlobalData.Instance.GetComponents<FGUI>().FirstOrDefault(f => f.frame == obj && f.raycom != null);
+            if (owner != null)
+            {
+                text = "on " + owner.raycom.name;
+            }
             sb.Append(new string(' ', depth * 2) + obj.name + " (" + kind + ")" + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + "\n");
             GComponent com = obj.asCom;
             if (com != null)

@@ -21,7 +21,7 @@ namespace Player
 
         public static void Build()
         {
-            GameObject main = new GameObject("GlobalData");
+            GameObject main = new GameObject("AudioMananger");
             for (int i = 0; i < 4; i++)
             {
                 main.AddComponent<AudioSource>();

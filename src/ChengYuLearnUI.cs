@@ -341,14 +341,13 @@ namespace dorronor
 				this.Game0Turn.width = this.contentPane.width;
 				this.Game0Turn.height = this.contentPane.height;
 				this.contentPane.AddChild(this.Game0Turn);
-				// This Continue handler does not set isNextClick, so if tapped before t0 ends
-				// OnDestroy restores the previous screen instead of adding Game0.
 				this.Game0Turn.GetChild("Btn_Continue").onClick.Add(delegate()
 				{
 					GRoot.inst.DisableSound();
 					GRoot.inst.EnableSound();
 					this.Game0Turn.GetTransition("t0").Stop();
 					this.Game0Turn.Dispose();
+					this.isNextClick = true;
 					this.Dispose(false);
 				});
 				this.Game0Turn.GetTransition("t0").Play(delegate()

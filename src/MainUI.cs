@@ -2385,6 +2385,7 @@ namespace dorronor
 
                             loader.StartLoad(() =>
                             {
+                                jd = JsonMapper.ToObject(loader.GetString("Feedback"));
                                 if (jd["Code"].ValueAsInt() == 0)
                                 {
                                     RemoveAllFarme();

@@ -44,6 +44,30 @@ namespace Tests
             return found;
         }
 
+        /// <summary>Agrees to the terms, signs in with the seeded account and waits for the main screen
+        /// to show the user (a first sign-in picks the character mode in ModelChoiceUI).</summary>
+        public void SignIn(string tel = "13800000000", string password = "123456")
+        {
+            Click("Btn_Again");
+            Click("Btn_Agree");
+            Type("Input_Tel", tel);
+            Type("Input_Pwd", password);
+            Click("Btn_Login");
+            PlayerLoop.RunUntil(() => Screen<ModelChoiceUI>() != null || MainShowsUser(), 20);
+            if (Screen<ModelChoiceUI>() != null)
+            {
+                Click("Btn_ZiShi");
+                Click("Btn_Continue");
+            }
+            Assert.True(PlayerLoop.RunUntil(MainShowsUser, 20), "MainUI did not show the user:\n" + Player.Program.Screen() + string.Join("\n", PlayerLoop.Exceptions));
+        }
+
+        static bool MainShowsUser()
+        {
+            GObject text = GObject.FindTopmost("Text_AgeAndName");
+            return text != null && text.text != "";
+        }
+
         public void Click(string name)
         {
             WaitFor(name).SimulateClick();

@@ -58,13 +58,16 @@ namespace FairyGUI
             get { return callbacks.Count == 0; }
         }
 
+        /// <summary>同一回调再次 Add 不会重复登记（只调用一次）</summary>
         public void Add(EventCallback0 callback)
         {
+            callbacks.Remove(callback);
             callbacks.Add(callback);
         }
 
         public void Add(EventCallback1 callback)
         {
+            callbacks.Remove(callback);
             callbacks.Add(callback);
         }
 

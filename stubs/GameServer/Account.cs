@@ -435,6 +435,7 @@ namespace GameServer
                 {
                     string key = "SZLOGIN" + Guid.NewGuid().ToString("N").Substring(0, 16);
                     qrKeys[key] = ws;
+                    Log("QR key: " + key);
                     SendSocket(ws, new JsonObject { ["Id"] = "", ["Type"] = "getimg", ["Data"] = key });
                 }
                 else if (type == "postkey")

@@ -39,7 +39,7 @@ namespace GameServer
                     {
                         ["ZuId"] = zuid,
                         ["ShiCiName"] = S(g, "biaoti"),
-                        ["Content"] = S(g, "ju1").Replace("$", " "),
+                        ["Content"] = S(g, "ju1"),
                         ["IsUpload"] = Works.Any(w => !w.Deleted && w.UserId == r.User.Id && w.ZuId == zuid),
                     });
                 }

@@ -41,6 +41,12 @@ namespace GameServer
             return g;
         }
 
+        /// <summary>字所在的第一个组（数据文件 groups 的顺序），没有则为 null</summary>
+        string ZuOfWord(int wordId)
+        {
+            return (Data["groups"] as JsonObject)?.FirstOrDefault(g => S(g.Value, "WordId").Split('|').Contains(wordId.ToString())).Key;
+        }
+
         List<int> Days()
         {
             return Arr("days").Select(n => n.GetValue<int>()).ToList();
@@ -110,7 +116,10 @@ namespace GameServer
                 for (int day = (season - 1) * 90 + 1; day <= season * 90; day++)
                 {
                     int zuid = DayToZuId(day);
-                    JsonObject g = GroupData(zuid) ?? new JsonObject { ["ZuId"] = zuid, ["Word"] = "", ["WordId"] = "", ["XWord"] = "", ["XWordId"] = "", ["ShiCiName"] = "", ["Zuozhe"] = "", ["content"] = "$" };
+                    JsonObject g = GroupData(zuid) ?? new JsonObject { ["ZuId"] = zuid };
+                    // 字库读的字段，数据文件里没有的给空值
+                    foreach (string k in new[] { "Word", "WordId", "XWord", "XWordId", "ShiCiName", "Zuozhe" }) if (g[k] == null) g[k] = "";
+                    if (g["content"] == null) g["content"] = "$";
                     list.Add(g);
                 }
                 return Ok(list);
@@ -133,32 +142,41 @@ namespace GameServer
                 }
                 return Ok(list);
             });
-            // 最近学过的四组
+            // 今天学完后的四组：group1、group2 为前两次学的组（复习前天、复习昨天），group3 为刚学完的组（再学一遍），
+            // group4 为下一组（预习）；没有的组不给
             Route("/api/Home/GetZuiJingWordList", r =>
             {
                 JsonObject d = new JsonObject();
-                List<int> last = r.User.Finished.Skip(Math.Max(0, r.User.Finished.Count - 4)).ToList();
-                for (int i = 0; i < last.Count; i++)
+                List<int> done = r.User.Finished;
+                for (int i = 1; i <= 3; i++)
                 {
-                    d["group" + (i + 1)] = GroupData(last[i]) ?? new JsonObject { ["ZuId"] = last[i] };
+                    int k = done.Count - 4 + i;
+                    if (k >= 0) d["group" + i] = GroupData(done[k]) ?? new JsonObject { ["ZuId"] = done[k] };
                 }
+                int next = Days().FirstOrDefault(day => !done.Contains(day));
+                if (next > 0 && Group(next) != null) d["group4"] = GroupData(next);
                 return Ok(d);
             });
 
-            // 复习：单元列表（数据文件 units 按地图），附上最近一次成绩
+            // 复习：单元列表，一张地图 30 个单元（每单元 3 组，Id 从 (season-1)*30+1 起）；
+            // 数据文件 units 里没有的单元由它那三组的字组成；附上最近一次成绩
             Route("/api/Review/GetUnitList", r =>
             {
+                int season = Math.Clamp(r.Int("season"), 1, 4);
+                JsonArray given = (Data["units"]?[season.ToString()] as JsonArray) ?? new JsonArray();
                 JsonArray list = new JsonArray();
-                foreach (JsonNode n in (Data["units"]?[r.Int("season").ToString()] as JsonArray) ?? new JsonArray())
+                for (int id = (season - 1) * 30 + 1; id <= season * 30; id++)
                 {
-                    JsonObject unit = n.DeepClone().AsObject();
-                    ReviewRecord last = r.User.Reviews.LastOrDefault(x => x.UnitId == I(n, "Id"));
-                    if (last != null)
+                    JsonObject unit = given.FirstOrDefault(n => I(n, "Id") == id)?.DeepClone().AsObject();
+                    if (unit == null)
                     {
-                        unit["AddTime"] = Time(last.AddTime);
-                        unit["YTime"] = last.YTime;
-                        unit["Score"] = last.Score;
+                        List<JsonObject> groups = Enumerable.Range(id * 3 - 2, 3).Select(day => Group(DayToZuId(day))).Where(g => g?["WordId"] != null).ToList();
+                        unit = new JsonObject { ["Id"] = id, ["ZiId"] = string.Join("|", groups.Select(g => S(g, "WordId"))), ["ZiName"] = string.Join("|", groups.Select(g => S(g, "Word"))) };
                     }
+                    // 没考过的单元 AddTime、YTime 为 null（客户端显示“没有数据”）
+                    ReviewRecord last = r.User.Reviews.LastOrDefault(x => x.UnitId == id);
+                    unit["AddTime"] = last == null ? null : Time(last.AddTime);
+                    unit["YTime"] = last == null ? null : last.YTime;
                     list.Add(unit);
                 }
                 return Ok(list);
@@ -184,7 +202,7 @@ namespace GameServer
                 JsonArray list = new JsonArray();
                 foreach (ReviewRecord h in r.User.Reviews.Where(x => x.UnitId == r.Int("Id")).Reverse())
                 {
-                    list.Add(new JsonObject { ["AddTime"] = Time(h.AddTime), ["YTime"] = h.YTime, ["Score"] = h.Score });
+                    list.Add(new JsonObject { ["AddTime"] = Time(h.AddTime), ["YTime"] = h.YTime });
                 }
                 return Ok(list);
             });
@@ -197,18 +215,31 @@ namespace GameServer
                     .Where(x => x.h != null).OrderByDescending(x => x.h.Score).ThenBy(x => x.h.YTime);
                 foreach (var b in best)
                 {
-                    list.Add(new JsonObject { ["UserId"] = b.u.Id, ["NickName"] = b.u.NickName, ["Birthday"] = b.u.Birthday, ["Face"] = b.u.Face, ["IsFace"] = b.u.Face != "" ? 1 : 0, ["Score"] = b.h.Score, ["YTime"] = b.h.YTime, ["AddTime"] = Time(b.h.AddTime) });
+                    list.Add(new JsonObject { ["NickName"] = b.u.NickName, ["Birthday"] = b.u.Birthday, ["YTime"] = b.h.YTime, ["AddTime"] = Time(b.h.AddTime) });
                 }
                 return Ok(list);
             });
+            // 我的错字：按字所在的组归为一项；一项是该组的内容，逐字的字段只留这几个错字（与 WordId 同序），
+            // 练习错字时客户端把它当作学习内容（LearnJson）
             Route("/api/Review/GetMyCuoZi", r =>
             {
                 JsonArray items = new JsonArray();
-                foreach (CuoZi c in r.User.CuoZi)
+                foreach (IGrouping<string, CuoZi> zu in r.User.CuoZi.GroupBy(c => ZuOfWord(c.WordId)))
                 {
-                    items.Add(new JsonObject { ["WordId"] = c.WordId.ToString(), ["Word"] = c.Word, ["AddTime"] = Time(c.AddTime) });
+                    List<CuoZi> cs = zu.ToList();
+                    JsonObject item = (zu.Key == null ? null : GroupData(int.Parse(zu.Key))) ?? new JsonObject();
+                    string[] ids = S(item, "WordId").Split('|');
+                    foreach ((string key, char sep) in new[] { ("Zipingyin", '|'), ("Zipingyint", '$'), ("Zipingyinc", '$'), ("Ciyu", '|'), ("Juzi", '$') })
+                    {
+                        string[] parts = S(item, key).Split(sep);
+                        item[key] = string.Join(sep, cs.Select(c => Array.IndexOf(ids, c.WordId.ToString())).Select(k => k >= 0 && k < parts.Length ? parts[k] : ""));
+                    }
+                    item["WordId"] = string.Join("|", cs.Select(c => c.WordId));
+                    item["Word"] = string.Join("|", cs.Select(c => c.Word));
+                    item["AddTime"] = string.Join("|", cs.Select(c => Time(c.AddTime)));
+                    items.Add(item);
                 }
-                return Ok(new JsonObject { ["total"] = items.Count, ["item"] = items });
+                return Ok(new JsonObject { ["total"] = r.User.CuoZi.Count, ["item"] = items });
             });
             Route("/api/Review/RemoveCuoZi", r =>
             {

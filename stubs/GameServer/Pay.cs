@@ -23,8 +23,8 @@ namespace GameServer
                 ["order"] = "DB" + r.User.Id + "_" + NewId(),
                 ["extra"] = r.User.Id.ToString(),
             }, "未支付"));
-            // 苹果收据、华为确认：未付费
-            Route("/Apple/AppPay", r => Fail(1, "支付未完成！"));
+            // 苹果收据：只有测试调用 MarkPaid 付过款的用户验证通过；华为确认：未付费
+            Route("/Apple/AppPay", r => r.User.IsVIP ? Ok(new JsonObject { ["VipEndTime"] = r.User.VipEndTime }, "已支付") : Fail(1, "支付未完成！"));
             Route("/HuaWei/ConfirmPurchase", r => Fail(1, "支付未完成！"));
             // 二维码支付状态：1 为已付（只有测试调用 MarkPaid 后才会是 1）
             Route("/Alipay/QrCodePayStatus", r => Ok(r.User.IsVIP ? 1 : 0, r.User.IsVIP ? "已支付" : "未支付"));

@@ -7,7 +7,7 @@ namespace UnityEngine
     public static class AndroidPhone
     {
         /// <summary>The object the native side sends its answers to.</summary>
-        public const string Receiver = "GlobalData";
+        public const string Receiver = "AudioMananger";
 
         public static object Answer(string className, string method, object[] args)
         {
