@@ -157,13 +157,23 @@ namespace Player
             return sb.ToString();
         }
 
+        //图片载入器：它的 url，或它显示的图片的名字
+        static string LoaderImage(GLoader loader)
+        {
+            if (!string.IsNullOrEmpty(loader.url))
+            {
+                return loader.url;
+            }
+            return loader.texture != null && loader.texture.nativeTexture != null ? "[" + loader.texture.nativeTexture.name + "]" : null;
+        }
+
         static void Print(GObject obj, int depth, StringBuilder sb)
         {
             if (!obj.visible || (obj.group != null && !obj.group.visible))
             {
                 return;
             }
-            string text = obj.asTextField != null ? obj.asTextField.text : obj.asButton != null ? obj.asButton.title : null;
+            string text = obj.asTextField != null ? obj.asTextField.text : obj.asButton != null ? obj.asButton.title : obj.asLoader != null ? LoaderImage(obj.asLoader) : null;
             string kind = obj.GetType().Name;
             //遥控器焦点框：说出它框着的对象
             FGUI owner = GlobalData.Instance == null ? null : GlobalData.Instance.GetComponents<FGUI>().FirstOrDefault(f => f.frame == obj && f.raycom != null);

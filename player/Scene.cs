@@ -43,11 +43,14 @@ namespace Player
             globalData.QRCodeCanvas = Canvas("QRCodeCanvas", false);
             panel = Child(globalData.QRCodeCanvas, "Panel");
             Child(panel, "QRBG").AddComponent<Image>();
-            Child(panel, "QRCode").AddComponent<Image>();
-            Child(panel, "SaoSao").AddComponent<RawImage>();
+            //二维码、摄像画面和"其它方式登录"由SaoMaLogin/SaoMaTangShi打开时才显示; 焦点框先在关闭按钮上
+            Child(panel, "QRCode").AddComponent<Image>().gameObject.SetActive(false);
+            Child(panel, "SaoSao").AddComponent<RawImage>().gameObject.SetActive(false);
             Child(panel, "Text").AddComponent<Text>();
             Child(Button("Btn_Close", panel), "Farme");
-            Child(Button("Btn_OtherLogin", panel), "Farme");
+            GameObject other = Button("Btn_OtherLogin", panel);
+            Child(other, "Farme").SetActive(false);
+            other.SetActive(false);
 
             main.AddComponent<CheckUpdateVersion>();
         }

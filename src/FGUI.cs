@@ -39,6 +39,8 @@ namespace dorronor
         bool isFarmeShow = false;
         //只有最后显示焦点框的界面响应遥控器
         static FGUI farmeOwner;
+        //一次按键只让一个界面响应（按键打开/关闭的界面在同一帧里不再响应这个键）
+        static float keyTime = -1;
 
         public bool isReturnClick = false;
         public bool isNextClick = false;
@@ -241,9 +243,14 @@ namespace dorronor
 
         public virtual void Update()
         {
-            if (!IsTv || farmeOwner != this || !isFarmeShow)
+            if (!IsTv || farmeOwner != this || !isFarmeShow || keyTime == Time.time)
             {
                 return;
+            }
+            if (Input.GetKeyDown(KeyCode.UpArrow) || Input.GetKeyDown(KeyCode.DownArrow) || Input.GetKeyDown(KeyCode.LeftArrow) || Input.GetKeyDown(KeyCode.RightArrow)
+                || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.JoystickButton0) || Input.GetKeyDown(KeyCode.Escape))
+            {
+                keyTime = Time.time;
             }
             if (Input.GetKeyDown(KeyCode.UpArrow))
             {
@@ -359,6 +366,7 @@ namespace dorronor
             if (farmeOwner == this)
             {
                 farmeOwner = null;
+                keyTime = -1;
             }
             if (frame != null)
             {

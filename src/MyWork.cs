@@ -60,11 +60,12 @@ namespace dorronor
             // The signed part is built from the literal text "id=zpid", not from the numeric id,
             // so every share link carries the same sign value.
             shareurl = "https://share.example/ReaderShareApp/" + zpid + "/" + "&sign=" + GlobalData.BuildMd5("id=zpid");
-            // The three requests are only queued here; the loader sends them together with the UI
+            // The requests are only queued here; the loader sends them together with the UI
             // resources in the StartLoad below, and ShowUI reads their results by name.
             XmlCommand.GetZuWordInfo(zuid, loader);
             XmlCommand.GetWorkUserInfo(GlobalData.Uid, loader, 0, zuid);
             XmlCommand.GetWorkAllFlowers(zpid, loader);
+            XmlCommand.GetMyWorkAllMessage(1, loader);
             // In a web build the UI package comes as an asset bundle from the server; both paths
             // call Dispose if loading fails, so the screen never shows half built.
             if (IsWeb)
@@ -405,7 +406,9 @@ namespace dorronor
                 }
             }
 
-            // AddPinJia reads the GetWorkAllFlowers result that was loaded with the UI.
+            // AddLiuYan and AddPinJia read the GetMyWorkAllMessage and GetWorkAllFlowers results
+            // that were loaded with the UI.
+            AddLiuYan();
             AddPinJia();
             PlayRecodeAudio();
             // Shows the button as playing, because playback has just been started.
@@ -556,9 +559,8 @@ namespace dorronor
                 List_PingJiaCom.visible = false;
             }
 
-            // GetWorkMessage is never queued on this screen, so the result must already be in the
-            // loader when this runs.
-            JsonData jaclass = JsonMapper.ToObject(loader.GetString("GetWorkMessage"));
+            // The messages on the child's works, queued in Start and after a delete.
+            JsonData jaclass = JsonMapper.ToObject(loader.GetString("GetMyWorkAllMessage"));
             List_ZanCom = contentPane.GetChild("List_Message").asList;
             List_ZanCom.visible = true;
             List_ZanCom.RemoveChildrenToPool();
@@ -703,10 +705,14 @@ namespace dorronor
                 loader.StartLoad(() =>
                 {
                     JsonData jaclass = JsonMapper.ToObject(loader.GetString("DeleteWorkMessage"));
-                    // After a delete, the user's flowers are queued but AddPinJia reads
-                    // GetWorkAllFlowers, so it shows whatever that entry last held.
-                    XmlCommand.GetUserAllFlowers(1, GlobalData.Uid, loader);
-                    loader.StartLoad(AddPinJia, () =>
+                    // After a delete, the messages and the ratings are loaded again and shown.
+                    XmlCommand.GetMyWorkAllMessage(1, loader);
+                    XmlCommand.GetWorkAllFlowers(zpid, loader);
+                    loader.StartLoad(() =>
+                    {
+                        AddLiuYan();
+                        AddPinJia();
+                    }, () =>
                     {
                         Dispose();
                     });
@@ -717,7 +723,7 @@ namespace dorronor
                 return;
             }
             // The reply after a delete is read under the DeleteWorkMessage name here too. The list
-            // is then rebuilt from the GetWorkMessage result already loaded.
+            // is then rebuilt from the GetMyWorkAllMessage result already loaded.
             if (str.Substring(0, 5) == "LYLiu")
             {
 

@@ -63,13 +63,14 @@ namespace dorronor
 			string url = "https://share.example/ReaderShareApp/" + zpid + "/";
 			string md5 = url + "&sign=" + GlobalData.BuildMd5("id=zpid" );
 			shareurl = md5;
-			// These four requests are only queued here. They go out with the first StartLoad
-			// below, so ShowUI can read all four results by command name.
+			// These requests are only queued here. They go out with the first StartLoad
+			// below, so ShowUI can read all the results by command name.
 			XmlCommand.GetZuWordInfo(zuid,loader);
 
 			XmlCommand.GetWorkUserInfo(GlobalData.Uid, loader,0,zuid);
 			XmlCommand.GetWorkAllFlowers(zpid, loader);
 			XmlCommand.GetWeixinZan(zpid,loader);
+			XmlCommand.GetMyWorkAllMessage(1, loader);
 
 			if (IsWeb) {
 				loader.AddList (LoadFileType.AssetBundles, GlobalData.WebServer + "myworktwo.unity3d", "", false, "", "");
@@ -288,6 +289,7 @@ namespace dorronor
 			// again, so both lists end up shown.
 			AddPinJia();
 			AddWeiXinZan ();
+			AddLiuYan ();
 			PlayRecodeAudio();
 			// Marked as playing at once because PlayRecodeAudio has just started loading the clip.
 			Btn_Play.selected = true;
@@ -388,7 +390,7 @@ namespace dorronor
 		void AddLiuYan( )
 		{
 
-			JsonData jd = JsonMapper.ToObject (loader.GetString ("GetWorkMessage"));
+			JsonData jd = JsonMapper.ToObject (loader.GetString ("GetMyWorkAllMessage"));
 
 			List_ZanCom = contentPane.GetChild ("List_Message").asList;
 			List_ZanCom.visible = true;
@@ -542,8 +544,12 @@ namespace dorronor
 
 				loader.StartLoad (() => {
 					JsonData jd = JsonMapper.ToObject (loader.GetString ("DeleteWorkMessage"));
-					XmlCommand.GetUserAllFlowers (1, GlobalData.Uid, loader);
-					loader.StartLoad (AddPinJia, () => {
+					XmlCommand.GetWorkAllFlowers (zpid, loader);
+					XmlCommand.GetMyWorkAllMessage (1, loader);
+					loader.StartLoad (() => {
+						AddPinJia ();
+						AddLiuYan ();
+					}, () => {
 						Dispose (false);
 					}, false, true);
 

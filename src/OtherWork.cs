@@ -548,7 +548,7 @@ namespace dorronor
             if (List_PingJiaCom != null) {
                 List_PingJiaCom.visible = false;
             }          
-            LitJson.JsonData jd = LitJson.JsonMapper.ToObject(loader.GetString("GetWorkMessage",true));
+            LitJson.JsonData jd = LitJson.JsonMapper.ToObject(loader.GetString("GetUserWorkAllMessage",true));
             List_ZanCom = contentPane.GetChild("List_ZanCom").asList;
             List_ZanCom.visible = true;
             List_ZanCom.RemoveChildrenToPool();
@@ -815,13 +815,19 @@ namespace dorronor
                             return;
                         }
                         XmlCommand.SendWorkMessage(zpid, Text_Message.text, loader);
-                        // After sending, both data requests are queued again and Init rebuilds the
-                        // whole screen from the fresh responses.
+                        // After sending, the data requests are queued again, Init rebuilds the
+                        // whole screen from the fresh responses and the messages are shown.
                         loader.StartLoad(delegate
                         {
                             XmlCommand.GetZuWordInfo(zuid, loader);
                             XmlCommand.GetWorkUserInfo(userid, loader, zpid, 0);
-                            loader.StartLoad(Init, ReturnFun, false, true);
+                            XmlCommand.GetWorkAllFlowers(zpid, loader);
+                            XmlCommand.GetUserWorkAllMessage(1, userid, loader);
+                            loader.StartLoad(delegate
+                            {
+                                Init();
+                                AddLiuYan();
+                            }, ReturnFun, false, true);
                             trans.PlayReverse(null );
                             GlobalData.Instance.popTip.Show("留言成功!", PopType.POPTYPE_RIGTH_CLOSE, null, null, "", 0);
                         }, null, true, false);

@@ -105,8 +105,8 @@ namespace dorronor
 
             XmlCommand.GetWorkUserInfo(userid, loader, zpid);
 
-            XmlCommand.GetWorkAllFlowers(zuid, loader);
-            XmlCommand.GetWeixinZan(zuid, loader);
+            XmlCommand.GetWorkAllFlowers(zpid, loader);
+            XmlCommand.GetWeixinZan(zpid, loader);
             // The web build fetches the UI package as an asset bundle from the server; other
             // builds load it from local resources.
             if (IsWeb)
@@ -451,7 +451,7 @@ namespace dorronor
         /// </summary>
         private void AddLiuYan()
         {
-            JsonData jd2 = LitJson.JsonMapper.ToObject(loader.GetString("GetWorkMessage"));
+            JsonData jd2 = LitJson.JsonMapper.ToObject(loader.GetString("GetUserWorkAllMessage"));
 
 
             List_ZanCom = contentPane.GetChild("List_ZanCom").asList;
@@ -704,12 +704,18 @@ namespace dorronor
                 XmlCommand.SendWorkMessage(zpid, Text_Message.text, loader);
                 loader.StartLoad(() =>
                 {
-                    // After a message is sent, profile and word info are reloaded and Init
-                    // rebuilds the screen.
+                    // After a message is sent, profile and word info are reloaded, Init
+                    // rebuilds the screen and the messages are shown.
                     XmlCommand.GetZuWordInfo(zuid, loader);
 
                     XmlCommand.GetWorkUserInfo(userid, loader, zpid);
-                    loader.StartLoad(Init, null, false, true);
+                    XmlCommand.GetWorkAllFlowers(zpid, loader);
+                    XmlCommand.GetUserWorkAllMessage(1, userid, loader);
+                    loader.StartLoad(() =>
+                    {
+                        Init();
+                        AddLiuYan();
+                    }, null, false, true);
               
                     trans.PlayReverse();
                     GlobalData.Instance.popTip.Show("留言成功!", PopType.POPTYPE_RIGTH_CLOSE, null, null, "", 0);

@@ -23,8 +23,7 @@ namespace dorronor
             if (IsWeb)
             {
               loader.AddList(LoadFileType.AssetBundles, GlobalData.WebServer+"tiaozisetting.unity3d");
-              // Map IDs are 1-based, while WordList takes map - 1.
-              XmlCommand.WordList(MainUI.currentMapID-1, loader);
+              XmlCommand.WordList(MainUI.currentMapID, loader);
               XmlCommand.GetSetting(loader);
               loader.StartLoad(() =>
               {
@@ -35,7 +34,7 @@ namespace dorronor
             else
             {
               AddGuiResByLocal("tiaozisetting");
-              XmlCommand.WordList(MainUI.currentMapID-1, loader);
+              XmlCommand.WordList(MainUI.currentMapID, loader);
               XmlCommand.GetSetting(loader);
               loader.StartLoad(ShowUI, () => Dispose(false));
             }
@@ -151,9 +150,13 @@ namespace dorronor
             if (sender == "Btn_Return")
             {
                 Dispose(false);
-                // The character library screen is told to refresh so it shows the changed skip
-                // list.
-                GlobalData.Instance.gameObject.GetComponent<ZiKu>().RefreshState();
+                // The character library screen that opened this one (ZiKu..ZiKu4) is told to
+                // refresh so it shows the changed skip list.
+                GameObject go = GlobalData.Instance.gameObject;
+                if (go.GetComponent<ZiKu>() != null) go.GetComponent<ZiKu>().RefreshState();
+                if (go.GetComponent<ZiKu2>() != null) go.GetComponent<ZiKu2>().RefreshState();
+                if (go.GetComponent<ZiKu3>() != null) go.GetComponent<ZiKu3>().RefreshState();
+                if (go.GetComponent<ZiKu4>() != null) go.GetComponent<ZiKu4>().RefreshState();
             }
         }
 

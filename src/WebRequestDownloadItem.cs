@@ -456,20 +456,20 @@ namespace dorronor
             }
             else
             {
-                // JSON post responses are stored under their key. An existing key keeps its first
-                // response and the new text is discarded. JsonMapper.ToObject throws on a body
-                // that is not JSON, before the Add, which ends this coroutine without counting the
-                // post.
-                if (!DownLoadStr.ContainsKey(PostNameList[len]))
-                {
-                    Debug.Log("PostNameList[len]" + PostNameList[len] + "  text:" + m_webRequest.downloadHandler.text);
-                    JsonMapper.ToObject(m_webRequest.downloadHandler.text);
-                    DownLoadStr.Add(PostNameList[len], m_webRequest.downloadHandler.text);
-                }
+                // JSON post responses are stored under their key; a new response replaces the one
+                // kept from an earlier post. JsonMapper.ToObject throws on a body that is not
+                // JSON, before it is stored, which ends this coroutine without counting the post.
+                Debug.Log("PostNameList[len]" + PostNameList[len] + "  text:" + m_webRequest.downloadHandler.text);
+                JsonMapper.ToObject(m_webRequest.downloadHandler.text);
+                DownLoadStr[PostNameList[len]] = m_webRequest.downloadHandler.text;
                 // postnum counts finished posts across the batch. When it reaches the total, the
                 // post lists are cleared and the file stage begins. PostNameList must not be
                 // cleared before the last PostDataFinsh has read it by index.
                 postnum++;
+                // The request is released before the file stage starts, as DownFileFinish does, so
+                // a batch that a completion callback starts on this item keeps its own flag.
+                unityWebRequests.Remove(unityWebRequest);
+                m_isStartDownload = false;
                 if (postnum >= PostNameList.Count)
                 {
                     postnum = 0;
@@ -481,8 +481,6 @@ namespace dorronor
                     FileStartDownLoad();
                 }
             }
-            unityWebRequests.Remove(unityWebRequest);
-            m_isStartDownload = false;
         }
 
         /// <summary>

@@ -17,7 +17,6 @@ namespace Tests
             {
                 game.Click("Num_" + digit);
             }
-            game.Click("Btn_Comfirm");
         }
 
         //the page texts shown in turn until the pop-up shows
@@ -60,6 +59,7 @@ namespace Tests
                 game.Click("Btn_Close");
                 Assert.Null(game.Screen<DZGPlayUI>());
                 Assert.Null(game.Screen<VIPUI>());
+                game.Click("Btn_Return");
                 game.Click("Btn_LWDJ");
                 game.Click("LW641");
                 Assert.NotNull(game.Screen<JiaZhangQueRen>());
@@ -115,7 +115,7 @@ namespace Tests
                 Assert.False(lines.GetChildAt(0).asCom.GetChild("Panel_Line").visible);
                 game.Click("Btn_ZhuShi");
                 Assert.Equal("天和地相对，雨和风相对。", game.WaitFor("Text_Introduce").text);
-                Assert.True(GObject.FindTopmost("Btn_YiWen").asButton.selected);
+                Assert.True(game.Screen<LWDYZSUI>().contentPane.GetChild("Btn_YiWen").asButton.selected);
                 game.Click("Btn_ZhuShi");
                 Assert.Equal("长空：辽阔的天空。", GObject.FindTopmost("Text_Introduce").text);
                 game.Click("Btn_Return");

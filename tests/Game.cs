@@ -22,6 +22,8 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("PROJECT_ROOT", Path.GetDirectoryName(Path.GetDirectoryName(here)));
             PlayerLoop.Reset();
+            GRoot.inst.RemoveChildren(0, -1, true);
+            PopTip.popTipPanel = null;
             UIPackage.RemoveAllPackages();
             WebRequestDownloadItem.DownLoadStr.Clear();
             WebRequestDownloadItem.LearnSetupClear();

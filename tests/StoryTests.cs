@@ -11,7 +11,8 @@ namespace Tests
     /// <summary>Jobs 11 and 12: stories and idioms, their unlock rules, pages and the hand-off to Game0.</summary>
     public class StoryTests
     {
-        //the server's next learning day (and so GlobalData.LearnZuId); none left means every group is learned
+        //the server's next learning day (and so GlobalData.LearnZuId), its characters those of day 1;
+        //none left means every group is learned
         static void NextDay(Game game, params int[] days)
         {
             lock (game.Server.Gate)
@@ -20,6 +21,7 @@ namespace Tests
                 foreach (int d in days)
                 {
                     list.Add(d);
+                    game.Server.Data["groups"][d.ToString()] ??= game.Server.Data["groups"]["1"].DeepClone();
                 }
                 game.Server.Data["days"] = list;
             }

@@ -195,6 +195,11 @@ namespace FairyGUI
             _native = texture;
         }
 
+        public Texture nativeTexture
+        {
+            get { return _native; }
+        }
+
         /// <summary>
         /// 放开贴图；destroyResources 时同时销毁它
         /// </summary>

@@ -49,6 +49,7 @@ namespace GameServer
                         Zan = I(n, "Zan"),
                         WeixinZan = I(n, "WeixinZan"),
                         HasLoggedIn = n["HasLoggedIn"]?.GetValue<bool>() ?? true,
+                        IsWeixin = n["IsWeixin"]?.GetValue<bool>() ?? false,
                         Setting = DefaultSetting(),
                     };
                     // 种子用户一律不是 VIP
@@ -342,7 +343,7 @@ namespace GameServer
                 ["IsVIP"] = u.IsVIP,
                 ["VipEndTime"] = u.VipEndTime,
                 ["IsWeixin"] = u.IsWeixin,
-                ["IsUpdatePassword"] = u.IsUpdatePassword,
+                ["IsUpdatePassword"] = u.IsUpdatePassword || u.Password != "",
                 ["Zan"] = u.Zan + Works.Where(w => w.UserId == u.Id && !w.Deleted).Sum(w => w.Zans.Count),
                 ["WeixinZan"] = u.WeixinZan,
                 ["zuopin"] = Works.Count(w => w.UserId == u.Id && !w.Deleted),

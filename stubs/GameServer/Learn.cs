@@ -143,7 +143,7 @@ namespace GameServer
                 return Ok(list);
             });
             // 今天学完后的四组：group1、group2 为前两次学的组（复习前天、复习昨天），group3 为刚学完的组（再学一遍），
-            // group4 为下一组（预习）；没有的组不给
+            // group4 为下一组（预习）；没有的组为 null
             Route("/api/Home/GetZuiJingWordList", r =>
             {
                 JsonObject d = new JsonObject();
@@ -151,10 +151,10 @@ namespace GameServer
                 for (int i = 1; i <= 3; i++)
                 {
                     int k = done.Count - 4 + i;
-                    if (k >= 0) d["group" + i] = GroupData(done[k]) ?? new JsonObject { ["ZuId"] = done[k] };
+                    d["group" + i] = k >= 0 ? GroupData(done[k]) ?? new JsonObject { ["ZuId"] = done[k] } : null;
                 }
                 int next = Days().FirstOrDefault(day => !done.Contains(day));
-                if (next > 0 && Group(next) != null) d["group4"] = GroupData(next);
+                d["group4"] = next > 0 ? GroupData(next) : null;
                 return Ok(d);
             });
 

@@ -104,7 +104,8 @@ namespace GameServer
 
         void RegisterWorks()
         {
-            Route("/api/Works/GetMyWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.User.Id && w.Type == r.Int("Type")).OrderByDescending(w => w.AddTime), r.Int("pageindex"), r.User)));
+            // Type 4：我的全部作品（MyLeYuanWork 的“我的作品”）
+            Route("/api/Works/GetMyWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.User.Id && (r.Int("Type") == 4 || w.Type == r.Int("Type"))).OrderByDescending(w => w.AddTime), r.Int("pageindex"), r.User)));
             Route("/api/Works/GetUserAllWorks", r =>
             {
                 if (!Users.TryGetValue(r.Int("UserId"), out User u)) return Fail(1, "用户不存在！");
@@ -112,7 +113,17 @@ namespace GameServer
             });
             Route("/api/Works/GetUserWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.Int("UserId")).OrderByDescending(w => w.AddTime), r.Int("pageindex"), null)));
             Route("/api/Works/GetZuWorks", r => Ok(WorkBlock(Sorted(Live().Where(w => w.ZuId == r.Int("ZuId")), r.Int("Type")), r.Int("pageindex"), null)));
-            Route("/api/Works/GetAllWorks", r => Ok(WorkBlock(Sorted(Live(), r.Int("Type")), r.Int("pageindex"), null)));
+            // 全部作品；imgsrc 为作者头像在服务器上的路径（TSShow 读取，没有头像为 null）
+            Route("/api/Works/GetAllWorks", r =>
+            {
+                JsonObject d = WorkBlock(Sorted(Live(), r.Int("Type")), r.Int("pageindex"), null);
+                foreach (JsonNode item in d["item"].AsArray())
+                {
+                    string face = Users.TryGetValue(item["UserId"].GetValue<int>(), out User u) ? u.Face : "";
+                    item["imgsrc"] = face.StartsWith(Url + "/") ? face.Substring(Url.Length + 1) : null;
+                }
+                return Ok(d);
+            });
             // 最近朗读的小朋友（每页 8 人）
             Route("/api/Works/GetNewLingDu", r =>
             {
@@ -226,9 +237,7 @@ namespace GameServer
                 Messages.Remove(m);
                 return Ok(null, "删除成功");
             });
-            // 一个作品的留言（Data 为数组，MyWork/OtherWork 读取的形状）
-            Route("/api/Works/GetWorkMessage", r => Ok(WorkMessages(m => m.WorkId == r.Int("ZId"), 1)));
-            // 我的全部作品的留言；某用户全部作品的留言（每条带 ZId）
+            // 我的全部作品的留言（MyWork、MyWorkTwo）；某用户全部作品的留言（OtherWork、OtherWorkTwo）；Data 为数组，每条带 ZId
             Route("/api/Works/GetMyWorkAllMessage", r => Ok(WorkMessages(m => Works.Any(w => w.Id == m.WorkId && w.UserId == r.User.Id), r.Int("pageindex"))));
             Route("/api/Works/GetUserMessage", r => Ok(WorkMessages(m => Works.Any(w => w.Id == m.WorkId && w.UserId == r.Int("UserId")), r.Int("pageindex"))));
 

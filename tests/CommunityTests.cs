@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using dorronor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Job 17: follows and fans, another user's page and messages, achievements.</summary>
+    public class CommunityTests
+    {
+        //the seeded fan 天天 (2003) opened from MyGuanZhu's fans tab
+        static void OpenFansPage(Game game)
+        {
+            game.SignIn();
+            game.Click("Btn_GuanZhu");
+            PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Tip")?.text.StartsWith("我关注了") == true, 10);
+            game.Click("Btn_Fan");
+            PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Tip").text.StartsWith("我有"), 10);
+            Assert.Equal("我有1位粉丝了！", game.WaitFor("Text_Tip").text);
+            OpenUserPage(game);
+        }
+
+        static void OpenUserPage(Game game)
+        {
+            game.Click("ZP0");
+            PlayerLoop.RunUntil(() => game.Screen<PlayerStateUI>()?.contentPane?.GetChild("Text_AgeAndName").text == "9岁 天天", 10);
+        }
+
+        [Fact]
+        public void FollowAFanBackAndMessageThem()
+        {
+            using (Game game = new Game("android", "WindowsEditor"))
+            {
+                OpenFansPage(game);
+                game.Click("Btn_GuanZhu");
+                PlayerLoop.Run(1);
+                lock (game.Server.Gate)
+                {
+                    Assert.Contains(2003, game.Server.Users[1001].Follows);
+                }
+
+                game.Click("Btn_LiuYan");
+                game.Type("Text_Message", "你好");
+                game.Click("Btn_Send");
+                Assert.Equal("留言太短，请重新编辑!", game.PopUp());
+                game.Click("Btn_No");
+                game.Type("Text_Message", "你读得真好听！");
+                game.Click("Btn_Send");
+                PlayerLoop.Run(1);
+                GList messages = game.WaitFor("List_Message").asList;
+                Assert.Equal("你读得真好听！", messages.GetChildAt(0).asCom.GetChild("Text_Message").text);
+
+                game.Click("Btn_Return");
+                game.Click("Btn_Friend");
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Tip").text.StartsWith("我关注了"), 10);
+                Assert.Equal("我关注了1位小朋友！", game.WaitFor("Text_Tip").text);
+
+                OpenUserPage(game);
+                game.Click("Btn_GuanZhu");
+                PlayerLoop.Run(1);
+                lock (game.Server.Gate)
+                {
+                    Assert.DoesNotContain(2003, game.Server.Users[1001].Follows);
+                }
+            }
+        }
+
+        [Fact]
+        public void PhoneWithoutWeChatCannotFollow()
+        {
+            using (Game game = new Game())
+            {
+                OpenFansPage(game);
+                game.Click("Btn_GuanZhu");
+                Assert.Equal("您的设备没有安装微信,不能使用此功能！", game.PopUp());
+                lock (game.Server.Gate)
+                {
+                    Assert.Empty(game.Server.Users[1001].Follows);
+                }
+            }
+        }
+
+        [Fact]
+        public void OwnBadgesShowEarnedAndLocked()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn("13900000001", "111111");
+                //the main screen first announces the badges not yet seen, one at a time
+                for (int i = 0; i < 2; i++)
+                {
+                    game.WaitFor("AchieveOpen");
+                    game.Click("Btn_Close");
+                }
+                game.Click("Btn_Achievement");
+                GComponent earned = game.WaitFor("JZ1").asCom;
+                GComponent locked = game.WaitFor("JZ3").asCom;
+                Assert.Equal(0, earned.GetController("c1").selectedIndex);
+                Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), earned.GetChild("Text_AddTime").text);
+                Assert.Equal(1, locked.GetController("c1").selectedIndex);
+                Assert.Equal("奖章3", locked.GetChild("Text_Name").text);
+
+                game.Click("JZ3");
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_GetCondition")?.text != "", 5);
+                Assert.Equal("完成学习任务获得", GObject.FindTopmost("Text_GetCondition").text);
+            }
+        }
+    }
+}

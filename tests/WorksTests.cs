@@ -1,0 +1,117 @@
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using dorronor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 15 and 16: works lists paged by blocks of 60, a work's messages, delete.</summary>
+    public class WorksTests
+    {
+        static string[] Pages(Game game)
+        {
+            lock (game.Server.Gate)
+            {
+                return game.Server.Requests.Where(r => r.Path.Contains("/GetZuWorks")).Select(r => r.Body).ToArray();
+            }
+        }
+
+        // 朵朵 has two badges; each shows once on the main screen
+        static void CloseAchievements(Game game)
+        {
+            for (int i = 0; i < 5 && GObject.FindTopmost("AchieveOpen") != null; i++)
+            {
+                game.Click("Btn_Close");
+            }
+        }
+
+        [Fact]
+        public void OthersWorksPageAcrossTheBlockOfSixty()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                game.Click("Btn_LeYuan");
+                game.Click("ZP711");
+                game.Click("Btn_OtherWork");
+                GTextField page = game.WaitFor("Text_Page").asTextField;
+                // 66 seeded works of the song (65 generated and one more), 12 a page
+                Assert.Equal("1/6", page.text);
+                Assert.Equal(12, game.Screen<OtherErGeWork>().contentPane.GetChild("List_Works").asList.numChildren);
+                for (int i = 0; i < 4; i++)
+                {
+                    game.Click("Btn_Next");
+                }
+                Assert.Equal("5/6", page.text);
+                Assert.Single(Pages(game));
+                game.Click("Btn_Next");
+                Assert.Equal("6/6", page.text);
+                Assert.Contains("\"pageindex\":2", Pages(game).Last());
+                Assert.Equal(6, game.Screen<OtherErGeWork>().contentPane.GetChild("List_Works").asList.numChildren);
+                game.Click("Btn_Last");
+                Assert.Equal("5/6", page.text);
+                Assert.Contains("\"pageindex\":1", Pages(game).Last());
+                Assert.Equal(12, game.Screen<OtherErGeWork>().contentPane.GetChild("List_Works").asList.numChildren);
+            }
+        }
+
+        [Fact]
+        public void OwnWorkShowsItsMessagesAndDeletesOne()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn("13900000001", "111111");
+                CloseAchievements(game);
+                game.Click("Btn_BBWork");
+                game.Click("ZP0");
+                GList list = game.WaitFor("List_Message").asList;
+                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 2, 5));
+                Assert.Equal("向你学习！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
+                int lid;
+                lock (game.Server.Gate)
+                {
+                    lid = game.Server.Messages.Single(m => m.Text == "向你学习！").Id;
+                }
+                game.Click("PJLiu" + lid);
+                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 1, 5));
+                Assert.Equal("读得真好听！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
+                lock (game.Server.Gate)
+                {
+                    Assert.DoesNotContain(game.Server.Messages, m => m.Id == lid);
+                }
+            }
+        }
+
+        [Fact]
+        public void DeleteSoundRemovesOnlyTheOwnersWork()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn("13900000001", "111111");
+                WebRequestDownloadItem loader = new WebRequestDownloadItem();
+                XmlCommand.DeleteSound(3002, loader);
+                loader.StartLoad(null, null, false);
+                PlayerLoop.RunUntil(() => loader.GetString("DeleteSound") != null, 5);
+                lock (game.Server.Gate)
+                {
+                    Assert.False(game.Server.Works.Single(w => w.Id == 3002).Deleted);
+                }
+                CloseAchievements(game);
+                game.Click("Btn_BBWork");
+                GTextField count = game.WaitFor("Text_ZPCount").asTextField;
+                string before = count.text;
+                XmlCommand.DeleteSound(3001, loader);
+                loader.StartLoad(null, null, false);
+                PlayerLoop.Run(1f);
+                lock (game.Server.Gate)
+                {
+                    Assert.True(game.Server.Works.Single(w => w.Id == 3001).Deleted);
+                }
+                game.Click("Btn_ErGe");
+                game.Click("Btn_MyWork");
+                Assert.Equal(int.Parse(before) - 1, int.Parse(count.text));
+            }
+        }
+    }
+}
