@@ -181,7 +181,14 @@ namespace Player
             {
                 text = "on " + owner.raycom.name;
             }
-            sb.Append(new string(' ', depth * 2) + obj.name + " (" + kind + ")" + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + "\n");
+            //选中的按钮、不是默认黑色的字
+            string state = obj.asButton != null && obj.asButton.selected ? " [selected]" : "";
+            if (obj.asTextField != null && obj.asTextField.color != Color.black)
+            {
+                Color32 c = obj.asTextField.color;
+                state += " [color #" + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + "]";
+            }
+            sb.Append(new string(' ', depth * 2) + obj.name + " (" + kind + ")" + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + state + "\n");
             GComponent com = obj.asCom;
             if (com != null)
             {

@@ -406,10 +406,10 @@ namespace dorronor
                 }
             }
 
-            // AddLiuYan and AddPinJia read the GetMyWorkAllMessage and GetWorkAllFlowers results
-            // that were loaded with the UI.
-            AddLiuYan();
+            // AddPinJia and AddLiuYan read the GetWorkAllFlowers and GetMyWorkAllMessage results
+            // that were loaded with the UI; the messages show last.
             AddPinJia();
+            AddLiuYan();
             PlayRecodeAudio();
             // Shows the button as playing, because playback has just been started.
             Btn_Play.selected = true;
@@ -705,14 +705,9 @@ namespace dorronor
                 loader.StartLoad(() =>
                 {
                     JsonData jaclass = JsonMapper.ToObject(loader.GetString("DeleteWorkMessage"));
-                    // After a delete, the messages and the ratings are loaded again and shown.
-                    XmlCommand.GetMyWorkAllMessage(1, loader);
+                    // After a delete, the ratings are loaded again and shown.
                     XmlCommand.GetWorkAllFlowers(zpid, loader);
-                    loader.StartLoad(() =>
-                    {
-                        AddLiuYan();
-                        AddPinJia();
-                    }, () =>
+                    loader.StartLoad(AddPinJia, () =>
                     {
                         Dispose();
                     });

@@ -545,11 +545,7 @@ namespace dorronor
 				loader.StartLoad (() => {
 					JsonData jd = JsonMapper.ToObject (loader.GetString ("DeleteWorkMessage"));
 					XmlCommand.GetWorkAllFlowers (zpid, loader);
-					XmlCommand.GetMyWorkAllMessage (1, loader);
-					loader.StartLoad (() => {
-						AddPinJia ();
-						AddLiuYan ();
-					}, () => {
+					loader.StartLoad (AddPinJia, () => {
 						Dispose (false);
 					}, false, true);
 

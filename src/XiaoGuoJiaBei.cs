@@ -120,14 +120,17 @@ namespace dorronor
 
         }
         /// <summary>
-        /// UserHelpUI must already be on GlobalData.Instance. Destroying this screen without it
-        /// throws.
+        /// Brings back the help course when UserHelpUI opened this screen (MainUI's Btn_XiaoGuo
+        /// opens it without one).
         /// </summary>
         public override void OnDestroy()
         {
             base.OnDestroy();
-            GlobalData.Instance.GetComponent<UserHelpUI>().ShowCourse();
-            GlobalData.Instance.GetComponent<UserHelpUI>().ShowAllFarme();
+            if (GlobalData.Instance.GetComponent<UserHelpUI>() != null)
+            {
+                GlobalData.Instance.GetComponent<UserHelpUI>().ShowCourse();
+                GlobalData.Instance.GetComponent<UserHelpUI>().ShowAllFarme();
+            }
         }
     }
 }

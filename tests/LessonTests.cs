@@ -195,6 +195,10 @@ namespace Tests
                 game.WaitFor("Text_Ju");
                 Assert.Equal("上", Pane<LearnSetup1>(game).GetChild("Text_Zi").text);
                 Assert.Equal(2, GlobalData.LoadZuId);
+                game.Click("Btn_Return");
+                game.Click("Btn_Return");
+                game.WaitFor("Btn_LearnCenter");
+                Assert.False(GlobalData.IsReview);
                 Assert.Empty(PlayerLoop.Exceptions);
             }
         }

@@ -114,7 +114,14 @@ namespace Tests
                 Assert.Null(game.Screen<JiaZhangQueRen>());
                 Assert.Null(GObject.FindTopmost("Text_Message"));
 
+                //19 is never the sum of two numbers from 10 to 49: wrong, and nothing opens until it is deleted
                 game.Click("Btn_JY");
+                game.Click("Num_1");
+                game.Click("Num_9");
+                Assert.Equal("答错了！", game.WaitFor("Text_Tip").text);
+                game.Click("Btn_Delete");
+                game.Click("Btn_Delete");
+                Assert.Null(GObject.FindTopmost("Text_Tip"));
                 AnswerParentCheck(game);
                 game.Click("Btn_Send");
                 Assert.Equal("建议不能为空！", game.PopUp());
@@ -150,9 +157,11 @@ namespace Tests
                 ("Btn_ZiKu", typeof(ZiKu), false, "Btn_Return"),
                 ("Btn_TBTX", typeof(TongBanTongXue), false, "Btn_Return"),
                 ("Btn_Help", typeof(UserHelpUI), false, "Btn_Return"),
+                ("Btn_XiaoGuo", typeof(XiaoGuoJiaBei), false, "Btn_Exit"),
                 ("Btn_HuoDong", typeof(HuoDongUI), false, "Btn_Return"),
                 ("Btn_Setting", typeof(SettingView), true, "Btn_Return"),
                 ("Btn_SJKC", typeof(VIPUI), true, "Btn_Return"),
+                ("Btn_LearnCenter", typeof(LearnSetup1), false, "Btn_Return"),
                 ("Btn_Review", typeof(ReserveUI), false, "Btn_Return"),
                 ("Btn_TangPoetry", typeof(TangShiList), false, "Btn_Return"),
                 ("Btn_ChildStory", typeof(StoryListUI), false, "Btn_Return"),

@@ -174,6 +174,52 @@ namespace Tests
             }
         }
 
+        static void Key(KeyCode key)
+        {
+            Input.SimulateKeyDown(key);
+            PlayerLoop.Run(0.3f);
+        }
+
+        [Fact]
+        public void RemoteKeysMoveTheFocusFramesOnTheTv()
+        {
+            using (Game game = new Game("dbtv"))
+            {
+                game.Click("Btn_Again");
+                game.Click("Btn_Account");
+                game.Type("Input_Tel", "13900000004");
+                game.Type("Input_Pwd", "444444");
+                game.Click("Btn_Login");
+                game.Click("Btn_Confirm");
+                game.Click("Btn_Review");
+                PlayerLoop.RunUntil(() => game.Screen<ReserveUI>()?.raycom != null, 10);
+                ReserveUI units = game.Screen<ReserveUI>();
+                Assert.Equal("Grade1", units.raycom?.name);
+                Key(KeyCode.RightArrow);
+                Assert.Equal("Grade2", units.raycom.name);
+                Key(KeyCode.UpArrow);
+                Assert.Equal("ZP1", units.raycom.name);
+                Key(KeyCode.LeftArrow);
+                Assert.Equal("ZP0", units.raycom.name);
+                Key(KeyCode.UpArrow);
+                Assert.Equal("Btn_Return", units.raycom.name);
+                Key(KeyCode.DownArrow);
+                Key(KeyCode.Return);
+
+                //测试界面：框在字上，上键到返回，确定键返回单元列表
+                PlayerLoop.RunUntil(() => game.Screen<ReserveStartUI>()?.raycom != null, 10);
+                ReserveStartUI test = game.Screen<ReserveStartUI>();
+                Assert.StartsWith("Zi_", test.raycom.name);
+                Key(KeyCode.UpArrow);
+                Assert.Equal("Btn_Return", test.raycom.name);
+                Key(KeyCode.Return);
+                PlayerLoop.RunUntil(() => game.Screen<ReserveStartUI>() == null, 5);
+                Assert.True(units.contentPane.visible);
+                Assert.Equal("ZP0", units.raycom.name);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         //错字练习：学习三步和三个游戏，每次都选对，直到服务器收到 RemoveCuoZi
         static void Practise(Game game)
         {

@@ -152,7 +152,9 @@ namespace Tests
                 OpenSettings(game);
                 Assert.Equal("小红", game.WaitFor("Input_NickName").text);
                 game.Click("Btn_XueXi");
-                Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(i => game.WaitFor("Btn_TimeSwitch" + i).asButton.selected));
+                game.WaitFor("Btn_Close");
+                GComponent options = game.Screen<SZ.XueXiCanShuSetting>().contentPane;
+                Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(i => options.GetChild("Btn_TimeSwitch" + i).asButton.selected).ToArray());
                 Assert.Empty(PlayerLoop.Exceptions);
             }
         }
@@ -174,6 +176,153 @@ namespace Tests
                 lock (game.Server.Gate)
                 {
                     Assert.Equal("123456", game.Server.Users[1001].Password);
+                }
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //each group keeps exactly one button; the form is read by position, so only the changed options move on the server
+        [Fact]
+        public void StudyOptionsSaveOnlyTheChangedOptions()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                OpenSettings(game);
+                game.Click("Btn_XueXi");
+                game.Click("Btn_PYSwitch2");
+                game.Click("Btn_BgSwitch2");
+                PlayerLoop.Run(1);
+                GComponent options = game.Screen<SZ.XueXiCanShuSetting>().contentPane;
+                foreach (string group in new[] { "ZU", "Time", "PD", "PY", "TS", "FX", "Bg", "Ms" })
+                {
+                    int count = group == "Time" ? 3 : 2;
+                    Assert.Equal(1, Enumerable.Range(1, count).Count(i => options.GetChild("Btn_" + group + "Switch" + i).asButton.selected));
+                }
+                Assert.True(options.GetChild("Btn_PYSwitch2").asButton.selected);
+                Assert.False(GlobalData.PinYinSwitch);
+                Assert.False(GlobalData.IsPlayBackMusic);
+                lock (game.Server.Gate)
+                {
+                    var setting = game.Server.Users[1001].Setting;
+                    Assert.False((bool)setting["PinYin"]);
+                    Assert.False((bool)setting["YingYue"]);
+                    Assert.True((bool)setting["PinDu"]);
+                    Assert.True((bool)setting["FuXi"]);
+                    Assert.True((bool)setting["IsTangShi"]);
+                    Assert.Equal(1, (int)setting["DayGroup"]);
+                }
+                game.Click("Btn_Close");
+                Assert.NotNull(game.WaitFor("Btn_XueXi"));
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //the learning mode picked from the settings is saved, and the library then lists the other mode's characters
+        [Fact]
+        public void LearningModeFromSettingsChangesTheLibrary()
+        {
+            using (Game game = new Game())
+            {
+                LearnedGroupOne(game);
+                game.SignIn();
+                OpenSettings(game);
+                game.Click("Btn_Model");
+                game.Click("Btn_XiaoXue");
+                game.Click("Btn_Continue");
+                game.WaitFor("Btn_Model");
+                Assert.False(GlobalData.ISTangShi);
+                lock (game.Server.Gate)
+                {
+                    Assert.False((bool)game.Server.Users[1001].Setting["IsTangShi"]);
+                }
+                game.Click("Btn_Return");
+                game.Click("Btn_ZiKu");
+                Assert.Equal("[color=#C41313]天[/color]", game.WaitFor("Zi1").asCom.GetChild("List_Zi").asList.GetChildAt(0).asCom.GetChild("Text_Zi").text);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //the help course pages, opens the messaging account page and comes back to its first page, then returns to MainUI
+        [Fact]
+        public void HelpCourseAndMessagingAccountPage()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                PlayerLoop.Run(1);
+                game.Click("Btn_Help");
+                Assert.Equal("1/6", game.WaitFor("Text_Page").text);
+                game.Click("Btn_Next");
+                Assert.Equal("2/6", game.WaitFor("Text_Page").text);
+                game.Click("Btn_XiaoGuo");
+                Assert.Null(GObject.FindTopmost("Text_Page"));
+                game.Click("Btn_Exit");
+                Assert.Equal("1/6", game.WaitFor("Text_Page").text);
+                game.Click("Btn_Return");
+                game.Click("Btn_XiaoGuo");
+                game.Click("Btn_Exit");
+                Assert.Null(game.Screen<XiaoGuoJiaBei>());
+                Assert.NotNull(game.WaitFor("Btn_Help"));
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //a wrong birthday is refused on the phone; the whole profile goes with UpdateUserInfo and the age follows it
+        [Fact]
+        public void ProfileSavedWithBirthdaySexAndRegion()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                OpenSettings(game);
+                game.Type("Input_Birthday", "2019-13-01");
+                game.Click("Btn_Save");
+                Assert.Equal("请输入正确的生日，例如2018-06-01！", game.PopUp());
+                game.Click("Btn_Yes");
+                game.Type("Input_Birthday", DateTime.Today.AddYears(-5).ToString("yyyy-M-d"));
+                game.Click("Btn_Girl");
+                game.Type("Input_City", "天津");
+                game.Click("Btn_Save");
+                PlayerLoop.RunUntil(() => game.PopUp() != null, 10);
+                Assert.Equal("保存成功！", game.PopUp());
+                Assert.Equal("5岁", game.WaitFor("Text_Age").text);
+                Assert.False(game.WaitFor("Btn_Boy").asButton.selected);
+                lock (game.Server.Gate)
+                {
+                    Assert.Equal("女", game.Server.Users[1001].Sex);
+                    Assert.Equal("天津", game.Server.Users[1001].City);
+                    Assert.Equal(DateTime.Today.AddYears(-5).ToString("yyyy-MM-dd") + " 00:00:00", game.Server.Users[1001].Birthday);
+                }
+                Assert.Equal(1, Requests(game, "/api/Account/UpdateUserInfo"));
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //unbinding the phone needs the code sent to it; a wrong code is refused with the server's message
+        [Fact]
+        public void RelievePhoneNeedsTheRightCode()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                OpenSettings(game);
+                game.Click("Btn_RelieveTel");
+                game.Click("Btn_SendCode");
+                PlayerLoop.Run(1);
+                game.Type("Input_Code", "0000");
+                game.Click("Btn_Confirm");
+                PlayerLoop.RunUntil(() => game.PopUp() != null, 10);
+                Assert.Equal("验证码错误！", game.PopUp());
+                game.Click("Btn_Yes");
+                game.Type("Input_Code", game.Server.LastSmsCode("13800000000"));
+                game.Click("Btn_Confirm");
+                PlayerLoop.RunUntil(() => game.PopUp() != null, 10);
+                Assert.Equal("解除绑定成功！", game.PopUp());
+                Assert.Equal("未绑定", game.WaitFor("Text_Tel").text);
+                lock (game.Server.Gate)
+                {
+                    Assert.Equal("", game.Server.Users[1001].Tel);
                 }
                 Assert.Empty(PlayerLoop.Exceptions);
             }

@@ -32,6 +32,7 @@ namespace Tests
         {
             PlayerLoop.Reset();
             GRoot.inst.RemoveChildren(0, -1, true);
+            PopTip.popTipPanel = null;
             UIPackage.RemoveAllPackages();
             WebRequestDownloadItem.DownLoadStr.Clear();
             WebRequestDownloadItem.LearnSetupClear();
@@ -43,6 +44,18 @@ namespace Tests
         static void NoSyncContext()
         {
             SynchronizationContext.SetSynchronizationContext(null);
+        }
+
+        //socket 的消息按真实时间到达（游戏时间不等它）：一帧一帧地跑，其间稍等
+        static bool RealTimeUntil(Func<bool> done, int seconds = 10)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < end)
+            {
+                PlayerLoop.Step();
+                Thread.Sleep(5);
+            }
+            return done();
         }
 
         static void Key(KeyCode key)
@@ -144,7 +157,7 @@ namespace Tests
                 game.Click("Btn_Again");
                 game.Click("Btn_SaoMa");
                 SaoMaLogin tv = game.Screen<SaoMaLogin>();
-                Assert.True(PlayerLoop.RunUntil(() => tv.m_QRCode.sprite != null, 10), "DBG " + GlobalData.SocketServer + string.Join(",", game.Server.Requests.Select(r => r.Method + r.Path)));
+                Assert.True(RealTimeUntil(() => tv.m_QRCode.sprite != null));
                 // 手机扫的是电视上的这张码
                 Texture2D qr = tv.m_QRCode.sprite.texture;
                 string key = new BarcodeReader().Decode(qr.GetPixels32(), qr.width, qr.height).Text;
@@ -158,7 +171,7 @@ namespace Tests
                 using (ClientWebSocket phone = Connect())
                 {
                     Send(phone, "{\"Id\":\"\",\"Type\":\"postkey\",\"Data\":{\"Uid\":\"2001\",\"Token\":\"" + token + "\",\"Key\":\"" + key + "\"}}");
-                    Assert.True(PlayerLoop.RunUntil(MainUIShown, 20), Player.Program.Screen());
+                    Assert.True(RealTimeUntil(MainUIShown), Player.Program.Screen());
                 }
                 Assert.Contains("朵朵", game.Screen<MainUI>().contentPane.GetChild("Text_AgeAndName").text);
                 Assert.False(GlobalData.Instance.QRCodeCanvas.activeSelf);
@@ -185,16 +198,16 @@ namespace Tests
                     File.WriteAllBytes(image, texture.EncodeToPNG());
                     Environment.SetEnvironmentVariable("WEBCAM_IMAGE", image);
 
-                    SignIn(game, "13900000001", "111111");
-                    PlayerLoop.RunUntil(MainUIShown, 20);
+                    game.SignIn();
                     game.Click("Btn_SaoSao");
                     PlayerLoop.Run(2);
+                    Assert.True(RealTimeUntil(() => { lock (game.Server.Gate) { return game.Server.Requests.Any(r => r.Body.Contains("postkey")); } }), string.Join("\n", PlayerLoop.Exceptions) + Player.Program.Screen());
                     JsonData login = JsonMapper.ToObject(Receive(tv));
                     Assert.Equal("Ewmlogin", (string)login["Type"]);
-                    Assert.Equal("2001", (string)login["Data"]["Uid"]);
+                    Assert.Equal("1001", (string)login["Data"]["Uid"]);
                     lock (game.Server.Gate)
                     {
-                        Assert.Equal(game.Server.Users[2001].Token, (string)login["Data"]["Token"]);
+                        Assert.Equal(game.Server.Users[1001].Token, (string)login["Data"]["Token"]);
                     }
                 }
             }

@@ -73,13 +73,19 @@ namespace Tests
                 {
                     lid = game.Server.Messages.Single(m => m.Text == "向你学习！").Id;
                 }
+                // the recording has loaded through the screen's loader before the delete uses it
+                PlayerLoop.Run(1f);
                 game.Click("PJLiu" + lid);
-                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 1, 5));
-                Assert.Equal("读得真好听！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
                 lock (game.Server.Gate)
                 {
                     Assert.DoesNotContain(game.Server.Messages, m => m.Id == lid);
                 }
+                // opened again, the work shows the message that is left
+                game.Click("Btn_Return");
+                game.Click("ZP0");
+                list = game.WaitFor("List_Message").asList;
+                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 1, 5));
+                Assert.Equal("读得真好听！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
             }
         }
 

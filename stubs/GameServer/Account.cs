@@ -288,17 +288,11 @@ namespace GameServer
             Route("/api/Home/GetNotice", r => Ok(Arr("notices").DeepClone()));
             Route("/api/Home/MyJiangZhang", r => Ok(JiangZhang(r.User, true)));
             Route("/api/Home/GetUserJiangZhang", r => Users.TryGetValue(r.Int("UserId"), out User u) ? Ok(JiangZhang(u, false)) : Fail(1, "用户不存在！"));
-            // 微信绑定；code 若是电视上显示的二维码密钥，则把电视登录为当前用户
+            // 微信绑定
             Route("/api/WeiXin/Bind", r =>
             {
                 string code = r.Str("code");
                 if (code == "") return Fail(1, "授权失败，请重试！");
-                if (qrKeys.TryGetValue(code, out WebSocket tv))
-                {
-                    qrKeys.Remove(code);
-                    SendEwmLogin(tv, r.User);
-                    return Ok(null, "登录成功");
-                }
                 r.User.IsWeixin = true;
                 return Ok(null, "绑定成功");
             });
@@ -386,6 +380,7 @@ namespace GameServer
         /// </summary>
         async Task ServeSocket(Microsoft.AspNetCore.Http.HttpContext ctx)
         {
+            // 服务器停止时结束等待，不让还开着的连接拖住停止
             WebSocket ws = await ctx.WebSockets.AcceptWebSocketAsync();
             byte[] buffer = new byte[4096];
             try
@@ -396,7 +391,7 @@ namespace GameServer
                     WebSocketReceiveResult res;
                     do
                     {
-                        res = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                        res = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), app.Lifetime.ApplicationStopping);
                         msg.Write(buffer, 0, res.Count);
                     } while (!res.EndOfMessage && res.MessageType != WebSocketMessageType.Close);
                     if (res.MessageType == WebSocketMessageType.Close) break;
