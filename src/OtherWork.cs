@@ -123,6 +123,10 @@ namespace dorronor
             Btn_PingJia.selected = true;
 
             trans1 = contentPane.GetChild("Com_DianZan").asCom.GetTransition("t0");
+            trans = contentPane.GetChild("Com_LiuYan").asCom.GetTransition("t0");
+            Text_Message = contentPane.GetChild("Com_LiuYan").asCom.GetChild("Text_Message").asTextField;
+            contentPane.GetChild("Btn_LiuYan").onClick.Add(OnClick);
+            contentPane.GetChild("Com_LiuYan").asCom.GetChild("Btn_Send").onClick.Add(OnClick);
             Btn_dianzan = contentPane.GetChild("Btn_dianzan").asButton;
             Btn_dianzan.onClick.Add(OnClick);
             Btn_dianzan.touchable = true;

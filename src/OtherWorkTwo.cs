@@ -146,6 +146,10 @@ namespace dorronor
                 contentPane.GetChild("Btn_FriendCircle").onClick.Add(OnClick);
             }
             trans1 = contentPane.GetChild("Com_DianZan").asCom.GetTransition("t0");
+            trans = contentPane.GetChild("Com_LiuYan").asCom.GetTransition("t0");
+            Text_Message = contentPane.GetChild("Com_LiuYan").asCom.GetChild("Text_Message").asTextField;
+            contentPane.GetChild("Btn_LiuYan").onClick.Add(OnClick);
+            contentPane.GetChild("Com_LiuYan").asCom.GetChild("Btn_Send").onClick.Add(OnClick);
             List_Title = contentPane.GetChild("List_Title").asList;
             List_Shi = contentPane.GetChild("List_Shi").asList;
             Text_Time = contentPane.GetChild("Text_Time").asTextField;

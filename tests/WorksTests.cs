@@ -119,5 +119,39 @@ namespace Tests
                 Assert.Equal(int.Parse(before) - 1, int.Parse(count.text));
             }
         }
+
+        [Fact]
+        public void AnotherChildsWorkTakesAMessageAndFlowers()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                game.Click("Btn_TBTX");
+                game.Click("ZP0");
+                game.WaitFor("Btn_LiuYan");
+                PlayerLoop.Run(1);
+                game.Click("Btn_LiuYan");
+                game.Type("Text_Message", "好听");
+                game.Click("Btn_Send");
+                Assert.Equal("留言太短，请重新编辑!", game.PopUp());
+                game.Click("Btn_No");
+                game.Type("Text_Message", "读得真好听呀");
+                game.Click("Btn_Send");
+                PlayerLoop.RunUntil(() => game.Screen<OtherWork>().contentPane.GetChild("List_ZanCom").visible, 5);
+                GList messages = game.Screen<OtherWork>().contentPane.GetChild("List_ZanCom").asList;
+                Assert.Contains("读得真好听呀", Enumerable.Range(0, messages.numChildren).Select(i => messages.GetChildAt(i).asCom.GetChild("Text_Message").text));
+                game.Click("Btn_No");
+
+                //the rating flowers come up once most of the recording has played
+                game.Click("Btn_Play");
+                game.WaitFor("Btn_Hua2");
+                game.Click("Btn_Hua2");
+                PlayerLoop.Run(1);
+                lock (game.Server.Gate)
+                {
+                    Assert.Contains(game.Server.Works.SelectMany(w => w.Flowers), f => f.UserId == 1001 && f.Stars == 2);
+                }
+            }
+        }
     }
 }
