@@ -104,6 +104,26 @@ namespace Tests
             }
         }
 
+        //a skipped character is left out of the lesson from the next start on
+        [Fact]
+        public void SkippedCharacterLeavesTheLesson()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                game.Click("Btn_ZiKu");
+                game.Click("Btn_TiaoZi");
+                game.Click("Id2");
+                PlayerLoop.Run(1);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_LearnProgress")?.text == "学习进度:0/360天", 30);
+                game.Click("Btn_LearnCenter");
+                game.WaitFor("Text_Ju");
+                Assert.Equal("人|大|小|手|足", GlobalData.LearnJson["Data"]["Word"].ValueAsString());
+                Assert.Equal(5, GlobalData.LearnZiCount);
+            }
+        }
+
         //the library of map 2 opens ZiKu2; its skip setting lists the same groups and returns to it
         [Fact]
         public void SkipSettingFromSecondMapLibrary()

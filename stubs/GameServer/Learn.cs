@@ -52,6 +52,22 @@ namespace GameServer
             return Arr("days").Select(n => n.GetValue<int>()).ToList();
         }
 
+        // 课里去掉设置为跳过的字（字、字的词、句、拼音一一对应）；全跳过时照常学
+        static void SkipTiaoZi(JsonObject d, List<int> tiaoZi)
+        {
+            string[] ids = d["WordId"]?.GetValue<string>().Split('|');
+            if (ids == null) return;
+            List<int> keep = Enumerable.Range(0, ids.Length).Where(i => !tiaoZi.Contains(int.Parse(ids[i]))).ToList();
+            if (keep.Count == 0 || keep.Count == ids.Length) return;
+            foreach (string key in new[] { "Word", "WordId", "Ciyu", "Zipingyin", "Juzi", "Zipingyinc", "Zipingyint" })
+            {
+                if (d[key] == null) continue;
+                char sep = key == "Juzi" || key == "Zipingyinc" || key == "Zipingyint" ? '$' : '|';
+                string[] parts = d[key].GetValue<string>().Split(sep);
+                d[key] = string.Join(sep.ToString(), keep.Where(i => i < parts.Length).Select(i => parts[i]));
+            }
+        }
+
         void RegisterLearn()
         {
             // 今天的学习组：今天已学完则为刚学完的组（IsTodayTask 为 true），否则为下一组；全部学完 Data 为 null
@@ -71,6 +87,7 @@ namespace GameServer
                     zuid = next[0];
                 }
                 JsonObject d = GroupData(zuid) ?? new JsonObject { ["ZuId"] = zuid };
+                SkipTiaoZi(d, u.TiaoZi);
                 d["IsTodayTask"] = today;
                 d["IsFuXi"] = u.Setting["FuXi"]?.GetValue<bool>() == true && u.CuoZi.Count > 0;
                 return Ok(d);
@@ -78,7 +95,9 @@ namespace GameServer
             Route("/api/Home/GetZuWordInfo", r =>
             {
                 JsonObject d = GroupData(r.Int("ZuId"));
-                return d == null ? Fail(1, "没有找到该组内容！") : Ok(d);
+                if (d == null) return Fail(1, "没有找到该组内容！");
+                SkipTiaoZi(d, r.User.TiaoZi);
+                return Ok(d);
             });
             Route("/api/Home/FinishWords", r =>
             {

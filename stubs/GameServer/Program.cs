@@ -1,6 +1,5 @@
 // Stands in for the game's server process: starts the server stand-in at GAME_SERVER (or the first argument) and runs until stopped.
 using System;
-using System.Threading;
 
 namespace GameServer
 {
@@ -17,11 +16,8 @@ namespace GameServer
             server.Log = Console.WriteLine;
             server.Start(url);
             Console.WriteLine("GameServer listening on " + server.Url + " (data: " + server.DataPath + ")");
-            ManualResetEvent quit = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => quit.Set();
-            quit.WaitOne();
-            server.Stop();
+            // The web host ends on Ctrl+C or SIGTERM.
+            server.WaitForShutdown();
             return 0;
         }
     }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Hosting;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
@@ -116,6 +117,14 @@ namespace GameServer
             app.UseWebSockets();
             app.Run(Serve);
             app.StartAsync().GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// 等到进程收到 Ctrl+C 或 SIGTERM
+        /// </summary>
+        public void WaitForShutdown()
+        {
+            app.WaitForShutdown();
         }
 
         /// <summary>
