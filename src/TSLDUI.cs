@@ -149,7 +149,7 @@ namespace dorronor
                     {
                         Btn_Last.visible = false;
                     }
-                    XmlCommand.GetZuWorks(currentPage, zuid, 0, loader);
+                    XmlCommand.GetNewLingDu(currentPage, loader);
                     // Init runs again on success and reparses the loader's "GetNewLingDu" string
                     // to rebuild the counts and rows.
                     loader.StartLoad(Init, () => { Dispose(false); }, false, true);
@@ -163,7 +163,7 @@ namespace dorronor
                     {
                         Btn_Next.visible = false;
                     }
-                    XmlCommand.GetZuWorks(currentPage, zuid, 0, loader);
+                    XmlCommand.GetNewLingDu(currentPage, loader);
                     loader.StartLoad(Init, () => { Dispose(false); }, false, true);
                     break;
                 default:

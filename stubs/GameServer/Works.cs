@@ -124,12 +124,12 @@ namespace GameServer
                 }
                 return Ok(d);
             });
-            // 最近朗读的小朋友（每页 8 人）
+            // 最近朗读的小朋友（每页 12 人）
             Route("/api/Works/GetNewLingDu", r =>
             {
                 List<User> readers = Live().OrderByDescending(w => w.AddTime).Select(w => w.UserId).Distinct().Where(Users.ContainsKey).Select(id => Users[id]).ToList();
                 JsonArray items = new JsonArray();
-                foreach (User u in Page(readers, r.Int("pageindex"), 8)) items.Add(UserBrief(u));
+                foreach (User u in Page(readers, r.Int("pageindex"), 12)) items.Add(UserBrief(u));
                 return Ok(new JsonObject { ["total"] = readers.Count, ["zuopin"] = Live().Count(), ["item"] = items });
             });
             // 最新留言（每页 8 条）
