@@ -219,7 +219,7 @@ namespace dorronor
             // back to it. Btn_Return clears it.
             if (!string.IsNullOrEmpty(TVChoiceBtnName))
             {
-                ShowFarme(contentPane.GetChild("TVChoiceBtnName"));
+                ShowFarme(contentPane.GetChild(TVChoiceBtnName));
             }
             else
             {

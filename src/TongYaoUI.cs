@@ -200,9 +200,7 @@ namespace dorronor
             AddFarme(contentPane.GetChild("Btn_Follow"), false,0,0);
             if (!string.IsNullOrEmpty(TVChoiceBtnName))
             {
-                // This looks up a child literally named "TVChoiceBtnName" rather than the value
-                // stored in the field.
-                ShowFarme(contentPane.GetChild("TVChoiceBtnName"));
+                ShowFarme(contentPane.GetChild(TVChoiceBtnName));
             }else
             {
                 ShowFarme(contentPane.GetChild("Btn_OtherWork"));
