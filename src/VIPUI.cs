@@ -367,7 +367,7 @@ namespace dorronor
             XmlCommand.QrCodePayStatus(PayType, loader);
             loader.StartLoad(() =>
             {
-                var jd = JsonMapper.ToObject(loader.GetString("QrCodePayStatus", true));
+                var jd = JsonMapper.ToObject(loader.GetString("QrCodePayStatus"));
                 // Only a Data value of exactly 1 counts as paid; any other value leaves polling
                 // running and the QR panel open.
                 if (jd["Data"].ValueAsInt() == 1)

@@ -120,17 +120,14 @@ namespace dorronor
 
         }
         /// <summary>
-        /// Brings back the help course when UserHelpUI opened this screen (MainUI's Btn_XiaoGuo
-        /// opens it without one).
+        /// UserHelpUI must already be on GlobalData.Instance. Destroying this screen without it
+        /// throws.
         /// </summary>
         public override void OnDestroy()
         {
             base.OnDestroy();
-            if (GlobalData.Instance.GetComponent<UserHelpUI>() != null)
-            {
-                GlobalData.Instance.GetComponent<UserHelpUI>().ShowCourse();
-                GlobalData.Instance.GetComponent<UserHelpUI>().ShowAllFarme();
-            }
+            GlobalData.Instance.GetComponent<UserHelpUI>().ShowCourse();
+            GlobalData.Instance.GetComponent<UserHelpUI>().ShowAllFarme();
         }
     }
 }
