@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using FairyGUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,11 +21,16 @@ namespace Tests
     {
         public readonly GameServer.Server Server = new GameServer.Server();
 
+        //the game's static values (numbers, flags, strings) as a new process starts with them
+        static Dictionary<FieldInfo, object> startValues;
+
         public Game(string platform = "android", string unityPlatform = "Android", [System.Runtime.CompilerServices.CallerFilePath] string here = "")
         {
             Environment.SetEnvironmentVariable("PROJECT_ROOT", Path.GetDirectoryName(Path.GetDirectoryName(here)));
             PlayerLoop.Reset();
+            RestoreStaticValues();
             GRoot.inst.RemoveChildren(0, -1, true);
+            GRoot.inst.touchable = true;
             PopTip.popTipPanel = null;
             UIPackage.RemoveAllPackages();
             WebRequestDownloadItem.DownLoadStr.Clear();
@@ -35,6 +43,21 @@ namespace Tests
             Player.Scene.ApplySettings();
             SceneManager.sceneBuilder = Player.Scene.Build;
             Player.Scene.Build();
+        }
+
+        static void RestoreStaticValues()
+        {
+            if (startValues == null)
+            {
+                startValues = typeof(GlobalData).Assembly.GetTypes()
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string)))
+                    .ToDictionary(f => f, f => f.GetValue(null));
+            }
+            foreach (KeyValuePair<FieldInfo, object> start in startValues)
+            {
+                start.Key.SetValue(null, start.Value);
+            }
         }
 
         /// <summary>Runs the game until the named object is on screen (or fails after the time).</summary>
