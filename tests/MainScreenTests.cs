@@ -444,5 +444,36 @@ namespace Tests
                 Assert.NotNull(GObject.FindTopmost("Btn_JY"));
             }
         }
+
+        //on the editor the photo button uploads the shot saved under Head/<Uid>.jpg (UploadHead), and the head shows it
+        [Fact]
+        public void EditorUploadsTheSavedShot()
+        {
+            WithWebcam(() =>
+            {
+                using (Game game = new Game("android", "WindowsEditor"))
+                {
+                    game.SignIn();
+                    game.Click("Loader_Head");
+                    Transform panel = GlobalData.Instance.CameraCanvas.transform.GetChild(0);
+                    //the editor starts the preview with the switch-camera button
+                    panel.Find("Btn_Change").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                    PlayerLoop.Run(1);
+                    panel.Find("Btn_Camera").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                    game.Click("Btn_Replay");
+                    PlayerLoop.Run(1);
+                    panel.Find("Btn_Photo").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                    PlayerLoop.RunUntil(() => game.PopUp() != null, 10);
+                    Assert.Equal("头像上传完成！", game.PopUp());
+                    game.Click("Btn_Yes");
+                    string face = "";
+                    PlayerLoop.RunUntil(() => { lock (game.Server.Gate) { return (face = game.Server.Users[1001].Face) != ""; } }, 10);
+                    Assert.NotEqual("", face);
+                    GLoader head = game.WaitFor("Loader_Head").asLoader;
+                    Assert.True(PlayerLoop.RunUntil(() => head.texture != null && head.texture.nativeTexture.name == Path.GetFileNameWithoutExtension(face), 10));
+                    Assert.Null(game.Screen<UploadHead>());
+                }
+            });
+        }
     }
 }
