@@ -94,6 +94,28 @@ namespace Tests
             game.Click("Btn_Yes");
         }
 
+        //on a phone with WeChat the finished lesson offers the check-in, which the server records and shares
+        [Fact]
+        public void CheckInAfterTheLessonWhereWeChatIsInstalled()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                GlobalData.IsWeiXinInstall = true;
+                ToGames(game);
+                PlayGame0(game, 0);
+                PlayGame1(game);
+                PlayGame2(game);
+                game.Click("Btn_DaKa");
+                PlayerLoop.Run(1);
+                lock (game.Server.Gate)
+                {
+                    Assert.Contains(game.Server.Requests, r => r.Path == "/api/Home/PunchClock" && r.Body.Contains("\"ZuId\":1"));
+                }
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         [Fact]
         public void LessonWithOneWrongPickEndsInResultAndFinishWords()
         {
