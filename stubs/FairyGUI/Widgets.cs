@@ -11,7 +11,8 @@ namespace FairyGUI
         Radio
     }
 
-    public class GButton : GComponent
+    // A button shows its title as a label does.
+    public class GButton : GLabel
     {
         public ButtonMode mode = ButtonMode.Common;
         /// <summary>
@@ -23,33 +24,8 @@ namespace FairyGUI
         /// 为 false 时点击不改变 selected
         /// </summary>
         public bool changeStateOnClick = true;
-        private string _title;
         private string _icon;
         private bool _selected;
-
-        public string title
-        {
-            get
-            {
-                GObject t = GetChild("title");
-                return t != null ? t.text : _title;
-            }
-            set
-            {
-                _title = value;
-                GObject t = GetChild("title");
-                if (t != null)
-                {
-                    t.text = value;
-                }
-            }
-        }
-
-        public override string text
-        {
-            get { return title; }
-            set { title = value; }
-        }
 
         public string icon
         {
