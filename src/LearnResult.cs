@@ -199,8 +199,9 @@ namespace dorronor
             }
             Text_LearnNum.text = lNum.ToString();
             // The index is the rate percentage times the speed. For example, rate 80 and speed 5
-            // give 0.8 * 5 * 100 = 400.
-            Text_LearnIndex.text = (GameRate / 100 * lNum * 100).ToString();
+            // give 0.8 * 5 * 100 = 400. The float product can miss the whole number by a little
+            // (0.91 * 7 * 100 = 637.00006), so it is rounded before it is shown and parsed.
+            Text_LearnIndex.text = Math.Round(GameRate / 100 * lNum * 100).ToString();
             // The index is capped at 999. The capped text is also the value sent to FinishWords.
             if (int.Parse(Text_LearnIndex.text)>999)
             {

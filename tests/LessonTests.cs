@@ -117,31 +117,34 @@ namespace Tests
         }
 
         [Fact]
-        public void LessonWithOneWrongPickEndsInResultAndFinishWords()
+        public void LessonWithWrongPicksEndsInResultAndFinishWords()
         {
             using (Game game = new Game())
             {
                 game.SignIn();
                 Assert.Equal("学习进度:0/360天", GObject.FindTopmost("Text_LearnProgress").text);
                 ToGames(game);
-                PlayGame0(game, 1);
+                PlayGame0(game, 2);
                 PlayGame1(game);
                 PlayGame2(game);
                 game.WaitFor("Text_LearnAccuracy");
                 PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Introduce")?.text.Length > 0, 20);
 
-                // Game0: 6 right of 7 picks = 85; Game1 and Game2 100; the mean, truncated
-                Assert.Equal(85, Game0.game0Rate);
+                // Game0: 6 right of 8 picks = 75; Game1 and Game2 100; the mean, truncated
+                Assert.Equal(75, Game0.game0Rate);
                 Assert.Equal(100, Game1.game1Rate);
                 Assert.Equal(100, Game2.game2Rate);
-                Assert.Equal("95%", GObject.FindTopmost("Text_LearnAccuracy").text);
+                Assert.Equal("91%", GObject.FindTopmost("Text_LearnAccuracy").text);
+                // the index is the rate times the speed, a whole number (0.91f * speed * 100 is not)
+                int speed = int.Parse(GObject.FindTopmost("Text_LearnNum").text);
+                Assert.Equal((91 * speed).ToString(), GObject.FindTopmost("Text_LearnIndex").text);
                 Assert.Equal("6", GObject.FindTopmost("Text_LearnNew").text);
                 Assert.Contains("识字小秀才", GObject.FindTopmost("Text_Introduce").text);
                 lock (game.Server.Gate)
                 {
                     GameServer.Received finish = game.Server.Requests.Single(r => r.Path == "/api/Home/FinishWords");
                     Assert.Contains("\"ZuId\":1", finish.Body);
-                    Assert.Contains("\"RightRate\":95", finish.Body);
+                    Assert.Contains("\"RightRate\":91", finish.Body);
                     Assert.Equal(new[] { 1 }, game.Server.Users[1001].Finished);
                 }
 
