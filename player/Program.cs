@@ -11,10 +11,13 @@ namespace Player
 {
     /// <summary>
     /// The start: builds the scene, then reads typed commands that stand in for the touch screen and
-    /// the TV remote: click NAME, type NAME TEXT, key KEY, wait SECONDS, screen, open CLASS, quit.
+    /// the TV remote: click NAME, type NAME TEXT, key KEY, swipe NAME left|right, wait SECONDS, screen, open CLASS, quit.
     /// </summary>
     public static class Program
     {
+        //the screens that nothing in the game's code opens (a scene or the editor adds them)
+        static readonly string[] Openable = { "YuGao", "TSShow", "TSModelUI" };
+
         public static void Main()
         {
             Console.OutputEncoding = Encoding.UTF8;
@@ -81,7 +84,20 @@ namespace Player
                 case "wait":
                     PlayerLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
                     return "";
+                case "swipe":
+                    GObject list = GObject.FindTopmost(arg);
+                    if (list == null || list.asList == null)
+                    {
+                        return "no list named " + arg + "\n";
+                    }
+                    list.asList.scrollPane.SimulateSwipe(parts.Length > 2 && parts[2] == "left");
+                    PlayerLoop.Run(0.5f);
+                    return "";
                 case "open":
+                    if (!Openable.Contains(arg))
+                    {
+                        return "open adds only the screens that nothing in the game opens: " + string.Join(", ", Openable) + "\n";
+                    }
                     Type type = typeof(GlobalData).Assembly.GetTypes().First(t => t.Name == arg);
                     GlobalData.Instance.gameObject.AddComponent(type);
                     PlayerLoop.Run(0.2f);
@@ -89,7 +105,7 @@ namespace Player
                 case "screen":
                     return Screen();
                 default:
-                    return "commands: click NAME, type NAME TEXT, key KEY, wait SECONDS, screen, open CLASS, quit\n";
+                    return "commands: click NAME, type NAME TEXT, key KEY, swipe NAME left|right, wait SECONDS, screen, open CLASS, quit\n";
             }
         }
 

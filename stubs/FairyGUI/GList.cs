@@ -588,6 +588,14 @@ namespace FairyGUI
         }
 
         /// <summary>
+        /// 手指在列表上横扫后松手：内容滚过一屏（向左扫看后面的项），像拖动一样带动画
+        /// </summary>
+        public void SimulateSwipe(bool left)
+        {
+            MoveTo(_posX + (left ? viewWidth : -viewWidth), _posY, true);
+        }
+
+        /// <summary>
         /// 没有手指在拖动，无事可做
         /// </summary>
         public void CancelDragging()
