@@ -317,7 +317,7 @@ namespace dorronor
             PlaceFarme();
         }
 
-        //按位置找方向上最近的对象；所有对象位置相同时按登记顺序
+        //按位置找方向上最近的对象；和当前对象位置相同的按登记顺序（右、下为后，左、上为前）
         GObject FindNext(int dx, int dy)
         {
             List<GObject> list = farmeList.FindAll(o => o.parent != null && o.visible);
@@ -326,20 +326,16 @@ namespace dorronor
                 return list.Count > 0 ? list[0] : null;
             }
             Vector2 from = raycom.LocalToGlobal(new Vector2(raycom.width / 2, raycom.height / 2));
+            int index = list.IndexOf(raycom);
             GObject best = null;
             float bestDis = float.MaxValue;
-            bool allSame = true;
-            foreach (GObject o in list)
+            for (int i = 0; i < list.Count; i++)
             {
-                if (o == raycom)
+                GObject o = list[i];
+                Vector2 d = o.LocalToGlobal(new Vector2(o.width / 2, o.height / 2)) - from;
+                if (d.x == 0 && d.y == 0)
                 {
-                    continue;
-                }
-                Vector2 to = o.LocalToGlobal(new Vector2(o.width / 2, o.height / 2));
-                Vector2 d = to - from;
-                if (d.x != 0 || d.y != 0)
-                {
-                    allSame = false;
+                    d.x = d.y = (i - index) * 0.001f;
                 }
                 float along = d.x * dx + d.y * dy;
                 if (along <= 0)
@@ -352,11 +348,6 @@ namespace dorronor
                     bestDis = dis;
                     best = o;
                 }
-            }
-            if (allSame)
-            {
-                int index = list.IndexOf(raycom) + dx + dy;
-                return index >= 0 && index < list.Count ? list[index] : null;
             }
             return best;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using FairyGUI;
 using UnityEngine;
@@ -191,7 +192,18 @@ namespace Tests
                 game.Type("Input_Pwd", "444444");
                 game.Click("Btn_Login");
                 game.Click("Btn_Confirm");
-                game.Click("Btn_Review");
+                //主界面：方向键走遍登记的按钮，确定键打开复习
+                PlayerLoop.Run(2);
+                MainUI main = game.Screen<MainUI>();
+                List<string> reached = new List<string>();
+                foreach (char c in "URRRRDLDLLLLLLURUL")
+                {
+                    Key(c == 'U' ? KeyCode.UpArrow : c == 'D' ? KeyCode.DownArrow : c == 'L' ? KeyCode.LeftArrow : KeyCode.RightArrow);
+                    reached.Add(main.raycom.name);
+                }
+                Assert.Equal("Btn_XiaoGuo Btn_SaoSao Btn_JY Btn_Help Btn_Setting Btn_Next Btn_ChildStory Btn_BBWork Btn_SJKC Btn_TBTX Btn_HuoDong"
+                    + " Btn_Achievement Btn_GuanZhu Btn_ZiKu Btn_LearnCenter Btn_TangPoetry Btn_LeYuan Btn_Review", string.Join(" ", reached));
+                Key(KeyCode.Return);
                 PlayerLoop.RunUntil(() => game.Screen<ReserveUI>()?.raycom != null, 10);
                 ReserveUI units = game.Screen<ReserveUI>();
                 Assert.Equal("Grade1", units.raycom?.name);
