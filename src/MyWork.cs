@@ -65,7 +65,7 @@ namespace dorronor
             XmlCommand.GetZuWordInfo(zuid, loader);
             XmlCommand.GetWorkUserInfo(GlobalData.Uid, loader, 0, zuid);
             XmlCommand.GetWorkAllFlowers(zpid, loader);
-            XmlCommand.GetMyWorkAllMessage(1, loader);
+            XmlCommand.GetWorkMessage(zpid, loader);
             // In a web build the UI package comes as an asset bundle from the server; both paths
             // call Dispose if loading fails, so the screen never shows half built.
             if (IsWeb)
@@ -406,7 +406,7 @@ namespace dorronor
                 }
             }
 
-            // AddPinJia and AddLiuYan read the GetWorkAllFlowers and GetMyWorkAllMessage results
+            // AddPinJia and AddLiuYan read the GetWorkAllFlowers and GetWorkMessage results
             // that were loaded with the UI; the messages show last.
             AddPinJia();
             AddLiuYan();
@@ -559,8 +559,8 @@ namespace dorronor
                 List_PingJiaCom.visible = false;
             }
 
-            // The messages on the child's works, queued in Start and after a delete.
-            JsonData jaclass = JsonMapper.ToObject(loader.GetString("GetMyWorkAllMessage"));
+            // The messages on this work, queued in Start.
+            JsonData jaclass = JsonMapper.ToObject(loader.GetString("GetWorkMessage"));
             List_ZanCom = contentPane.GetChild("List_Message").asList;
             List_ZanCom.visible = true;
             List_ZanCom.RemoveChildrenToPool();
@@ -718,7 +718,7 @@ namespace dorronor
                 return;
             }
             // The reply after a delete is read under the DeleteWorkMessage name here too. The list
-            // is then rebuilt from the GetMyWorkAllMessage result already loaded.
+            // is then rebuilt from the GetWorkMessage result already loaded.
             if (str.Substring(0, 5) == "LYLiu")
             {
 

@@ -70,7 +70,7 @@ namespace dorronor
 			XmlCommand.GetWorkUserInfo(GlobalData.Uid, loader,0,zuid);
 			XmlCommand.GetWorkAllFlowers(zpid, loader);
 			XmlCommand.GetWeixinZan(zpid,loader);
-			XmlCommand.GetMyWorkAllMessage(1, loader);
+			XmlCommand.GetWorkMessage(zpid, loader);
 
 			if (IsWeb) {
 				loader.AddList (LoadFileType.AssetBundles, GlobalData.WebServer + "myworktwo.unity3d", "", false, "", "");
@@ -390,7 +390,7 @@ namespace dorronor
 		void AddLiuYan( )
 		{
 
-			JsonData jd = JsonMapper.ToObject (loader.GetString ("GetMyWorkAllMessage"));
+			JsonData jd = JsonMapper.ToObject (loader.GetString ("GetWorkMessage"));
 
 			List_ZanCom = contentPane.GetChild ("List_Message").asList;
 			List_ZanCom.visible = true;

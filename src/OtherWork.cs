@@ -552,7 +552,7 @@ namespace dorronor
             if (List_PingJiaCom != null) {
                 List_PingJiaCom.visible = false;
             }          
-            LitJson.JsonData jd = LitJson.JsonMapper.ToObject(loader.GetString("GetUserWorkAllMessage",true));
+            LitJson.JsonData jd = LitJson.JsonMapper.ToObject(loader.GetString("GetWorkMessage",true));
             List_ZanCom = contentPane.GetChild("List_ZanCom").asList;
             List_ZanCom.visible = true;
             List_ZanCom.RemoveChildrenToPool();
@@ -826,7 +826,7 @@ namespace dorronor
                             XmlCommand.GetZuWordInfo(zuid, loader);
                             XmlCommand.GetWorkUserInfo(userid, loader, zpid, 0);
                             XmlCommand.GetWorkAllFlowers(zpid, loader);
-                            XmlCommand.GetUserWorkAllMessage(1, userid, loader);
+                            XmlCommand.GetWorkMessage(zpid, loader);
                             loader.StartLoad(delegate
                             {
                                 Init();

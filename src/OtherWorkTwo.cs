@@ -455,7 +455,7 @@ namespace dorronor
         /// </summary>
         private void AddLiuYan()
         {
-            JsonData jd2 = LitJson.JsonMapper.ToObject(loader.GetString("GetUserWorkAllMessage"));
+            JsonData jd2 = LitJson.JsonMapper.ToObject(loader.GetString("GetWorkMessage"));
 
 
             List_ZanCom = contentPane.GetChild("List_ZanCom").asList;
@@ -714,7 +714,7 @@ namespace dorronor
 
                     XmlCommand.GetWorkUserInfo(userid, loader, zpid);
                     XmlCommand.GetWorkAllFlowers(zpid, loader);
-                    XmlCommand.GetUserWorkAllMessage(1, userid, loader);
+                    XmlCommand.GetWorkMessage(zpid, loader);
                     loader.StartLoad(() =>
                     {
                         Init();

@@ -797,6 +797,22 @@ namespace dorronor
         }
 
         /// <summary>
+        /// 获取作品留言
+        /// </summary>
+        /// <param name="ZId"></param>
+        /// <param name="webrequest"></param>
+        public static void GetWorkMessage(int ZId, WebRequestDownloadItem webrequest)
+        {
+            string url = GlobalData.PostServer + "/api/Works/GetWorkMessage";
+            JsonData jsonData = GetJsonData();
+            jsonData["ZId"] = ZId;
+            string Json = jsonData.ToJson();
+            webRequest = webrequest;
+            //向webrequest添加post请求
+            webRequest.AddList(url, Json, PostType.Json, "GetWorkMessage");
+        }
+
+        /// <summary>
         /// 删除作品全部留言
         /// </summary>
         /// <param name="ZId"></param>

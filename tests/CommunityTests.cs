@@ -83,6 +83,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AnotherChildsWorksOpenWithAllKindsTwelveAPage()
+        {
+            using (Game game = new Game())
+            {
+                OpenFansPage(game);
+                game.Click("Btn_More");
+                // 天天: 42 generated and two seeded works, 22 of them poems
+                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_ZPCount")?.text == "44", 5), GObject.FindTopmost("Text_ZPCount")?.text);
+                GList works = game.WaitFor("List_Work").asList;
+                Assert.Equal("1/4", game.WaitFor("Text_Page").text);
+                game.Click("Btn_TangShi");
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_ZPCount").text == "22", 5);
+                Assert.Equal("1/2", game.WaitFor("Text_Page").text);
+                Assert.Equal(12, works.numChildren);
+                game.Click("Btn_Next");
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Page").text == "2/2", 5);
+                Assert.Equal(10, works.numChildren);
+            }
+        }
+
+        [Fact]
         public void OwnBadgesShowEarnedAndLocked()
         {
             using (Game game = new Game())

@@ -113,13 +113,17 @@ namespace Tests
                 PlayerLoop.Run(0.5f);
                 Assert.Equal("第1单元", GObject.FindTopmost("Text_Tip").text);
                 Assert.Equal(new[] { "1 朵朵", "2 思思" }, Enumerable.Range(0, ranking.numChildren).Select(i => ranking.GetChildAt(i).asCom).Select(c => c.GetChild("Text_Level").text + " " + c.GetChild("Text_Name").text));
+                //用时照客户端所发：结果页截去小数，排行和单元列表显示所发的数
+                float ytime = (float)sent["YTime"].GetValue<double>();
+                Assert.Equal("00分" + ((int)ytime).ToString("00") + "秒", result.GetChild("Text_Time").text);
+                Assert.Equal(ytime + "秒", ranking.GetChildAt(1).asCom.GetChild("Text_Time").text);
 
                 //回到单元列表：第 1 单元显示这次的用时
                 game.Click("Btn_Return");
                 game.Click("Btn_Exit");
                 GComponent unit = game.WaitFor("ZP0").parent.asCom;
                 PlayerLoop.RunUntil(() => unit.GetChild("Text_Time").text != "没有数据", 10);
-                Assert.Equal(sent["YTime"].GetValue<double>().ToString("F0") + "秒", unit.GetChild("Text_Time").text);
+                Assert.Equal(ytime + "秒", unit.GetChild("Text_Time").text);
                 Assert.Empty(PlayerLoop.Exceptions);
             }
         }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 15 and 16: works lists paged by blocks of 60, a work's messages, delete.</summary>
+    /// <summary>Jobs 15 and 16: works lists paged by blocks of 60, ranking and new tabs, a work's messages, delete.</summary>
     public class WorksTests
     {
         static string[] Pages(Game game)
@@ -86,6 +86,12 @@ namespace Tests
                 list = game.WaitFor("List_Message").asList;
                 Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 1, 5));
                 Assert.Equal("读得真好听！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
+                // her other work shows none of them
+                game.Click("Btn_Return");
+                game.Click("ZP1");
+                list = game.WaitFor("List_Message").asList;
+                PlayerLoop.Run(1f);
+                Assert.Equal(0, list.numChildren);
             }
         }
 
@@ -125,8 +131,24 @@ namespace Tests
         {
             using (Game game = new Game())
             {
+                lock (game.Server.Gate)
+                {
+                    // two flowers on 乐乐's older work put it above 朵朵's newest
+                    GameServer.Work w = game.Server.Works.Single(x => x.Id == 3002);
+                    foreach (int from in new[] { 2003, 2004 })
+                    {
+                        w.Flowers.Add(new GameServer.Flower { UserId = from, Stars = 3, AddTime = System.DateTime.Now });
+                        w.Zans.Add(from);
+                    }
+                }
                 game.SignIn();
                 game.Click("Btn_TBTX");
+                Assert.Equal("乐乐", game.WaitFor("ZP0").asCom.GetChild("Text_AgeAndName").text);
+                game.Click("Btn_NewPost");
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Introduce").text.StartsWith("同学们"), 5);
+                Assert.Equal("朵朵", game.WaitFor("ZP0").asCom.GetChild("Text_AgeAndName").text);
+                game.Click("Btn_PaiHang");
+                PlayerLoop.RunUntil(() => game.WaitFor("ZP0").asCom.GetChild("Text_AgeAndName").text == "乐乐", 5);
                 game.Click("ZP0");
                 game.WaitFor("Btn_LiuYan");
                 PlayerLoop.Run(1);

@@ -52,7 +52,7 @@ namespace GameServer
     {
         public int UnitId;
         public int Score;
-        public int YTime;
+        public float YTime;
         public DateTime AddTime;
     }
 

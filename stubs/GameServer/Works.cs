@@ -52,12 +52,12 @@ namespace GameServer
             return all.Skip((Math.Max(1, pageindex) - 1) * size).Take(size).ToList();
         }
 
-        /// <summary>作品列表一次取一块（5 页 × 12 = 60 个）</summary>
-        JsonObject WorkBlock(IEnumerable<Work> works, int pageindex, User owner)
+        /// <summary>作品列表一次取一块（5 页 × 12 = 60 个）；size 为 12 时一次一页</summary>
+        JsonObject WorkBlock(IEnumerable<Work> works, int pageindex, User owner, int size = 60)
         {
             List<Work> all = works.ToList();
             JsonArray items = new JsonArray();
-            foreach (Work w in Page(all, pageindex, 60)) items.Add(WorkItem(w));
+            foreach (Work w in Page(all, pageindex, size)) items.Add(WorkItem(w));
             JsonObject d = new JsonObject { ["total"] = all.Count, ["item"] = items };
             if (owner != null)
             {
@@ -71,10 +71,10 @@ namespace GameServer
             return d;
         }
 
-        /// <summary>Type：0 最新，1 排行（点赞多在前），2 精选</summary>
+        /// <summary>Type：0 排行（点赞多在前），1 最新，2 精选</summary>
         static IEnumerable<Work> Sorted(IEnumerable<Work> works, int type)
         {
-            if (type == 1) return works.OrderByDescending(w => w.Zans.Count + w.Flowers.Sum(f => f.Stars)).ThenByDescending(w => w.AddTime);
+            if (type == 0) return works.OrderByDescending(w => w.Zans.Count + w.Flowers.Sum(f => f.Stars)).ThenByDescending(w => w.AddTime);
             if (type == 2) return works.Where(w => w.IsSelf || w.IsLingDu).OrderByDescending(w => w.AddTime);
             return works.OrderByDescending(w => w.AddTime);
         }
@@ -104,12 +104,12 @@ namespace GameServer
 
         void RegisterWorks()
         {
-            // Type 4：我的全部作品（MyLeYuanWork 的“我的作品”）
+            // Type 4：全部作品（MyLeYuanWork 的“我的作品”，OtherLeYuanWork 打开时）；OtherLeYuanWork 每页 12 个
             Route("/api/Works/GetMyWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.User.Id && (r.Int("Type") == 4 || w.Type == r.Int("Type"))).OrderByDescending(w => w.AddTime), r.Int("pageindex"), r.User)));
             Route("/api/Works/GetUserAllWorks", r =>
             {
                 if (!Users.TryGetValue(r.Int("UserId"), out User u)) return Fail(1, "用户不存在！");
-                return Ok(WorkBlock(Live().Where(w => w.UserId == u.Id && w.Type == r.Int("Type")).OrderByDescending(w => w.AddTime), r.Int("pageindex"), u));
+                return Ok(WorkBlock(Live().Where(w => w.UserId == u.Id && (r.Int("Type") == 4 || w.Type == r.Int("Type"))).OrderByDescending(w => w.AddTime), r.Int("pageindex"), u, 12));
             });
             Route("/api/Works/GetUserWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.Int("UserId")).OrderByDescending(w => w.AddTime), r.Int("pageindex"), null)));
             Route("/api/Works/GetZuWorks", r => Ok(WorkBlock(Sorted(Live().Where(w => w.ZuId == r.Int("ZuId")), r.Int("Type")), r.Int("pageindex"), null)));
@@ -237,9 +237,13 @@ namespace GameServer
                 Messages.Remove(m);
                 return Ok(null, "删除成功");
             });
-            // 我的全部作品的留言（MyWork、MyWorkTwo）；某用户全部作品的留言（OtherWork、OtherWorkTwo）；Data 为数组，每条带 ZId
-            Route("/api/Works/GetMyWorkAllMessage", r => Ok(WorkMessages(m => Works.Any(w => w.Id == m.WorkId && w.UserId == r.User.Id), r.Int("pageindex"))));
-            Route("/api/Works/GetUserMessage", r => Ok(WorkMessages(m => Works.Any(w => w.Id == m.WorkId && w.UserId == r.Int("UserId")), r.Int("pageindex"))));
+            // 一个作品的留言（MyWork、MyWorkTwo、OtherWork、OtherWorkTwo）；Data 为数组，新的在前
+            Route("/api/Works/GetWorkMessage", r =>
+            {
+                JsonArray list = new JsonArray();
+                foreach (Message m in Messages.Where(m => m.WorkId != 0 && m.WorkId == r.Int("ZId")).OrderByDescending(m => m.AddTime)) list.Add(MessageItem(m));
+                return Ok(list);
+            });
 
             // 关注
             Route("/api/Friends/FollowUser", r =>
@@ -281,13 +285,6 @@ namespace GameServer
                 Messages.Remove(m);
                 return Ok(null, "删除成功");
             });
-        }
-
-        JsonArray WorkMessages(Func<Message, bool> which, int pageindex)
-        {
-            JsonArray list = new JsonArray();
-            foreach (Message m in Page(Messages.Where(m => m.WorkId != 0 && which(m)).OrderByDescending(m => m.AddTime), pageindex, 60)) list.Add(MessageItem(m));
-            return list;
         }
 
         JsonObject UserPage(IEnumerable<User> users, int pageindex)
