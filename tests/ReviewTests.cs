@@ -113,9 +113,9 @@ namespace Tests
                 PlayerLoop.Run(0.5f);
                 Assert.Equal("第1单元", GObject.FindTopmost("Text_Tip").text);
                 Assert.Equal(new[] { "1 朵朵", "2 思思" }, Enumerable.Range(0, ranking.numChildren).Select(i => ranking.GetChildAt(i).asCom).Select(c => c.GetChild("Text_Level").text + " " + c.GetChild("Text_Name").text));
-                //用时照客户端所发：结果页截去小数，排行和单元列表显示所发的数
-                float ytime = (float)sent["YTime"].GetValue<double>();
-                Assert.Equal("00分" + ((int)ytime).ToString("00") + "秒", result.GetChild("Text_Time").text);
+                //用时和客户端一样截去小数：结果页、排行和单元列表显示同一秒数
+                int ytime = (int)sent["YTime"].GetValue<double>();
+                Assert.Equal("00分" + ytime.ToString("00") + "秒", result.GetChild("Text_Time").text);
                 Assert.Equal(ytime + "秒", ranking.GetChildAt(1).asCom.GetChild("Text_Time").text);
 
                 //回到单元列表：第 1 单元显示这次的用时

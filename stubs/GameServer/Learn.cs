@@ -204,7 +204,7 @@ namespace GameServer
             Route("/api/Review/CompleteReview", r =>
             {
                 User u = r.User;
-                u.Reviews.Add(new ReviewRecord { UnitId = r.Int("Id") + 1, Score = r.Int("Score"), YTime = (float)(r.Body["YTime"]?.GetValue<double>() ?? 0), AddTime = DateTime.Now });
+                u.Reviews.Add(new ReviewRecord { UnitId = r.Int("Id") + 1, Score = r.Int("Score"), YTime = (int)(r.Body["YTime"]?.GetValue<double>() ?? 0), AddTime = DateTime.Now });
                 string[] words = r.Str("CuoZi").Split('|', StringSplitOptions.RemoveEmptyEntries);
                 string[] ids = r.Str("CuoZiId").Split('|', StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < ids.Length; i++)

@@ -52,7 +52,7 @@ namespace GameServer
     {
         public int UnitId;
         public int Score;
-        public float YTime;
+        public int YTime;
         public DateTime AddTime;
     }
 
