@@ -72,6 +72,9 @@ namespace GameServer
                         IsLingDu = n["IsLingDu"]?.GetValue<bool>() ?? false,
                         IsSelf = n["IsSelf"]?.GetValue<bool>() ?? false,
                         AddTime = DateTime.Now.AddHours(-I(n, "HoursAgo", 1)),
+                        SelfStatus = I(n, "SelfStatus", 1),
+                        Review = S(n, "Review"),
+                        AuditTime = DateTime.Now.AddHours(-I(n, "AuditHoursAgo")),
                     };
                     w.biaoti = S(n, "biaoti", GroupTitle(w.ZuId));
                     w.FileUrl = Url + "/works/" + w.Id + ".mp3";

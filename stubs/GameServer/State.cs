@@ -75,7 +75,10 @@ namespace GameServer
         public DateTime AddTime;
         public int GoodRate;
         public bool IsLingDu;
-        public bool IsSelf;                // 精选（SelfZuoPin）
+        public bool IsSelf;                // 精选
+        public int SelfStatus = 1;         // 自荐：0 老师已点评，1 可自荐，2 审核中，3 不可自荐
+        public string Review = "";         // 老师点评
+        public DateTime AuditTime;         // 点评时间
         public bool Deleted;
         public List<Flower> Flowers = new List<Flower>();
         public HashSet<int> Zans = new HashSet<int>();

@@ -37,7 +37,6 @@ namespace GameServer
             o["biaoti"] = w.biaoti;
             o["FileUrl"] = w.FileUrl;
             o["AddTime"] = Time(w.AddTime);
-            o["AuditTime"] = Time(w.AddTime);
             o["GoodRate"] = w.GoodRate;
             o["IsLingDu"] = w.IsLingDu;
             o["IsSelf"] = w.IsSelf;
@@ -151,10 +150,10 @@ namespace GameServer
                 d["IsLingDu"] = w?.IsLingDu ?? false;
                 d["IsZan"] = w != null && w.Zans.Contains(r.User.Id);
                 d["IsUpload"] = w != null;
-                d["SelfStatus"] = w != null && w.IsSelf ? 1 : 0;
-                d["Message"] = w != null ? "审核通过" : "";
+                d["SelfStatus"] = w?.SelfStatus ?? 3;
+                d["Message"] = w?.Review ?? "";
                 d["AddTime"] = w != null ? Time(w.AddTime) : "";
-                d["AuditTime"] = w != null ? Time(w.AddTime) : "";
+                d["AuditTime"] = w != null && w.SelfStatus == 0 ? Time(w.AuditTime) : "";
                 if (w != null)
                 {
                     d["Id"] = w.Id;
@@ -168,8 +167,9 @@ namespace GameServer
             {
                 Work w = Live().FirstOrDefault(x => x.Id == r.Int("ZuoPinId"));
                 if (w == null || w.UserId != r.User.Id) return Fail(1, "作品不存在！");
-                w.IsSelf = !w.IsSelf;
-                return Ok(w.IsSelf ? 1 : 0, w.IsSelf ? "已设为精选" : "已取消精选");
+                if (w.SelfStatus > 1) return Fail(1, w.SelfStatus == 2 ? "作品正在审核中！" : "该作品不能自荐！");
+                w.SelfStatus = 2;
+                return Ok(null, "自荐成功，等待老师点评");
             });
             Route("/api/Upload/DeleteSound", r =>
             {
