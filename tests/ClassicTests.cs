@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FairyGUI;
 using UnityEngine;
 using dorronor;
@@ -61,6 +62,9 @@ namespace Tests
                 Assert.Null(game.Screen<VIPUI>());
                 game.Click("Btn_Return");
                 game.Click("Btn_LWDJ");
+                //the list draws 90 couplets and opens around the 88th: each drawn one shows its name and asks for its picture
+                Assert.Equal("笠翁对韵·十五咸（三）", game.WaitFor("LW64303").asCom.GetChild("Text_Name").text);
+                Assert.True(PlayerLoop.RunUntil(() => { lock (game.Server.Gate) return game.Server.Requests.Any(r => r.Path == "/tangshi/pic/64303_1.png"); }, 5));
                 game.Click("LW641");
                 Assert.NotNull(game.Screen<JiaZhangQueRen>());
                 Assert.Null(game.Screen<LWDYUI>());

@@ -240,14 +240,8 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                lock (game.Server.Gate)
-                {
-                    game.Server.Data["days"] = new JsonArray(1, 2, 3);
-                    game.Server.Data["groups"]["3"] = game.Server.Data["groups"]["2"].DeepClone();
-                    game.Server.Users[1001].Finished.AddRange(new[] { 1, 2 });
-                    game.Server.Users[1001].LastFinish = DateTime.Today.AddDays(-1);
-                }
-                game.SignIn();
+                //the seeded account on day 3
+                game.SignIn("13900000004", "444444");
                 game.Click("Btn_LearnCenter");
                 Assert.NotNull(game.Screen<ShengJiTiXing>());
                 game.Click("Btn_Close");

@@ -120,6 +120,11 @@ namespace Tests
                 GComponent unit = game.WaitFor("ZP0").parent.asCom;
                 PlayerLoop.RunUntil(() => unit.GetChild("Text_Time").text != "没有数据", 10);
                 Assert.Equal(sent["YTime"].GetValue<double>().ToString("F0") + "秒", unit.GetChild("Text_Time").text);
+
+                //温故：学过的每一组显示它的全部字
+                game.Click("Btn_WenGu");
+                GList group = game.WaitFor("List1").asCom.GetChild("List_Zi").asList;
+                Assert.Equal("人口大小手足", string.Concat(Enumerable.Range(0, group.numChildren).Select(i => group.GetChildAt(i).asCom.GetChild("Text_Zi").text)));
                 Assert.Empty(PlayerLoop.Exceptions);
             }
         }

@@ -27,14 +27,15 @@ namespace GameServer
                 }
                 return Ok(list);
             });
-            // 乐园（儿歌 1、童谣 2、绕口令 3、声律启蒙 5、笠翁对韵 6 …）：数据文件 leyuan 按 sclass
+            // 乐园（儿歌 1、童谣 2、绕口令 3、声律启蒙 5、笠翁对韵 6 …）：数据文件 leyuan 按 sclass，
+            // 一项是组号（groups 里有课），或只有列表字段的 { ZuId, biaoti, ju1 }
             Route("/api/Home/GetLeYuanList", r =>
             {
                 JsonArray list = new JsonArray();
                 foreach (JsonNode n in (Data["leyuan"]?[r.Int("sclass").ToString()] as JsonArray) ?? new JsonArray())
                 {
-                    int zuid = n.GetValue<int>();
-                    JsonObject g = Group(zuid);
+                    JsonObject g = n as JsonObject ?? Group(n.GetValue<int>());
+                    int zuid = n is JsonObject ? I(n, "ZuId") : n.GetValue<int>();
                     list.Add(new JsonObject
                     {
                         ["ZuId"] = zuid,
