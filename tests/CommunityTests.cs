@@ -119,7 +119,8 @@ namespace Tests
                 GComponent earned = game.WaitFor("JZ1").asCom;
                 GComponent locked = game.WaitFor("JZ3").asCom;
                 Assert.Equal(0, earned.GetController("c1").selectedIndex);
-                Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), earned.GetChild("Text_AddTime").text);
+                //seeded badges were earned on the last day learned
+                Assert.Equal(DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), earned.GetChild("Text_AddTime").text);
                 Assert.Equal(1, locked.GetController("c1").selectedIndex);
                 Assert.Equal("奖章3", locked.GetChild("Text_Name").text);
 

@@ -54,7 +54,8 @@ namespace GameServer
                     };
                     // 种子用户一律不是 VIP
                     foreach (JsonNode z in n["Finished"]?.AsArray() ?? new JsonArray()) u.Finished.Add(z.GetValue<int>());
-                    foreach (JsonNode z in n["JiangZhang"]?.AsArray() ?? new JsonArray()) u.JiangZhang.Add(z.GetValue<int>());
+                    // 种子奖章在最近一次学完的那天（昨天）获得
+                    foreach (JsonNode z in n["JiangZhang"]?.AsArray() ?? new JsonArray()) u.JiangZhang[z.GetValue<int>()] = DateTime.Today.AddDays(-1);
                     foreach (JsonNode z in n["Follows"]?.AsArray() ?? new JsonArray()) u.Follows.Add(z.GetValue<int>());
                     if (u.Finished.Count > 0) u.LastFinish = DateTime.Today.AddDays(-1);
                     Users[u.Id] = u;
@@ -356,7 +357,7 @@ namespace GameServer
             foreach (JsonNode b in Arr("badges"))
             {
                 int id = I(b, "Id");
-                bool got = u.JiangZhang.Contains(id);
+                bool got = u.JiangZhang.TryGetValue(id, out DateTime time);
                 list.Add(new JsonObject
                 {
                     ["Id"] = id,
@@ -364,13 +365,13 @@ namespace GameServer
                     ["Message"] = S(b, "Message"),
                     ["BeiZhu"] = S(b, "BeiZhu"),
                     ["IsGet"] = got,
-                    ["GetTime"] = got ? DateTime.Today.ToString("yyyy-MM-dd") : "",
+                    ["GetTime"] = got ? time.ToString("yyyy-MM-dd") : "",
                     ["IsRead"] = !got || u.ReadJiangZhang.Contains(id),
                 });
             }
             if (markRead)
             {
-                foreach (int id in u.JiangZhang) u.ReadJiangZhang.Add(id);
+                foreach (int id in u.JiangZhang.Keys) u.ReadJiangZhang.Add(id);
             }
             return list;
         }

@@ -113,9 +113,9 @@ namespace GameServer
                 foreach (JsonNode b in Arr("badges"))
                 {
                     int need = I(b, "FinishCount");
-                    if (need > 0 && u.Finished.Count >= need && !u.JiangZhang.Contains(I(b, "Id")))
+                    if (need > 0 && u.Finished.Count >= need && !u.JiangZhang.ContainsKey(I(b, "Id")))
                     {
-                        u.JiangZhang.Add(I(b, "Id"));
+                        u.JiangZhang[I(b, "Id")] = DateTime.Now;
                         u.DongTai.Add(new Activity { UserId = u.Id, JiangZhang = S(b, "Name"), AddTime = DateTime.Now });
                     }
                 }

@@ -33,7 +33,7 @@ namespace GameServer
         public List<CuoZi> CuoZi = new List<CuoZi>();
         public List<ReviewRecord> Reviews = new List<ReviewRecord>();
         public HashSet<int> Follows = new HashSet<int>();
-        public List<int> JiangZhang = new List<int>();   // 获得的奖章 Id
+        public Dictionary<int, DateTime> JiangZhang = new Dictionary<int, DateTime>();   // 获得的奖章 Id 与获得时间
         public HashSet<int> ReadJiangZhang = new HashSet<int>();
         public HashSet<int> ReadTangShi = new HashSet<int>();
         public List<int> PunchClock = new List<int>();
