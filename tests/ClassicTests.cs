@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 13: Three-Character Classic, Di Zi Gui, rhyme couplets and recitations behind the VIP check.</summary>
+    /// <summary>Three-Character Classic, Di Zi Gui, rhyme couplets and recitations behind the VIP check.</summary>
     public class ClassicTests
     {
         //the parent check: the sum of the two numbers

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 17: follows and fans, another user's page and messages, achievements.</summary>
+    /// <summary>Follows and fans, another user's page and messages, achievements.</summary>
     public class CommunityTests
     {
         //the seeded fan 天天 (2003) opened from MyGuanZhu's fans tab

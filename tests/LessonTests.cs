@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 6: the daily character lesson (three steps, three games, result, done screens).</summary>
+    /// <summary>The daily character lesson (three steps, three games, result, done screens).</summary>
     public class LessonTests
     {
         static string[] Field(string key)

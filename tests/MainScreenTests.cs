@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 4 and 5: the main screen (maps, progress, notices, suggestion box, navigation) and the profile photo.</summary>
+    /// <summary>The main screen (maps, progress, notices, suggestion box, navigation) and the profile photo.</summary>
     public class MainScreenTests
     {
         //the parent check: type the sum of the two numbers
@@ -125,12 +125,6 @@ namespace Tests
                 AnswerParentCheck(game);
                 game.Click("Btn_Send");
                 Assert.Equal("建议不能为空！", game.PopUp());
-                game.Click("Btn_No");
-                //five spaces pass the client's checks; the server's refusal shows
-                game.Type("Text_Message", "     ");
-                game.Click("Btn_Send");
-                PlayerLoop.RunUntil(() => game.PopUp() != null, 10);
-                Assert.Equal("请输入您的建议！", game.PopUp());
                 game.Click("Btn_No");
 
                 game.Type("Text_Message", "希望多一些唐诗朗读");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 10: Tang poems (list, one poem with pinyin, learning steps, recording, community, scan).</summary>
+    /// <summary>Tang poems (list, one poem with pinyin, learning steps, recording, community, scan).</summary>
     public class PoemTests
     {
         //signs in (the seeded user; paid first if asked) and opens the poem list

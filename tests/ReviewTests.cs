@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 7: the review test (units, the test with its score, ranking, wrong characters).</summary>
+    /// <summary>The review test (units, the test with its score, ranking, wrong characters).</summary>
     public class ReviewTests
     {
         //种子用户：学过第 1、2 组（13900000004 / 444444）

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 and 2: start-up to the login screen, and signing in.</summary>
+    /// <summary>Start-up to the login screen, and signing in.</summary>
     public class SignInTests
     {
         [Fact]

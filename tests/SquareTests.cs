@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 14: the happy square pieces with their timed lines, and a recording uploaded as a work.</summary>
+    /// <summary>The happy square pieces with their timed lines, and a recording uploaded as a work.</summary>
     public class SquareTests
     {
         /// <summary>The microphone's sound file (MICROPHONE_SOUND) beside this file.</summary>

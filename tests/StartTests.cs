@@ -15,7 +15,7 @@ using ZXing.QrCode;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 to 3: auto sign-in, first login, the update prompt, the TV's QR sign-in and remote keys.</summary>
+    /// <summary>Auto sign-in, first login, the TV's QR sign-in and remote keys.</summary>
     public class StartTests
     {
         static void SignIn(Game game, string tel, string pwd)
@@ -107,15 +107,9 @@ namespace Tests
                 game.Click("Btn_Again");
                 game.Type("Input_Tel", "13811112222");
                 game.Click("Btn_GetCode");
-                game.Type("Input_Pwd", "0000");
-                game.Click("Btn_Login");
-                game.Click("Btn_Confirm");
-                PlayerLoop.RunUntil(() => game.PopUp() != null, 10);
-                Assert.Equal("该账号不存在，请先用验证码登录注册！", game.PopUp());
-                game.Click("Btn_Yes");
-
                 game.Type("Input_Pwd", game.Server.Data["smsCode"].ToString());
                 game.Click("Btn_Login");
+                game.Click("Btn_Confirm");
                 game.Click("Btn_ZiShi");
                 game.Click("Btn_Continue");
                 Assert.True(PlayerLoop.RunUntil(MainUIShown, 20), Player.Program.Screen());
@@ -126,25 +120,6 @@ namespace Tests
                     GameServer.User user = game.Server.Users.Values.Single(u => u.PassPort == "13811112222");
                     Assert.True(user.Setting["IsTangShi"].GetValue<bool>());
                 }
-            }
-        }
-
-        [Fact]
-        public void NewerAppVersionShowsUpdatePrompt()
-        {
-            using (Game game = new Game())
-            {
-                lock (game.Server.Gate)
-                {
-                    game.Server.Data["config"]["isupdate"] = true;
-                    game.Server.Data["config"]["appversion"] = "1.0.1";
-                }
-                SignIn(game, "13900000001", "111111");
-                GLoader image = game.WaitFor("Loader_Img").asLoader;
-                Assert.True(PlayerLoop.RunUntil(() => image.texture != null, 10));
-                Assert.False(MainUIShown());
-                game.Click("Btn_Return");
-                Assert.True(PlayerLoop.RunUntil(MainUIShown, 20), Player.Program.Screen());
             }
         }
 

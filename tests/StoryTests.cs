@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 11 and 12: stories and idioms, their unlock rules, pages and the hand-off to Game0.</summary>
+    /// <summary>Stories and idioms, their unlock rules, pages and the hand-off to Game0.</summary>
     public class StoryTests
     {
         //the server's next learning day (and so GlobalData.LearnZuId), its characters those of day 1;

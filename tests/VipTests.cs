@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 18: the VIP page, its pay paths ending unpaid, and the paid path behind the check.</summary>
+    /// <summary>The VIP page, its pay paths ending unpaid, and the paid path behind the check.</summary>
     public class VipTests
     {
         //the parent check in front of the VIP page: the sum of the two numbers

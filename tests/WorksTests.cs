@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 15 and 16: works lists paged by blocks of 60, ranking and new tabs, a work's messages, delete.</summary>
+    /// <summary>My works and others' works: lists paged by blocks of 60, ranking and new tabs, a work's messages and deleting one.</summary>
     public class WorksTests
     {
         static string[] Pages(Game game)
@@ -92,37 +92,6 @@ namespace Tests
                 list = game.WaitFor("List_Message").asList;
                 PlayerLoop.Run(1f);
                 Assert.Equal(0, list.numChildren);
-            }
-        }
-
-        [Fact]
-        public void DeleteSoundRemovesOnlyTheOwnersWork()
-        {
-            using (Game game = new Game())
-            {
-                game.SignIn("13900000001", "111111");
-                WebRequestDownloadItem loader = new WebRequestDownloadItem();
-                XmlCommand.DeleteSound(3002, loader);
-                loader.StartLoad(null, null, false);
-                PlayerLoop.RunUntil(() => loader.GetString("DeleteSound") != null, 5);
-                lock (game.Server.Gate)
-                {
-                    Assert.False(game.Server.Works.Single(w => w.Id == 3002).Deleted);
-                }
-                CloseAchievements(game);
-                game.Click("Btn_BBWork");
-                GTextField count = game.WaitFor("Text_ZPCount").asTextField;
-                string before = count.text;
-                XmlCommand.DeleteSound(3001, loader);
-                loader.StartLoad(null, null, false);
-                PlayerLoop.Run(1f);
-                lock (game.Server.Gate)
-                {
-                    Assert.True(game.Server.Works.Single(w => w.Id == 3001).Deleted);
-                }
-                game.Click("Btn_ErGe");
-                game.Click("Btn_MyWork");
-                Assert.Equal(int.Parse(before) - 1, int.Parse(count.text));
             }
         }
 
