@@ -107,11 +107,9 @@ namespace dorronor
                     }
                     com.name = "Story" + StoryIndex + "_" + (i + 1);
                 }
-
-                // Frames are attached a frame later, once the list has laid out its five items,
-                // and only in the locked branch.
-                StartCoroutine(AddFarmeInvoke());
             }
+            // Frames are attached a frame later, once the list has laid out its five items.
+            StartCoroutine(AddFarmeInvoke());
         }
         IEnumerator AddFarmeInvoke()
         {
