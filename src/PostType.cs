@@ -6,11 +6,6 @@ namespace dorronor
     public enum PostType
     {
         /// <summary>
-        /// 表单
-        /// </summary>
-        POST_FORM_TYPE,
-
-        /// <summary>
         /// json数据（XmlCommand用Json，WebRequestDownloadItem判断POST_JSON_TYPE，两者是同一个值）
         /// </summary>
         POST_JSON_TYPE,

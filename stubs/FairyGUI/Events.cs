@@ -15,7 +15,6 @@ namespace FairyGUI
     {
         public float x;
         public float y;
-        public KeyCode keyCode;
 
         public Vector2 position
         {
@@ -30,12 +29,6 @@ namespace FairyGUI
         public string type;
         public object data;
         public InputEvent inputEvent = new InputEvent();
-        internal bool propagationStopped;
-
-        public void StopPropagation()
-        {
-            propagationStopped = true;
-        }
     }
 
     /// <summary>
@@ -98,23 +91,23 @@ namespace FairyGUI
             callbacks.Clear();
         }
 
-        public bool Call()
+        public void Call()
         {
-            return Call(null);
+            Call(null);
         }
 
-        public bool Call(object data)
+        public void Call(object data)
         {
             EventContext context = new EventContext();
             context.initiator = owner;
             context.data = data;
-            return Invoke(context);
+            Invoke(context);
         }
 
         /// <summary>
-        /// 以给定的上下文调用全部回调（sender 设为本监听的所有者）；返回是否已停止冒泡
+        /// 以给定的上下文调用全部回调（sender 设为本监听的所有者）
         /// </summary>
-        internal bool Invoke(EventContext context)
+        internal void Invoke(EventContext context)
         {
             context.sender = owner;
             context.type = type;
@@ -131,7 +124,6 @@ namespace FairyGUI
                     ((EventCallback0)d)();
                 }
             }
-            return context.propagationStopped;
         }
     }
 }

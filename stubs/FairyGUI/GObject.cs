@@ -346,10 +346,7 @@ namespace FairyGUI
                 {
                     ((GButton)o).OnTap();
                 }
-                if (listener(o).Invoke(context))
-                {
-                    return;
-                }
+                listener(o).Invoke(context);
                 o = next;
             }
         }

@@ -104,11 +104,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static void OpenURL(string url)
-        {
-            Debug.Log("[Application] OpenURL " + url);
-        }
-
         public static void Quit()
         {
             Debug.Log("[Application] Quit");
@@ -179,6 +174,5 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 }

@@ -90,11 +90,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return PlayerLoop.StartCoroutine(this, routine, null);
+            return PlayerLoop.StartCoroutine(this, routine);
         }
 
         /// <summary>
-        /// 按方法名启动协程（方法可带一个参数）；这样启动的才能用 StopCoroutine(名字) 停止
+        /// 按方法名启动协程（方法可带一个参数）
         /// </summary>
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
@@ -105,37 +105,7 @@ namespace UnityEngine
                 return null;
             }
             object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return PlayerLoop.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in m_coroutines.ToArray())
-            {
-                if (c.m_root == routine)
-                {
-                    c.Stop();
-                }
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in m_coroutines.ToArray())
-            {
-                if (c.m_methodName == methodName)
-                {
-                    c.Stop();
-                }
-            }
+            return PlayerLoop.StartCoroutine(this, (IEnumerator)m.Invoke(this, args));
         }
 
         public void StopAllCoroutines()

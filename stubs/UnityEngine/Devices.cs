@@ -41,11 +41,6 @@ namespace UnityEngine
             get { return m_playing; }
         }
 
-        public bool didUpdateThisFrame
-        {
-            get { return m_playing; }
-        }
-
         public int videoRotationAngle
         {
             get { return 0; }

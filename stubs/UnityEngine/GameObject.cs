@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
-        internal bool m_dontDestroyOnLoad;
         private readonly RectTransform m_transform;
 
         public GameObject() : this("New Game Object")

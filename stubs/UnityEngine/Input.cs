@@ -28,7 +28,7 @@ namespace UnityEngine
         public static Vector3 mousePosition = Vector3.zero;
 
         /// <summary>
-        /// 宿主按下一个键：下一帧里 GetKeyDown/GetKey 为真，只这一帧
+        /// 宿主按下一个键：下一帧里 GetKeyDown 为真，只这一帧
         /// </summary>
         public static void SimulateKeyDown(KeyCode key)
         {
@@ -36,11 +36,6 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key)
-        {
-            return s_down.Contains(key);
-        }
-
-        public static bool GetKey(KeyCode key)
         {
             return s_down.Contains(key);
         }

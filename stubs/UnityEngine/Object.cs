@@ -35,19 +35,6 @@ namespace UnityEngine
             PlayerLoop.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject;
-            if (go == null && target is Component)
-            {
-                go = ((Component)target).gameObject;
-            }
-            if (go != null)
-            {
-                go.transform.root.gameObject.m_dontDestroyOnLoad = true;
-            }
-        }
-
         // Unity's "fake null": a destroyed object compares equal to null.
         private static bool IsNull(Object o)
         {

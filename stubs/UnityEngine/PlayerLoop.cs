@@ -108,7 +108,7 @@ namespace UnityEngine
                 s_sceneLoadPending = false;
                 foreach (GameObject go in s_objects.ToArray())
                 {
-                    if (!go.m_destroyed && go.transform.parent == null && !go.m_dontDestroyOnLoad)
+                    if (!go.m_destroyed && go.transform.parent == null)
                     {
                         DestroyNow(go);
                     }
@@ -274,7 +274,7 @@ namespace UnityEngine
             IEnumerator routine = result as IEnumerator;
             if (routine != null)
             {
-                StartCoroutine(mb, routine, null);
+                StartCoroutine(mb, routine);
             }
         }
 
@@ -407,7 +407,7 @@ namespace UnityEngine
 
         // ---------- 协程 ----------
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -418,7 +418,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine(owner, routine, methodName);
+            Coroutine co = new Coroutine(owner, routine);
             owner.m_coroutines.Add(co);
             s_coroutines.Add(co);
             Advance(co);
@@ -583,18 +583,6 @@ namespace UnityEngine
         public static float time
         {
             get { return PlayerLoop.s_time; }
-        }
-
-        public static int frameCount
-        {
-            get { return PlayerLoop.s_frameCount; }
-        }
-
-        private static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)s_clock.Elapsed.TotalSeconds; }
         }
     }
 }

@@ -15,7 +15,7 @@ namespace UnityEngine
             get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
         }
 
-        // 文件每行一项：类型字母(s/i/f) TAB 键 TAB 值，键和值里的 \ TAB 换行 转义
+        // 文件每行一项：类型字母(s/i) TAB 键 TAB 值，键和值里的 \ TAB 换行 转义
         private static Dictionary<string, object> Values
         {
             get
@@ -38,10 +38,6 @@ namespace UnityEngine
                             {
                                 s_values[key] = int.Parse(value, CultureInfo.InvariantCulture);
                             }
-                            else if (parts[0] == "f")
-                            {
-                                s_values[key] = float.Parse(value, CultureInfo.InvariantCulture);
-                            }
                             else
                             {
                                 s_values[key] = value;
@@ -63,8 +59,8 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in Values)
             {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "i" : "s";
+                string value = System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(value)).Append('\n');
             }
             File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
@@ -100,36 +96,12 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-            {
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value ?? "");
         }
 
         public static void SetInt(string key, int value)
-        {
-            Set(key, value);
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Set(key, value);
         }
@@ -144,12 +116,6 @@ namespace UnityEngine
         {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
     }
 }

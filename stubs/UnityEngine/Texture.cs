@@ -156,22 +156,6 @@ namespace UnityEngine
         {
             return ImageCodec.Encode(this, true, quality);
         }
-
-        /// <summary>
-        /// 读入 PNG/JPG 数据，尺寸变成图片的尺寸；数据无效时返回 false
-        /// </summary>
-        public bool LoadImage(byte[] data)
-        {
-            Texture2D decoded = ImageCodec.Decode(data);
-            if (decoded == null)
-            {
-                return false;
-            }
-            m_width = decoded.m_width;
-            m_height = decoded.m_height;
-            m_pixels = decoded.m_pixels;
-            return true;
-        }
     }
 
     /// <summary>

@@ -78,11 +78,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount
-        {
-            get { return m_children.Count; }
-        }
-
         public void SetParent(Transform newParent)
         {
             SetParent(newParent, true);
@@ -189,7 +184,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition = Vector2.zero;
     }
 
     public class UnityException : System.Exception

@@ -11,7 +11,7 @@ namespace UnityEngine.SceneManagement
         public static Action sceneBuilder;
 
         /// <summary>
-        /// 帧末销毁所有根物体（DontDestroyOnLoad 的除外），然后调用 sceneBuilder
+        /// 帧末销毁所有根物体，然后调用 sceneBuilder
         /// </summary>
         public static void LoadScene(int sceneBuildIndex)
         {
