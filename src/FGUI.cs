@@ -142,7 +142,7 @@ namespace dorronor
         /// 登记焦点对象
         /// </summary>
         /// <param name="obj">可选中的对象</param>
-        /// <param name="isShow">是否立即把框放到它上面（本界面同时开始响应遥控器）</param>
+        /// <param name="isShow">界面在循环里给每一项都传true，随后用ShowFarme移框，所以框只在还没有焦点时放到它上面</param>
         /// <param name="x">框相对对象的偏移</param>
         /// <param name="y">框相对对象的偏移</param>
         public void AddFarme(GObject obj, bool isShow = false, float x = 0, float y = 0)
@@ -156,7 +156,7 @@ namespace dorronor
                 farmeList.Add(obj);
                 farmeOffset.Add(new Vector2(x, y));
             }
-            if (raycom == null || isShow)
+            if (raycom == null)
             {
                 raycom = obj;
             }
@@ -168,6 +168,7 @@ namespace dorronor
         /// </summary>
         public void ShowFarme(GObject obj)
         {
+            raycom = obj;
             AddFarme(obj, true);
         }
 

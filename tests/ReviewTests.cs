@@ -205,22 +205,24 @@ namespace Tests
                 PlayerLoop.Run(2);
                 MainUI main = game.Screen<MainUI>();
                 List<string> reached = new List<string>();
-                foreach (char c in "URRRRDLDLLLLLLURUL")
+                foreach (char c in "UURRRRDLDLLLLLLURUL")
                 {
                     Key(c == 'U' ? KeyCode.UpArrow : c == 'D' ? KeyCode.DownArrow : c == 'L' ? KeyCode.LeftArrow : KeyCode.RightArrow);
                     reached.Add(main.raycom.name);
                 }
-                Assert.Equal("Btn_XiaoGuo Btn_SaoSao Btn_JY Btn_Help Btn_Setting Btn_Next Btn_ChildStory Btn_BBWork Btn_SJKC Btn_TBTX Btn_HuoDong"
+                Assert.Equal("Btn_Review Btn_XiaoGuo Btn_SaoSao Btn_JY Btn_Help Btn_Setting Btn_Next Btn_ChildStory Btn_BBWork Btn_SJKC Btn_TBTX Btn_HuoDong"
                     + " Btn_Achievement Btn_GuanZhu Btn_ZiKu Btn_LearnCenter Btn_TangPoetry Btn_LeYuan Btn_Review", string.Join(" ", reached));
                 Key(KeyCode.Return);
                 PlayerLoop.RunUntil(() => game.Screen<ReserveUI>()?.raycom != null, 10);
                 ReserveUI units = game.Screen<ReserveUI>();
-                Assert.Equal("Grade1", units.raycom?.name);
+                Assert.Equal("ZP0", units.raycom?.name);
                 Key(KeyCode.RightArrow);
-                Assert.Equal("Grade2", units.raycom.name);
-                Key(KeyCode.UpArrow);
                 Assert.Equal("ZP1", units.raycom.name);
+                Key(KeyCode.DownArrow);
+                Assert.Equal("Grade2", units.raycom.name);
                 Key(KeyCode.LeftArrow);
+                Assert.Equal("Grade1", units.raycom.name);
+                Key(KeyCode.UpArrow);
                 Assert.Equal("ZP0", units.raycom.name);
                 Key(KeyCode.UpArrow);
                 Assert.Equal("Btn_Return", units.raycom.name);
