@@ -37,6 +37,8 @@ namespace dorronor
         List<GObject> farmeList = new List<GObject>();
         List<Vector2> farmeOffset = new List<Vector2>();
         bool isFarmeShow = false;
+        //登记或移框的次数：方向键的界面处理没有动框时，框仍按位置移动
+        int farmeChanges = 0;
         //只有最后显示焦点框的界面响应遥控器
         static FGUI farmeOwner;
         //一次按键只让一个界面响应（按键打开/关闭的界面在同一帧里不再响应这个键）
@@ -151,6 +153,7 @@ namespace dorronor
             {
                 return;
             }
+            farmeChanges++;
             if (!farmeList.Contains(obj))
             {
                 farmeList.Add(obj);
@@ -209,6 +212,7 @@ namespace dorronor
 
         public void RemoveAllFarme()
         {
+            farmeChanges++;
             farmeList.Clear();
             farmeOffset.Clear();
             raycom = null;
@@ -286,7 +290,7 @@ namespace dorronor
             }
         }
 
-        //方向键：先给界面处理的机会，再移动焦点；没有下一个对象时调用RayDoneAction
+        //方向键：先给界面处理的机会（它重新登记或移框时框不再移动），再移动焦点；没有下一个对象时调用RayDoneAction
         void OnDirectionKey(string pos, Action touchAction, Action downAction, int dx, int dy)
         {
             isKeyTouch = false;
@@ -300,8 +304,12 @@ namespace dorronor
             }
             if (downAction != null)
             {
+                int changes = farmeChanges;
                 downAction();
-                return;
+                if (farmeChanges != changes)
+                {
+                    return;
+                }
             }
             GObject next = FindNext(dx, dy);
             if (next == null)

@@ -97,8 +97,8 @@ namespace dorronor
             {
                 AddFarme(List_Achieve.GetChildAt(i), true, 35);
             }
-            // Left and right both only advance the counter, so num tracks focus steps within the
-            // list rather than a column.
+            // Right and left only count the badge the frame moves to, so up and down can step a
+            // row of five from it.
             RightDownAction = () =>
             {
                 if (raycom.parent == List_Achieve)
@@ -110,7 +110,7 @@ namespace dorronor
             {
                 if (raycom.parent == List_Achieve)
                 {
-                    num++;
+                    num--;
                 }
             };
             UpDownAction = () =>
