@@ -8,7 +8,7 @@ namespace dorronor
 {
     /// <summary>
     /// 登录界面: 手机号+密码登录, 短信验证码重置密码, 保存的Uid和Token自动登录, 微信登录,
-    /// 渠道登录(华为/小米/OPPO/苹果), 电视上的扫码登录和屏幕键盘。登录成功后取用户信息, 填好
+    /// 渠道登录(OPPO/苹果), 电视上的扫码登录和屏幕键盘。登录成功后取用户信息, 填好
     /// GlobalData, 再添加MainUI(首次登录时MainUI会打开学习模式选择)。
     /// </summary>
     public class LoginView : FGUI
@@ -71,7 +71,7 @@ namespace dorronor
             }
             // 微信没装就不显示微信登录
             contentPane.GetChild("Btn_WeiXin").visible = GlobalData.IsWeiXinInstall && !IsTv && !IsWeb;
-            contentPane.GetChild("Btn_Platform").visible = GlobalData.Platform == "huawei" || GlobalData.Platform == "xiaomi" || GlobalData.Platform == "oppo";
+            contentPane.GetChild("Btn_Platform").visible = GlobalData.Platform == "oppo" || Application.platform == RuntimePlatform.IPhonePlayer;
             contentPane.GetChild("Btn_Back").visible = IsTv;
             contentPane.GetChild("Group_Start").visible = false;
             contentPane.GetChild("Group_Login").visible = false;
@@ -245,11 +245,11 @@ namespace dorronor
                     break;
                 case "Btn_WeiXin":
                     PlayClickSound();
-                    if (Application.platform == RuntimePlatform.IPhonePlayer)
+                    if (Application.platform == RuntimePlatform.Android)
                     {
                         GlobalData.OnWeiXinLoginClick();
                     }
-                    else if (Application.platform == RuntimePlatform.Android)
+                    else if (Application.platform == RuntimePlatform.IPhonePlayer)
                     {
                         GlobalData.WeiXinLogin();
                     }
@@ -548,23 +548,20 @@ namespace dorronor
 
         #region 第三方登录(原生端通过SendMessage回调)
         /// <summary>
-        /// 渠道包的登录: 调起渠道SDK, 结果回调到下面对应的方法
+        /// 渠道登录: 苹果上用苹果登录插件, OPPO渠道包调起OPPO的SDK, 结果回调到下面对应的方法
         /// </summary>
         void PlatformLogin()
         {
-            if (Application.platform != RuntimePlatform.Android)
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                return;
+                SignInWithApple apple = GetComponent<SignInWithApple>();
+                if (apple == null)
+                {
+                    apple = gameObject.AddComponent<SignInWithApple>();
+                }
+                apple.Login(args => AppleLogin(args.userInfo));
             }
-            if (GlobalData.Platform == "huawei")
-            {
-                new AndroidJavaClass(GlobalData.HWMainActivity).CallStatic<AndroidJavaObject>("GetInstance").Call("HWLogin");
-            }
-            else if (GlobalData.Platform == "xiaomi")
-            {
-                new AndroidJavaClass(GlobalData.MiMainActivity).CallStatic<AndroidJavaObject>("GetInstance").Call("MiLogin");
-            }
-            else if (GlobalData.Platform == "oppo")
+            else if (Application.platform == RuntimePlatform.Android && GlobalData.Platform == "oppo")
             {
                 new AndroidJavaClass(GlobalData.MainActivity).CallStatic<AndroidJavaObject>("GetInstance").Call("OppoLogin");
             }
@@ -577,28 +574,6 @@ namespace dorronor
             loader.StartLoad(() =>
             {
                 LoginBack("WeiXinLogin", true);
-            }, null, false, true);
-        }
-
-        //华为登录回调
-        public void HuaWeiLogin(string code)
-        {
-            XmlCommand.HuaWeiLogin(code, loader);
-            loader.StartLoad(() =>
-            {
-                LoginBack("HuaWeiLogin", true);
-            }, null, false, true);
-        }
-
-        //小米联运登录回调, 数据为 "session|uid"
-        public void MiLogin(string data)
-        {
-            string[] s = data.Split('|');
-            if (s.Length < 2) return;
-            XmlCommand.XMLianYunLogin(s[0], s[1], loader);
-            loader.StartLoad(() =>
-            {
-                LoginBack("XMLianYunLogin", true);
             }, null, false, true);
         }
 

@@ -179,11 +179,11 @@ namespace dorronor
                         ShowTip("请先安装微信！");
                         return;
                     }
-                    if (Application.platform == RuntimePlatform.IPhonePlayer)
+                    if (Application.platform == RuntimePlatform.Android)
                     {
                         GlobalData.OnWeiXinLoginClick();
                     }
-                    else if (Application.platform == RuntimePlatform.Android)
+                    else if (Application.platform == RuntimePlatform.IPhonePlayer)
                     {
                         GlobalData.WeiXinLogin();
                     }

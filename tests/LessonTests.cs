@@ -94,25 +94,34 @@ namespace Tests
             game.Click("Btn_Yes");
         }
 
-        //on a phone with WeChat the finished lesson offers the check-in, which the server records and shares
+        //on a phone with WeChat (the setting) the finished lesson offers the check-in, which the server records;
+        //the share leaves for WeChat and comes back, which closes the check-in
         [Fact]
         public void CheckInAfterTheLessonWhereWeChatIsInstalled()
         {
-            using (Game game = new Game())
+            Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", "xiaoming");
+            try
             {
-                game.SignIn();
-                GlobalData.IsWeiXinInstall = true;
-                ToGames(game);
-                PlayGame0(game, 0);
-                PlayGame1(game);
-                PlayGame2(game);
-                game.Click("Btn_DaKa");
-                PlayerLoop.Run(1);
-                lock (game.Server.Gate)
+                using (Game game = new Game())
                 {
-                    Assert.Contains(game.Server.Requests, r => r.Path == "/api/Home/PunchClock" && r.Body.Contains("\"ZuId\":1"));
+                    game.SignIn();
+                    ToGames(game);
+                    PlayGame0(game, 0);
+                    PlayGame1(game);
+                    PlayGame2(game);
+                    game.Click("Btn_DaKa");
+                    PlayerLoop.Run(1);
+                    lock (game.Server.Gate)
+                    {
+                        Assert.Contains(game.Server.Requests, r => r.Path == "/api/Home/PunchClock" && r.Body.Contains("\"ZuId\":1"));
+                    }
+                    Assert.Null(game.Screen<DaKa>());
+                    Assert.Empty(PlayerLoop.Exceptions);
                 }
-                Assert.Empty(PlayerLoop.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", null);
             }
         }
 

@@ -371,7 +371,7 @@ namespace Tests
                 {
                     lock (game.Server.Gate)
                     {
-                        game.Server.Users[1001].IsWeixin = true;
+                        game.Server.Users[1001].Logins.Add("wx:xiaoming");
                     }
                     game.SignIn();
                     TakePhoto(game);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using FairyGUI;
 using UnityEngine;
@@ -26,6 +27,32 @@ namespace Tests
                 game.Click("Btn_Login");
                 PlayerLoop.RunUntil(() => game.Screen<MainUI>() != null, 20);
                 Assert.True(game.Screen<MainUI>() != null, string.Join("\n", PlayerLoop.Exceptions) + Player.Program.Screen());
+            }
+        }
+
+        //with WeChat on the phone a new WeChat account signs in (a new user, whose first sign-in picks the mode)
+        [Fact]
+        public void NewWeChatAccountSignsIn()
+        {
+            Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", "newchild");
+            try
+            {
+                using (Game game = new Game())
+                {
+                    game.Click("Btn_Again");
+                    game.Click("Btn_WeiXin");
+                    game.Click("Btn_ZiShi");
+                    game.Click("Btn_Continue");
+                    Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_AgeAndName")?.text.EndsWith("宝贝") == true, 20), Player.Program.Screen());
+                    lock (game.Server.Gate)
+                    {
+                        Assert.Single(game.Server.Users.Values, u => u.Logins.Contains("wx:newchild") && u.Id.ToString() == GlobalData.Uid);
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", null);
             }
         }
     }

@@ -49,10 +49,10 @@ namespace GameServer
                         Zan = I(n, "Zan"),
                         WeixinZan = I(n, "WeixinZan"),
                         HasLoggedIn = n["HasLoggedIn"]?.GetValue<bool>() ?? true,
-                        IsWeixin = n["IsWeixin"]?.GetValue<bool>() ?? false,
                         Setting = DefaultSetting(),
                     };
-                    // 种子用户一律不是 VIP
+                    // 种子用户一律不是 VIP；WeiXin 是绑定的微信账号
+                    if (S(n, "WeiXin") != "") u.Logins.Add("wx:" + S(n, "WeiXin"));
                     foreach (JsonNode z in n["Finished"]?.AsArray() ?? new JsonArray()) u.Finished.Add(z.GetValue<int>());
                     foreach (JsonNode z in n["JiangZhang"]?.AsArray() ?? new JsonArray()) u.JiangZhang.Add(z.GetValue<int>());
                     foreach (JsonNode z in n["Follows"]?.AsArray() ?? new JsonArray()) u.Follows.Add(z.GetValue<int>());
@@ -288,12 +288,14 @@ namespace GameServer
             Route("/api/Home/GetNotice", r => Ok(Arr("notices").DeepClone()));
             Route("/api/Home/MyJiangZhang", r => Ok(JiangZhang(r.User, true)));
             Route("/api/Home/GetUserJiangZhang", r => Users.TryGetValue(r.Int("UserId"), out User u) ? Ok(JiangZhang(u, false)) : Fail(1, "用户不存在！"));
-            // 微信绑定
+            // 微信绑定：授权码所代表的微信账号绑到当前用户
             Route("/api/WeiXin/Bind", r =>
             {
-                string code = r.Str("code");
-                if (code == "") return Fail(1, "授权失败，请重试！");
-                r.User.IsWeixin = true;
+                string wx = WeiXinAccount(r.Str("code"));
+                if (wx == "") return Fail(1, "授权失败，请重试！");
+                if (Users.Values.Any(x => x != r.User && x.Logins.Contains(wx))) return Fail(1, "该微信已绑定其他账号！");
+                r.User.Logins.RemoveWhere(l => l.StartsWith("wx:"));
+                r.User.Logins.Add(wx);
                 return Ok(null, "绑定成功");
             });
             Route("/api/WeiXin/BindUsers", r =>
@@ -301,11 +303,34 @@ namespace GameServer
                 if (!r.User.IsWeixin) return Fail(1, "请先绑定微信！");
                 return Ok(null, "绑定成功");
             });
-            // 第三方登录：没有第三方应用，授权码一律无效
-            foreach (string p in new[] { "/api/WeiXin/Login", "/api/Apple/Login", "/api/Account/HuaWeiLogin", "/XiaoMi/LianYunLogin", "/OPPO/Login" })
+            // 第三方登录：微信的授权码、OPPO 的 token、苹果的授权码由各自的替身按账号给出
+            Route("/api/WeiXin/Login", r => SignInBy(WeiXinAccount(r.Str("code"))), true);
+            Route("/OPPO/Login", r => SignInBy(r.Str("ssoid") != "" && r.Str("token") == "oppotoken-" + r.Str("ssoid") ? "oppo:" + r.Str("ssoid") : ""), true);
+            Route("/api/Apple/Login", r => SignInBy(r.Str("userid") != "" && r.Str("code") == "applecode-" + r.Str("userid") ? "apple:" + r.Str("userid") : ""), true);
+            foreach (string p in new[] { "/api/Account/HuaWeiLogin", "/XiaoMi/LianYunLogin" })
             {
                 Route(p, r => Fail(1, "授权登录失败，请使用手机号登录！"), true);
             }
+        }
+
+        static string WeiXinAccount(string code)
+        {
+            return code.StartsWith("wxcode-") && code.Length > 7 ? "wx:" + code.Substring(7) : "";
+        }
+
+        /// <summary>
+        /// 按第三方账号登录：登录绑定了它的用户，没有就注册一个新用户（如同新手机号用验证码登录）
+        /// </summary>
+        JsonObject SignInBy(string login)
+        {
+            if (login == "") return Fail(1, "授权失败，请重试！");
+            User u = Users.Values.FirstOrDefault(x => x.Logins.Contains(login));
+            if (u == null)
+            {
+                u = NewUser("", "");
+                u.Logins.Add(login);
+            }
+            return SignedIn(u, true);
         }
 
         JsonObject SendSms(string tel)

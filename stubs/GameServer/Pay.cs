@@ -8,8 +8,17 @@ namespace GameServer
     {
         void RegisterPay()
         {
-            // App 支付下单：没有可用的支付渠道
-            foreach (string p in new[] { "/WeChatPay/AppPay", "/Alipay/AppPay", "/HuaWei/AppPay", "/XiaoMi/AppPay", "/OPPO/AppPay" })
+            // App 支付下单：订单交给手机上的支付应用或电视商店，在那里付款不会完成；订单一直未支付
+            Route("/Alipay/AppPay", r => Ok("app_id=stand-in&out_trade_no=ZFB" + r.User.Id + "_" + NewId() + "&subject=VIP", "未支付"));
+            Route("/WeChatPay/AppPay", r => Ok(new JsonObject { ["prepayid"] = "WX" + r.User.Id + "_" + NewId(), ["noncestr"] = NewId().ToString() }, "未支付"));
+            Route("/HuaWei/AppPay", r =>
+            {
+                JsonObject order = new JsonObject { ["productName"] = "VIP会员", ["productDesc"] = "VIP会员", ["applicationID"] = "0", ["requestId"] = "HW" + r.User.Id + "_" + NewId() };
+                foreach (string k in new[] { "amount", "merchantId", "serviceCatalog", "merchantName", "url", "currency", "country", "urlVer", "extReserved", "sign" }) order[k] = "";
+                order["sdkChannel"] = 0;
+                return Ok(order, "未支付");
+            });
+            foreach (string p in new[] { "/XiaoMi/AppPay", "/OPPO/AppPay" })
             {
                 Route(p, r => Fail(1, "支付未完成，请稍后再试！"));
             }

@@ -1,6 +1,7 @@
 // Stands in for the game server's database: the in-memory state of one run (accounts, settings, progress, works, follows, messages).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -19,7 +20,8 @@ namespace GameServer
         public string Area = "";
         public string Token = "";
         public string Face = "";
-        public bool IsWeixin;
+        public HashSet<string> Logins = new HashSet<string>();   // 第三方账号："wx:"、"oppo:"、"apple:" 加账号
+        public bool IsWeixin { get { return Logins.Any(l => l.StartsWith("wx:")); } }
         public bool IsVIP;                 // 只有测试自己的调用（MarkPaid）能设为 true
         public string VipEndTime = "";
         public int Zan;

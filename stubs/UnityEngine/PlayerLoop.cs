@@ -185,9 +185,25 @@ namespace UnityEngine
             s_sceneLoadPending = true;
         }
 
+        internal static void NextFrame(Action action)
+        {
+            s_nextFrame.Add(action);
+        }
+
+        /// <summary>
+        /// 应用级消息（如 OnApplicationPause）：发给每个物体，没有接收者也不报错
+        /// </summary>
+        internal static void Broadcast(string methodName, object value)
+        {
+            foreach (GameObject go in AllObjects())
+            {
+                go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
         internal static void SendMessageNextFrame(string objectName, string methodName, string value)
         {
-            s_nextFrame.Add(() =>
+            NextFrame(() =>
             {
                 GameObject go = GameObject.Find(objectName);
                 if (go == null)
