@@ -317,25 +317,18 @@ namespace dorronor
                     PlayClickSound();
                     if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
                     {
-                        // The button state is reset to the follow state known from the server
-                        // before the checks, so a refused click leaves it unchanged.
-                        if (isguanzhu)
-                        {
-                            Btn_GuanZhu.selected = true;
-                        }
-                        else
-                        {
-                            Btn_GuanZhu.selected = false;
-                        }
                         // Web builds cannot follow, and on mobile the messenger app must be
-                        // installed; desktop platforms skip both checks.
+                        // installed; desktop platforms skip both checks. A refused click puts the
+                        // button back to the follow state known from the server.
                         if (IsWeb)
                         {
+                            Btn_GuanZhu.selected = isguanzhu;
                             GlobalData.Instance.popTip.Show("根据网络安全法的规定，该功能需要绑定微信，请先到移动端绑定微信！",PopType.POPTYPE_RIGTH_CLOSE, null,null,"",0);
                             return;
                         }
                         if (!GlobalData.IsWeiXinInstall)
                         {
+                            Btn_GuanZhu.selected = isguanzhu;
                             GlobalData.Instance.popTip.Show("您的设备没有安装微信,不能使用此功能！", PopType.POPTYPE_RIGTH_CLOSE, null, null, "", 0);
                             return;
                         }

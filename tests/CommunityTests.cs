@@ -28,10 +28,11 @@ namespace Tests
             PlayerLoop.RunUntil(() => game.Screen<PlayerStateUI>()?.contentPane?.GetChild("Text_AgeAndName").text == "9岁 天天", 10);
         }
 
+        //on the phone, where following and messages need WeChat
         [Fact]
         public void FollowAFanBackAndMessageThem()
         {
-            using (Game game = new Game("android", "WindowsEditor"))
+            using (Game game = new Game(weiXin: "xiaoming"))
             {
                 OpenFansPage(game);
                 game.Click("Btn_GuanZhu");

@@ -24,7 +24,8 @@ namespace Tests
         //the game's static values (numbers, flags, strings) as a new process starts with them
         static Dictionary<FieldInfo, object> startValues;
 
-        public Game(string platform = "android", string unityPlatform = "Android", [System.Runtime.CompilerServices.CallerFilePath] string here = "")
+        /// <param name="weiXin">the WeChat account on the phone (the WEIXIN_ACCOUNT setting); null: no WeChat</param>
+        public Game(string platform = "android", string unityPlatform = "Android", string weiXin = null, [System.Runtime.CompilerServices.CallerFilePath] string here = "")
         {
             Environment.SetEnvironmentVariable("PROJECT_ROOT", Path.GetDirectoryName(Path.GetDirectoryName(here)));
             PlayerLoop.Reset();
@@ -39,6 +40,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_SERVER", url);
             Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", unityPlatform);
+            Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", weiXin);
             Environment.SetEnvironmentVariable("UNITY_DATA", Path.Combine(Path.GetTempPath(), "dorronor-test-" + Guid.NewGuid().ToString("N")));
             Player.Scene.ApplySettings();
             SceneManager.sceneBuilder = Player.Scene.Build;

@@ -99,29 +99,21 @@ namespace Tests
         [Fact]
         public void CheckInAfterTheLessonWhereWeChatIsInstalled()
         {
-            Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", "xiaoming");
-            try
+            using (Game game = new Game(weiXin: "xiaoming"))
             {
-                using (Game game = new Game())
+                game.SignIn();
+                ToGames(game);
+                PlayGame0(game, 0);
+                PlayGame1(game);
+                PlayGame2(game);
+                game.Click("Btn_DaKa");
+                PlayerLoop.Run(1);
+                lock (game.Server.Gate)
                 {
-                    game.SignIn();
-                    ToGames(game);
-                    PlayGame0(game, 0);
-                    PlayGame1(game);
-                    PlayGame2(game);
-                    game.Click("Btn_DaKa");
-                    PlayerLoop.Run(1);
-                    lock (game.Server.Gate)
-                    {
-                        Assert.Contains(game.Server.Requests, r => r.Path == "/api/Home/PunchClock" && r.Body.Contains("\"ZuId\":1"));
-                    }
-                    Assert.Null(game.Screen<DaKa>());
-                    Assert.Empty(PlayerLoop.Exceptions);
+                    Assert.Contains(game.Server.Requests, r => r.Path == "/api/Home/PunchClock" && r.Body.Contains("\"ZuId\":1"));
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", null);
+                Assert.Null(game.Screen<DaKa>());
+                Assert.Empty(PlayerLoop.Exceptions);
             }
         }
 

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using FairyGUI;
 using UnityEngine;
@@ -34,25 +33,17 @@ namespace Tests
         [Fact]
         public void NewWeChatAccountSignsIn()
         {
-            Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", "newchild");
-            try
+            using (Game game = new Game(weiXin: "newchild"))
             {
-                using (Game game = new Game())
+                game.Click("Btn_Again");
+                game.Click("Btn_WeiXin");
+                game.Click("Btn_ZiShi");
+                game.Click("Btn_Continue");
+                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_AgeAndName")?.text.EndsWith("宝贝") == true, 20), Player.Program.Screen());
+                lock (game.Server.Gate)
                 {
-                    game.Click("Btn_Again");
-                    game.Click("Btn_WeiXin");
-                    game.Click("Btn_ZiShi");
-                    game.Click("Btn_Continue");
-                    Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_AgeAndName")?.text.EndsWith("宝贝") == true, 20), Player.Program.Screen());
-                    lock (game.Server.Gate)
-                    {
-                        Assert.Single(game.Server.Users.Values, u => u.Logins.Contains("wx:newchild") && u.Id.ToString() == GlobalData.Uid);
-                    }
+                    Assert.Single(game.Server.Users.Values, u => u.Logins.Contains("wx:newchild") && u.Id.ToString() == GlobalData.Uid);
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("WEIXIN_ACCOUNT", null);
             }
         }
     }
