@@ -1,5 +1,5 @@
-// Stand-in for the phone's native side behind AndroidJavaClass/AndroidJavaObject: a phone without WeChat or the
-// payment app; calls are logged and answered by AndroidJavaObject.Handler.
+// Stand-in for the phone's native side behind AndroidJavaClass/AndroidJavaObject: calls are logged and answered by
+// AndroidJavaObject.Handler (AndroidPhone: WeChat and the payment app only where the settings put them).
 using System;
 
 namespace UnityEngine
