@@ -94,14 +94,14 @@ namespace Tests
             game.Click("Btn_Yes");
         }
 
-        //on a phone with WeChat the finished lesson offers the check-in, which the server records and shares
+        //on a phone with WeChat (the setting) the finished lesson offers the check-in, which the server records;
+        //the share leaves for WeChat and comes back, which closes the check-in
         [Fact]
         public void CheckInAfterTheLessonWhereWeChatIsInstalled()
         {
-            using (Game game = new Game())
+            using (Game game = new Game(weiXin: "xiaoming"))
             {
                 game.SignIn();
-                GlobalData.IsWeiXinInstall = true;
                 ToGames(game);
                 PlayGame0(game, 0);
                 PlayGame1(game);
@@ -112,6 +112,7 @@ namespace Tests
                 {
                     Assert.Contains(game.Server.Requests, r => r.Path == "/api/Home/PunchClock" && r.Body.Contains("\"ZuId\":1"));
                 }
+                Assert.Null(game.Screen<DaKa>());
                 Assert.Empty(PlayerLoop.Exceptions);
             }
         }

@@ -28,5 +28,23 @@ namespace Tests
                 Assert.True(game.Screen<MainUI>() != null, string.Join("\n", PlayerLoop.Exceptions) + Player.Program.Screen());
             }
         }
+
+        //with WeChat on the phone a new WeChat account signs in (a new user, whose first sign-in picks the mode)
+        [Fact]
+        public void NewWeChatAccountSignsIn()
+        {
+            using (Game game = new Game(weiXin: "newchild"))
+            {
+                game.Click("Btn_Again");
+                game.Click("Btn_WeiXin");
+                game.Click("Btn_ZiShi");
+                game.Click("Btn_Continue");
+                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_AgeAndName")?.text.EndsWith("宝贝") == true, 20), Player.Program.Screen());
+                lock (game.Server.Gate)
+                {
+                    Assert.Single(game.Server.Users.Values, u => u.Logins.Contains("wx:newchild") && u.Id.ToString() == GlobalData.Uid);
+                }
+            }
+        }
     }
 }
