@@ -35,6 +35,7 @@ namespace Tests
             PopTip.popTipPanel = null;
             UIPackage.RemoveAllPackages();
             WebRequestDownloadItem.DownLoadStr.Clear();
+            MyGLoader.AllClaer();
             WebRequestDownloadItem.LearnSetupClear();
             string url = Server.StartOnFreePort();
             Environment.SetEnvironmentVariable("GAME_SERVER", url);
