@@ -168,8 +168,6 @@ namespace GameServer
                 ["Uid"] = u.Id.ToString(),
                 ["Token"] = u.Token,
                 ["IsFirstLogin"] = first,
-                ["NickName"] = u.NickName,
-                ["IsVIP"] = u.IsVIP,
             }, "登录成功");
         }
 

@@ -166,14 +166,6 @@ namespace GameServer
             }
         }
 
-        public User FindUserByTel(string tel)
-        {
-            lock (Gate)
-            {
-                return Users.Values.FirstOrDefault(u => u.PassPort == tel || (u.Tel != "" && u.Tel == tel));
-            }
-        }
-
         /// <summary>最近一次发到该手机号的短信验证码</summary>
         public string LastSmsCode(string tel)
         {

@@ -37,7 +37,6 @@ namespace GameServer
         public HashSet<int> Follows = new HashSet<int>();
         public Dictionary<int, DateTime> JiangZhang = new Dictionary<int, DateTime>();   // 获得的奖章 Id 与获得时间
         public HashSet<int> ReadJiangZhang = new HashSet<int>();
-        public HashSet<int> ReadTangShi = new HashSet<int>();
         public List<int> PunchClock = new List<int>();
         public List<Activity> DongTai = new List<Activity>();
         public List<string> Feedback = new List<string>();
@@ -84,7 +83,6 @@ namespace GameServer
         public bool Deleted;
         public List<Flower> Flowers = new List<Flower>();
         public HashSet<int> Zans = new HashSet<int>();
-        public List<Message> Messages = new List<Message>();
     }
 
     public class Flower

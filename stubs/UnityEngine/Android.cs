@@ -47,11 +47,6 @@ namespace UnityEngine
             return Convert<T>(Handler(className, methodName, args));
         }
 
-        public T GetStatic<T>(string fieldName)
-        {
-            return Convert<T>(Handler(className, fieldName, new object[0]));
-        }
-
         // 返回对象的调用（如 GetInstance、currentActivity）没有答案时，给该类的一个实例
         private T Convert<T>(object result)
         {
