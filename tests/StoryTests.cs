@@ -80,6 +80,30 @@ namespace Tests
         }
 
         [Fact]
+        public void SwipesTurnTheChapterPageAndSwipingBackStopsTheAutoTurn()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                game.Click("Btn_ChildStory");
+                game.Click("Story0");
+                game.WaitFor("Story1_1");
+                game.Click("Story1_1");
+                GList list = game.Screen<StoryPlayUI>().contentPane.GetChild("List_Story").asList;
+                AudioSource narration = AudioManager._AudioSource_AudioEffectB;
+                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 5 && narration.isPlaying && narration.clip.name == "1_1_1", 10));
+                list.scrollPane.SimulateSwipe(true);
+                PlayerLoop.Run(0.5f);
+                Assert.Equal("1_1_2", narration.clip.name);
+                list.scrollPane.SimulateSwipe(false);
+                PlayerLoop.Run(0.5f);
+                Assert.Equal("1_1_1", narration.clip.name);
+                PlayerLoop.Run(5);
+                Assert.Equal(0, list.GetFirstChildInView());
+            }
+        }
+
+        [Fact]
         public void IdiomOpensAndPlaysEveryPage()
         {
             using (Game game = new Game())
