@@ -90,17 +90,18 @@ namespace Tests
             {
                 OpenFansPage(game);
                 game.Click("Btn_More");
-                // 天天: 42 generated and two seeded works, 22 of them poems
-                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_ZPCount")?.text == "44", 5), GObject.FindTopmost("Text_ZPCount")?.text);
+                // 天天: one work on each of the 16 seeded pieces, 4 of them poems
+                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_ZPCount")?.text == "16", 5), GObject.FindTopmost("Text_ZPCount")?.text);
                 GList works = game.WaitFor("List_Work").asList;
-                Assert.Equal("1/4", game.WaitFor("Text_Page").text);
-                game.Click("Btn_TangShi");
-                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_ZPCount").text == "22", 5);
                 Assert.Equal("1/2", game.WaitFor("Text_Page").text);
                 Assert.Equal(12, works.numChildren);
                 game.Click("Btn_Next");
                 PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Page").text == "2/2", 5);
-                Assert.Equal(10, works.numChildren);
+                Assert.Equal(4, works.numChildren);
+                game.Click("Btn_TangShi");
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_ZPCount").text == "4", 5);
+                Assert.Equal("1/1", game.WaitFor("Text_Page").text);
+                Assert.Equal(4, works.numChildren);
             }
         }
 

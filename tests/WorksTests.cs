@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>My works and others' works: lists paged by blocks of 60, ranking and new tabs, a work's messages and deleting one.</summary>
+    /// <summary>My works and others' works: lists paged by blocks of 60, ranking and new tabs, a work's messages, deleting one and recording it again.</summary>
     public class WorksTests
     {
         static string[] Pages(Game game)
@@ -59,39 +59,77 @@ namespace Tests
         [Fact]
         public void OwnWorkShowsItsMessagesAndDeletesOne()
         {
-            using (Game game = new Game())
+            string microphone = System.Environment.GetEnvironmentVariable("MICROPHONE_SOUND");
+            System.Environment.SetEnvironmentVariable("MICROPHONE_SOUND", SquareTests.Voice());
+            try
             {
-                game.SignIn("13900000001", "111111");
-                CloseAchievements(game);
-                game.Click("Btn_BBWork");
-                game.Click("ZP0");
-                GList list = game.WaitFor("List_Message").asList;
-                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 2, 5));
-                Assert.Equal("向你学习！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
-                int lid;
-                lock (game.Server.Gate)
+                using (Game game = new Game())
                 {
-                    lid = game.Server.Messages.Single(m => m.Text == "向你学习！").Id;
+                    game.SignIn("13900000001", "111111");
+                    CloseAchievements(game);
+                    game.Click("Btn_BBWork");
+                    game.Click("ZP0");
+                    GList list = game.WaitFor("List_Message").asList;
+                    Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 2, 5));
+                    Assert.Equal("向你学习！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
+                    int lid;
+                    lock (game.Server.Gate)
+                    {
+                        lid = game.Server.Messages.Single(m => m.Text == "向你学习！").Id;
+                    }
+                    // the recording has loaded through the screen's loader before the delete uses it
+                    PlayerLoop.Run(1f);
+                    game.Click("PJLiu" + lid);
+                    lock (game.Server.Gate)
+                    {
+                        Assert.DoesNotContain(game.Server.Messages, m => m.Id == lid);
+                    }
+                    // opened again, the work shows the message that is left
+                    game.Click("Btn_Return");
+                    game.Click("ZP0");
+                    list = game.WaitFor("List_Message").asList;
+                    Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 1, 5));
+                    Assert.Equal("读得真好听！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
+                    // her other work shows none of them
+                    game.Click("Btn_Return");
+                    game.Click("ZP1");
+                    list = game.WaitFor("List_Message").asList;
+                    PlayerLoop.Run(1f);
+                    Assert.Equal(0, list.numChildren);
+
+                    // recorded again from the teacher's review, the poem's one work takes the new recording and time and keeps its flowers, rating and review
+                    game.Click("Btn_Return");
+                    game.Click("ZP0");
+                    string before = game.WaitFor("Text_AddTime").text;
+                    PlayerLoop.Run(1f);
+                    // the panel's buttons take their clicks once it has slid in
+                    game.Click("Btn_LSDP");
+                    PlayerLoop.Run(1f);
+                    game.Click("Btn_LuYin");
+                    game.Click("Btn_Record");
+                    PlayerLoop.Run(2.5f);
+                    game.Click("Btn_Stop");
+                    game.Click("Btn_Upload");
+                    Assert.True(PlayerLoop.RunUntil(() => game.PopUp() == "作品上传成功！", 10), game.PopUp());
+                    game.Click("Btn_Yes");
+                    MyWork work = game.Screen<MyWork>();
+                    Assert.True(PlayerLoop.RunUntil(() => work.contentPane.GetChild("Text_AddTime").text != before, 5));
+                    Assert.Equal("3", work.contentPane.GetChild("Text_Zan").text);
+                    Assert.Equal("5", work.contentPane.GetChild("Text_HaoPing").text);
+                    Assert.True(work.contentPane.GetChild("Btn_LSDP").visible);
+                    lock (game.Server.Gate)
+                    {
+                        GameServer.Work w = game.Server.Works.Single(x => x.UserId == 2001 && x.ZuId == 3 && !x.Deleted);
+                        Assert.Equal(3001, w.Id);
+                        Assert.StartsWith("RIFF", System.Text.Encoding.ASCII.GetString(game.Server.Uploads[new System.Uri(w.FileUrl).AbsolutePath], 0, 4));
+                    }
+                    game.Click("Btn_Return");
+                    Assert.Equal("16", game.WaitFor("Text_ZPCount").text);
                 }
-                // the recording has loaded through the screen's loader before the delete uses it
-                PlayerLoop.Run(1f);
-                game.Click("PJLiu" + lid);
-                lock (game.Server.Gate)
-                {
-                    Assert.DoesNotContain(game.Server.Messages, m => m.Id == lid);
-                }
-                // opened again, the work shows the message that is left
-                game.Click("Btn_Return");
-                game.Click("ZP0");
-                list = game.WaitFor("List_Message").asList;
-                Assert.True(PlayerLoop.RunUntil(() => list.numChildren == 1, 5));
-                Assert.Equal("读得真好听！", list.GetChildAt(0).asCom.GetChild("Text_Message").text);
-                // her other work shows none of them
-                game.Click("Btn_Return");
-                game.Click("ZP1");
-                list = game.WaitFor("List_Message").asList;
-                PlayerLoop.Run(1f);
-                Assert.Equal(0, list.numChildren);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("MICROPHONE_SOUND", microphone);
             }
         }
 

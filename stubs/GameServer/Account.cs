@@ -92,16 +92,34 @@ namespace GameServer
                     }
                 }
                 nextId = maxId + 1;
-                // 批量作品：{"ZuId","Type","Count","Users":[...]}，按用户轮流，时间依次更早
+                // 批量作品：{"ZuIds":[...],"Type","Count","Users":[...]}，每件作品 Count 个，一个小朋友一个：先给 Users 里
+                // 在这件作品上还没有作品的，不够的给生成的小朋友（宝贝1、宝贝2…，各条共用）；时间依次更早
+                List<int> children = new List<int>();
+                int GeneratedChild(int j)
+                {
+                    if (j == children.Count)
+                    {
+                        User c = new User { Id = NewId(), NickName = "宝贝" + (j + 1), HasLoggedIn = true, Setting = DefaultSetting() };
+                        Users[c.Id] = c;
+                        children.Add(c.Id);
+                    }
+                    return children[j];
+                }
+                int made = 0;
                 foreach (JsonNode g in Arr("generatedWorks"))
                 {
-                    JsonArray owners = g["Users"].AsArray();
-                    for (int k = 0; k < I(g, "Count"); k++)
+                    foreach (JsonNode zu in g["ZuIds"].AsArray())
                     {
-                        Work w = new Work { Id = NewId(), UserId = owners[k % owners.Count].GetValue<int>(), ZuId = I(g, "ZuId"), Type = I(g, "Type"), GoodRate = k % 5 + 1, AddTime = DateTime.Now.AddHours(-2 - k) };
-                        w.biaoti = GroupTitle(w.ZuId);
-                        w.FileUrl = Url + "/works/" + w.Id + ".mp3";
-                        Works.Add(w);
+                        int zuid = zu.GetValue<int>();
+                        IEnumerable<int> owners = g["Users"].AsArray().Select(x => x.GetValue<int>()).Concat(Enumerable.Range(0, int.MaxValue).Select(GeneratedChild));
+                        foreach (int owner in owners.Where(id => !Works.Any(x => x.UserId == id && x.ZuId == zuid)).Take(I(g, "Count")).ToList())
+                        {
+                            Work w = new Work { Id = NewId(), UserId = owner, ZuId = zuid, Type = I(g, "Type"), GoodRate = made % 5 + 1, AddTime = DateTime.Now.AddHours(-2 - made) };
+                            w.biaoti = GroupTitle(w.ZuId);
+                            w.FileUrl = Url + "/works/" + w.Id + ".mp3";
+                            Works.Add(w);
+                            made++;
+                        }
                     }
                 }
                 foreach (JsonNode n in Arr("messages"))

@@ -465,15 +465,21 @@ namespace GameServer
                     u.Face = Url + url;
                     return Ok(u.Face, "上传成功");
                 }
-                // 录音作品：字段 ZuId、Type（作品类型）、biaoti（可选）
+                // 录音作品：字段 ZuId、Type（作品类型）、biaoti（可选）；一个小朋友一件作品上只有一个作品，
+                // 已有的由新录音覆盖（录音与时间换新，得到的小红花留下）
                 int zuid = fields.TryGetValue("ZuId", out string z) && int.TryParse(z, out int zi) ? zi : 0;
                 int type = fields.TryGetValue("Type", out string t) && int.TryParse(t, out int ti) ? ti : 0;
-                Work w = new Work { Id = NewId(), UserId = u.Id, ZuId = zuid, Type = type, AddTime = DateTime.Now };
-                w.biaoti = fields.TryGetValue("biaoti", out string b) && b != "" ? b : GroupTitle(zuid);
-                string wurl = "/uploads/sound/" + w.Id + ".mp3";
+                Work w = Live().FirstOrDefault(x => x.UserId == u.Id && x.ZuId == zuid);
+                if (w == null)
+                {
+                    w = new Work { Id = NewId(), UserId = u.Id, ZuId = zuid, Type = type };
+                    w.biaoti = fields.TryGetValue("biaoti", out string b) && b != "" ? b : GroupTitle(zuid);
+                    Works.Add(w);
+                }
+                w.AddTime = DateTime.Now;
+                string wurl = "/uploads/sound/" + NewId() + ".mp3";
                 Uploads[wurl] = file;
                 w.FileUrl = Url + wurl;
-                Works.Add(w);
                 u.DongTai.Add(new Activity { UserId = u.Id, Zuopin = w.biaoti, AddTime = w.AddTime });
                 return Ok(new JsonObject { ["Id"] = w.Id, ["FileUrl"] = w.FileUrl }, "上传成功");
             }
