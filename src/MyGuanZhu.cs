@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using FairyGUI;
 using LitJson;
@@ -172,6 +173,7 @@ namespace dorronor
                 child.onClick.Add(OnClick);
             }
             Text_Tip.text = "我关注了" + jd["Data"]["total"] + "位小朋友！";
+            StartCoroutine(AddTVFarme());
         }
 
         private void AddFun()
@@ -230,7 +232,25 @@ namespace dorronor
                 child.onClick.Add(OnClick);
             }
             Text_Tip.text = "我有" + jd["Data"]["total"] + "位粉丝了！";
+            StartCoroutine(AddTVFarme());
 
+        }
+
+        IEnumerator AddTVFarme()
+        {
+            // Frames of the previous page or tab are removed first, and the rows are added once
+            // the list has laid them out.
+            RemoveAllFarme();
+            yield return new WaitForEndOfFrame();
+            for (int i = 0; i < List_Friend.numChildren; i++)
+            {
+                AddFarme(List_Friend.GetChildAt(i));
+            }
+            AddFarme(Btn_Friend);
+            AddFarme(Btn_Fan);
+            AddFarme(Btn_Last);
+            AddFarme(Btn_Next);
+            AddFarme(contentPane.GetChild("Btn_Return"));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using FairyGUI;
 using LitJson;
 using System;
+using System.Collections;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -93,7 +94,26 @@ namespace dorronor
             Btn_GuanZhu = contentPane.GetChild("Btn_GuanZhu").asButton;
             Btn_GuanZhu.onClick.Add(OnClick);
             Init();
+            StartCoroutine(AddTVFarme());
+        }
 
+        IEnumerator AddTVFarme()
+        {
+            // Rows are added once the lists have laid them out; the works row only gives the
+            // works it shows, the rest are under Btn_More.
+            yield return new WaitForEndOfFrame();
+            for (int i = 0; i < List_Work.numChildren; i++)
+            {
+                if (List_Work.GetChildAt(i).x + List_Work.GetChildAt(i).width <= List_Work.viewWidth)
+                {
+                    AddFarme(List_Work.GetChildAt(i));
+                }
+            }
+            AddFarme(contentPane.GetChild("Btn_More"));
+            AddFarme(Btn_GuanZhu);
+            AddFarme(contentPane.GetChild("Btn_Gift"));
+            AddFarme(contentPane.GetChild("Btn_LiuYan"));
+            AddFarme(contentPane.GetChild("Btn_Return"));
         }
 
         private void Init()
@@ -329,7 +349,7 @@ namespace dorronor
                         if (!GlobalData.IsWeiXinInstall)
                         {
                             Btn_GuanZhu.selected = isguanzhu;
-                            GlobalData.Instance.popTip.Show("您的设备没有安装微信,不能使用此功能！", PopType.POPTYPE_RIGTH_CLOSE, null, null, "", 0);
+                            GlobalData.Instance.popTip.Show("您的设备没有安装微信,不能使用此功能！", PopType.POPTYPE_RIGTH_CLOSE, null, ShowAllFarme, "", 0);
                             return;
                         }
                         GuanZhuClick();
@@ -353,7 +373,7 @@ namespace dorronor
 
                         if (!GlobalData.IsWeiXinInstall)
                         {
-                            GlobalData.Instance.popTip.Show("您的设备没有安装微信,不能使用此功能！", PopType.POPTYPE_RIGTH_CLOSE, null, null, "", 0);
+                            GlobalData.Instance.popTip.Show("您的设备没有安装微信,不能使用此功能！", PopType.POPTYPE_RIGTH_CLOSE, null, ShowAllFarme, "", 0);
                             return;
                         }
                         LiuYanClick();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using FairyGUI;
 using UnityEngine;
@@ -128,6 +129,64 @@ namespace Tests
                 game.Click("JZ3");
                 PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_GetCondition")?.text != "", 5);
                 Assert.Equal("完成学习任务获得", GObject.FindTopmost("Text_GetCondition").text);
+            }
+        }
+
+        static void Key(KeyCode key)
+        {
+            Input.SimulateKeyDown(key);
+            PlayerLoop.Run(0.3f);
+        }
+
+        //on the TV, 天天 follows 朵朵 and 小明: the remote walks the follows and 朵朵's page, Escape leaves each
+        [Fact]
+        public void RemoteWalksFollowsAndAChildsPageOnTheTv()
+        {
+            using (Game game = new Game("dbtv"))
+            {
+                game.Click("Btn_Again");
+                game.Click("Btn_Account");
+                game.Type("Input_Tel", "13900000003");
+                game.Type("Input_Pwd", "333333");
+                game.Click("Btn_Login");
+                game.Click("Btn_Confirm");
+                PlayerLoop.Run(2);
+                MainUI main = game.Screen<MainUI>();
+                main.ShowFarme(main.contentPane.GetChild("Btn_GuanZhu"));
+                Key(KeyCode.Return);
+                PlayerLoop.RunUntil(() => game.Screen<MyGuanZhu>()?.raycom != null, 10);
+                MyGuanZhu follows = game.Screen<MyGuanZhu>();
+                List<string> reached = new List<string> { follows.raycom.name };
+                foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.DownArrow })
+                {
+                    Key(k);
+                    reached.Add(follows.raycom.name);
+                }
+                Assert.Equal("ZP0 ZP1 Btn_Fan Btn_Friend Btn_Return ZP0", string.Join(" ", reached));
+
+                Key(KeyCode.Return);
+                PlayerLoop.RunUntil(() => game.Screen<PlayerStateUI>()?.raycom != null, 10);
+                PlayerStateUI page = game.Screen<PlayerStateUI>();
+                Assert.EndsWith("朵朵", page.contentPane.GetChild("Text_AgeAndName").text);
+                Assert.Equal("ZP0", page.raycom.name);
+                Key(KeyCode.UpArrow);
+                Assert.Equal("Btn_GuanZhu", page.raycom.name);
+                //no WeChat on the TV: closing the pop-up hands the remote back to the page
+                Key(KeyCode.Return);
+                Assert.Equal("您的设备没有安装微信,不能使用此功能！", game.PopUp());
+                Key(KeyCode.Return);
+                Key(KeyCode.RightArrow);
+                Assert.Equal("Btn_Gift", page.raycom.name);
+
+                Key(KeyCode.Escape);
+                Assert.Null(game.Screen<PlayerStateUI>());
+                Assert.Equal("ZP0", follows.raycom.name);
+                Key(KeyCode.Escape);
+                Assert.Null(game.Screen<MyGuanZhu>());
+                Assert.Equal("Btn_GuanZhu", main.raycom.name);
+                Key(KeyCode.Return);
+                Assert.True(PlayerLoop.RunUntil(() => game.Screen<MyGuanZhu>() != null, 5));
+                Assert.Empty(PlayerLoop.Exceptions);
             }
         }
     }
