@@ -120,12 +120,16 @@ namespace dorronor
 
         }
         /// <summary>
-        /// UserHelpUI must already be on GlobalData.Instance. Destroying this screen without it
-        /// throws.
+        /// Control goes back to the screen that opened this one: the help course, or else MainUI.
         /// </summary>
         public override void OnDestroy()
         {
             base.OnDestroy();
+            if (GlobalData.Instance.GetComponent<UserHelpUI>() == null)
+            {
+                GlobalData.Instance.GetComponent<MainUI>().ShowAllFarme();
+                return;
+            }
             GlobalData.Instance.GetComponent<UserHelpUI>().ShowCourse();
             GlobalData.Instance.GetComponent<UserHelpUI>().ShowAllFarme();
         }

@@ -262,6 +262,7 @@ namespace Tests
                 game.Click("Btn_Exit");
                 Assert.Null(game.Screen<XiaoGuoJiaBei>());
                 Assert.NotNull(game.WaitFor("Btn_Help"));
+                Assert.Empty(PlayerLoop.Exceptions);
             }
         }
 
