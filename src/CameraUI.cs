@@ -380,6 +380,11 @@ namespace dorronor
         public override void OnDestroy()
         {
             base.OnDestroy();
+            // The canvas buttons outlive this screen; the next CameraUI adds its own listeners.
+            Btn_Photo.onClick.RemoveAllListeners();
+            Btn_Change.onClick.RemoveAllListeners();
+            Btn_Camera.onClick.RemoveAllListeners();
+            Btn_Close.onClick.RemoveAllListeners();
         }
     }
 }

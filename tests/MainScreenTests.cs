@@ -382,6 +382,17 @@ namespace Tests
                     Assert.Null(game.Screen<CameraUI>());
                     Assert.Null(game.Screen<PhotoUp>());
                     Assert.False(GlobalData.Instance.CameraCanvas.activeSelf);
+                    //a second photo in the same run opens one PhotoUp, leaves none behind and becomes the head
+                    TakePhoto(game);
+                    Assert.Single(GlobalData.Instance.GetComponents<PhotoUp>());
+                    game.Click("Btn_Upload");
+                    game.Click("Btn_Yes");
+                    lock (game.Server.Gate)
+                    {
+                        face = game.Server.Users[1001].Face;
+                    }
+                    Assert.True(PlayerLoop.RunUntil(() => head.texture.nativeTexture.name == Path.GetFileNameWithoutExtension(face), 10));
+                    Assert.Null(game.Screen<PhotoUp>());
                 }
             });
         }

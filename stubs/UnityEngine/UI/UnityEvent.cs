@@ -14,6 +14,11 @@ namespace UnityEngine.Events
             m_listeners.Add(call);
         }
 
+        public void RemoveAllListeners()
+        {
+            m_listeners.Clear();
+        }
+
         /// <summary>按加入顺序调用所有监听者</summary>
         public void Invoke()
         {
