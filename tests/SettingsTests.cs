@@ -124,7 +124,8 @@ namespace Tests
             }
         }
 
-        //the library of map 2 opens ZiKu2; its skip setting lists the same groups and returns to it
+        //the library of map 2 opens ZiKu2; its skip setting lists the same groups, with their six characters
+        //(the data file has characters for the first days only), skips one and returns to it
         [Fact]
         public void SkipSettingFromSecondMapLibrary()
         {
@@ -139,6 +140,16 @@ namespace Tests
                 PlayerLoop.Run(1);
                 GList groups = game.Screen<TiaoZiSetting>().contentPane.GetChild("List_LineZi").asList;
                 Assert.Equal("第91组", groups.GetChildAt(0).asCom.GetChild("Text_Group").text);
+                GList zi = groups.GetChildAt(0).asCom.GetChild("List_Zi").asList;
+                Assert.Equal(6, Enumerable.Range(0, 6).Select(i => zi.GetChildAt(i).asCom.GetChild("Text_Zi").text).Where(z => z.Length == 1).Distinct().Count());
+                string id = zi.GetChildAt(1).name;
+                game.Click(id);
+                PlayerLoop.Run(1);
+                Assert.Equal(Color.blue, game.WaitFor(id).asCom.GetChild("Text_Zi").asTextField.color);
+                lock (game.Server.Gate)
+                {
+                    Assert.Equal(new[] { int.Parse(id.Substring(2)) }, game.Server.Users[1001].TiaoZi);
+                }
                 game.Click("Btn_Return");
                 PlayerLoop.Run(1);
                 Assert.NotNull(game.Screen<ZiKu2>());

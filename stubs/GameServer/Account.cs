@@ -27,6 +27,7 @@ namespace GameServer
             lock (Gate)
             {
                 Data = JsonNode.Parse(File.ReadAllText(DataPath), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).AsObject();
+                FillDayGroups();
                 Users.Clear();
                 Works.Clear();
                 Messages.Clear();

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -45,6 +46,50 @@ namespace GameServer
         string ZuOfWord(int wordId)
         {
             return (Data["groups"] as JsonObject)?.FirstOrDefault(g => S(g.Value, "WordId").Split('|').Contains(wordId.ToString())).Key;
+        }
+
+        /// <summary>
+        /// 数据文件只给了开头几天的字：列出的每个组（第 1–360 天）缺的 Word/WordId、XWord/XWordId 用 GB2312 一级字
+        /// （3755 个常用字，码表按拼音排）补成六个字，同一种顺序里不重字：Word 按码表逐区取，XWord 按位取（各区的同一位）。
+        /// 一个字在整个数据里只有一个 Id：数据里有的沿用，没有的从数据里最大的 Id 往后编
+        /// </summary>
+        void FillDayGroups()
+        {
+            JsonObject groups = Data["groups"].AsObject();
+            Dictionary<string, int> ids = new Dictionary<string, int>();
+            IEnumerable<JsonNode> units = (Data["units"] as JsonObject)?.SelectMany(s => s.Value.AsArray()) ?? new JsonArray();
+            IEnumerable<(string, string)> pairs = groups.SelectMany(g => g.Value.AsObject().Where(p => g.Value[p.Key + "Id"] != null).Select(p => (S(g.Value, p.Key), S(g.Value, p.Key + "Id"))))
+                .Concat(units.Select(u => (S(u, "ZiName"), S(u, "ZiId"))));
+            foreach ((string zi, string id) in pairs)
+            {
+                string[] z = zi.Split('|'), n = id.Split('|');
+                for (int i = 0; i < Math.Min(z.Length, n.Length); i++) if (int.TryParse(n[i], out int k)) ids.TryAdd(z[i], k);
+            }
+            int next = ids.Values.DefaultIfEmpty(0).Max() + 1;
+            // 一级字：0xB0–0xD7 区的 0xA1–0xFE 位，0xD7 区到 0xF9 为止
+            Encoding gb2312 = CodePagesEncodingProvider.Instance.GetEncoding(936);
+            Func<int, int, string> zi1 = (qu, wei) => qu == 0xD7 && wei > 0xF9 ? null : gb2312.GetString(new[] { (byte)qu, (byte)wei });
+            List<string> byQu = Enumerable.Range(0xB0, 40).SelectMany(qu => Enumerable.Range(0xA1, 94).Select(wei => zi1(qu, wei))).Where(z => z != null).ToList();
+            List<string> byWei = Enumerable.Range(0xA1, 94).SelectMany(wei => Enumerable.Range(0xB0, 40).Select(qu => zi1(qu, wei))).Where(z => z != null).ToList();
+            List<JsonObject> days = new List<JsonObject>();
+            for (int day = 1; day <= 360; day++)
+            {
+                string zuid = DayToZuId(day).ToString();
+                if (groups[zuid] == null) groups[zuid] = new JsonObject();
+                days.Add(groups[zuid].AsObject());
+            }
+            foreach ((string word, List<string> pool) in new[] { ("Word", byQu), ("XWord", byWei) })
+            {
+                HashSet<string> used = new HashSet<string>(days.SelectMany(g => S(g, word).Split('|')));
+                IEnumerator<string> free = pool.Where(z => !used.Contains(z)).GetEnumerator();
+                foreach (JsonObject g in days.Where(g => g[word + "Id"] == null))
+                {
+                    List<string> six = new List<string>();
+                    while (six.Count < 6 && free.MoveNext()) six.Add(free.Current);
+                    g[word] = string.Join("|", six);
+                    g[word + "Id"] = string.Join("|", six.Select(z => ids.TryGetValue(z, out int k) ? k : ids[z] = next++));
+                }
+            }
         }
 
         List<int> Days()
@@ -96,6 +141,11 @@ namespace GameServer
             {
                 JsonObject d = GroupData(r.Int("ZuId"));
                 if (d == null) return Fail(1, "没有找到该组内容！");
+                // 课的内容只有开头几天：复习的三步逐字读的词、句、拼音，数据文件里没有的每个字给空值，配衬字为组里的字
+                int n = S(d, "WordId").Split('|').Length;
+                foreach ((string key, char sep) in new[] { ("Ciyu", '|'), ("Juzi", '$'), ("Zipingyinc", '$'), ("Zipingyint", '$') }) d[key] ??= new string(sep, n - 1);
+                d["Peichenzi"] ??= S(d, "Word");
+                d["PeichenziId"] ??= S(d, "WordId");
                 SkipTiaoZi(d, r.User.TiaoZi);
                 return Ok(d);
             });
