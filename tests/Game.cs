@@ -36,6 +36,7 @@ namespace Tests
             UIPackage.RemoveAllPackages();
             WebRequestDownloadItem.DownLoadStr.Clear();
             MyGLoader.AllClaer();
+            AudioManager.Clear_AudioEffectBDic();
             WebRequestDownloadItem.LearnSetupClear();
             string url = Server.StartOnFreePort();
             Environment.SetEnvironmentVariable("GAME_SERVER", url);
