@@ -5,6 +5,7 @@ using FairyGUI;
 using UnityEngine;
 using dorronor;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -133,24 +134,13 @@ namespace Tests
             }
         }
 
-        static void Key(KeyCode key)
-        {
-            Input.SimulateKeyDown(key);
-            PlayerLoop.Run(0.3f);
-        }
-
         //on the TV, 天天 follows 朵朵 and 小明: the remote walks the follows and 朵朵's page, Escape leaves each
         [Fact]
         public void RemoteWalksFollowsAndAChildsPageOnTheTv()
         {
             using (Game game = new Game("dbtv"))
             {
-                game.Click("Btn_Again");
-                game.Click("Btn_Account");
-                game.Type("Input_Tel", "13900000003");
-                game.Type("Input_Pwd", "333333");
-                game.Click("Btn_Login");
-                game.Click("Btn_Confirm");
+                game.SignInOnTv("13900000003", "333333");
                 PlayerLoop.Run(2);
                 MainUI main = game.Screen<MainUI>();
                 main.ShowFarme(main.contentPane.GetChild("Btn_GuanZhu"));

@@ -91,6 +91,24 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(MainShowsUser, 20), "MainUI did not show the user:\n" + Player.Program.Screen() + string.Join("\n", PlayerLoop.Exceptions));
         }
 
+        /// <summary>Signs in on the TV with the account's number and password (the account button, then the tip's confirm).</summary>
+        public void SignInOnTv(string tel, string password)
+        {
+            Click("Btn_Again");
+            Click("Btn_Account");
+            Type("Input_Tel", tel);
+            Type("Input_Pwd", password);
+            Click("Btn_Login");
+            Click("Btn_Confirm");
+        }
+
+        /// <summary>Presses a key of the TV remote and lets the game answer it.</summary>
+        public static void Key(KeyCode key)
+        {
+            Input.SimulateKeyDown(key);
+            PlayerLoop.Run(0.3f);
+        }
+
         static bool MainShowsUser()
         {
             GObject text = GObject.FindTopmost("Text_AgeAndName");

@@ -5,6 +5,7 @@ using FairyGUI;
 using UnityEngine;
 using dorronor;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -184,23 +185,12 @@ namespace Tests
             }
         }
 
-        static void Key(KeyCode key)
-        {
-            Input.SimulateKeyDown(key);
-            PlayerLoop.Run(0.3f);
-        }
-
         [Fact]
         public void RemoteKeysMoveTheFocusFramesOnTheTv()
         {
             using (Game game = new Game("dbtv"))
             {
-                game.Click("Btn_Again");
-                game.Click("Btn_Account");
-                game.Type("Input_Tel", "13900000004");
-                game.Type("Input_Pwd", "444444");
-                game.Click("Btn_Login");
-                game.Click("Btn_Confirm");
+                game.SignInOnTv("13900000004", "444444");
                 //主界面：方向键走遍登记的按钮，确定键打开复习
                 PlayerLoop.Run(2);
                 MainUI main = game.Screen<MainUI>();

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using dorronor;
 using Xunit;
+using static Tests.Game;
 using ZXing;
 using ZXing.QrCode;
 
@@ -56,12 +57,6 @@ namespace Tests
                 Thread.Sleep(5);
             }
             return done();
-        }
-
-        static void Key(KeyCode key)
-        {
-            Input.SimulateKeyDown(key);
-            PlayerLoop.Run(0.2f);
         }
 
         //主界面显示了名字和年龄
