@@ -56,11 +56,6 @@ namespace dorronor
             Btn_Next.onClick.Add(OnClick);
             Btn_Last.visible = false;
             Btn_Next.visible = false;
-            // totalPage is still 0 here because RefreshUI has not run yet, so Next stays hidden
-            // and the label first reads "1/0" until the refresh below.
-            if(totalPage > 1)
-            Btn_Next.visible = true;
-            Text_Page.text = CurrentPage + "/" + totalPage;
             contentPane.GetChild("Btn_Return").onClick.Add(OnClick);
             contentPane.GetChild("Btn_PingJia").onClick.Add(OnClick);
             contentPane.GetChild("Btn_LiuYan").onClick.Add(OnClick);
@@ -68,6 +63,9 @@ namespace dorronor
             contentPane.GetChild("Btn_LiuYan").visible = false;
             List_Work = contentPane.GetChild("List_Work").asList; 
             RefreshUI();
+            if(totalPage > 1)
+            Btn_Next.visible = true;
+            Text_Page.text = CurrentPage + "/" + totalPage;
         }
          void RefreshUI()
         {

@@ -62,13 +62,6 @@ namespace dorronor
             Btn_Last.visible = false;
             Btn_Next.visible = false;
 
-            if (totalPage > 1)
-            {
-                Btn_Next.visible = true;
-            }
-
-            Text_Page.text = CurrentPage + "/" + totalPage;
-
             contentPane.GetChild("Btn_Return").onClick.Add(OnClick);
             contentPane.GetChild("Btn_PingJia").onClick.Add(OnClick);
             contentPane.GetChild("Btn_LiuYan").onClick.Add(OnClick);
@@ -79,6 +72,13 @@ namespace dorronor
             List_Work = contentPane.GetChild("List_Work").asList;
 
             RefreshUI();
+
+            if (totalPage > 1)
+            {
+                Btn_Next.visible = true;
+            }
+
+            Text_Page.text = CurrentPage + "/" + totalPage;
         }
         void RefreshUI()
         {

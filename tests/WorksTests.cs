@@ -133,6 +133,33 @@ namespace Tests
             }
         }
 
+        // 朵朵's two recitation works and eleven more make two pages; the label counts them from the first response
+        [Fact]
+        public void OwnRecitationWorksCountTheirPages()
+        {
+            using (Game game = new Game())
+            {
+                lock (game.Server.Gate)
+                {
+                    for (int i = 0; i < 11; i++)
+                    {
+                        game.Server.Works.Add(new GameServer.Work { Id = 9000 + i, UserId = 2001, ZuId = 631, Type = 5, biaoti = "上卷·一东", AddTime = System.DateTime.Now.AddDays(-30) });
+                    }
+                }
+                game.SignIn("13900000001", "111111");
+                CloseAchievements(game);
+                game.Click("Btn_SLQM");
+                game.Click("Btn_MyWork");
+                Assert.Equal("13", game.WaitFor("Text_ZPCount").text);
+                Assert.Equal("1/2", GObject.FindTopmost("Text_Page").text);
+                game.Click("Btn_Next");
+                Assert.Equal("2/2", GObject.FindTopmost("Text_Page").text);
+                Assert.False(game.Screen<MYSLQMWork>().contentPane.GetChild("Btn_Next").visible);
+                game.Click("Btn_Last");
+                Assert.Equal("1/2", GObject.FindTopmost("Text_Page").text);
+            }
+        }
+
         [Fact]
         public void AnotherChildsWorkTakesAMessageAndFlowers()
         {
