@@ -30,6 +30,9 @@ namespace Tests
             {
                 game.SignIn();
                 game.Click("Btn_LeYuan");
+                // the row's cover is read from StreamingAssets/tangshi/pic
+                GLoader cover = game.WaitFor("ZP711").asCom.GetChild("Loader_Img").asLoader;
+                Assert.True(PlayerLoop.RunUntil(() => cover.texture != null, 5));
                 game.Click("ZP711");
                 game.WaitFor("List_Shi");
                 ErGeUI erge = game.Screen<ErGeUI>();
