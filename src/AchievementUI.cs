@@ -177,7 +177,7 @@ public class AchievementUI : FGUI
                     List_Achieve.ScrollToView (num, true);
                     RemoveAllFarme ();
                     for (int i = 0; i < List_Achieve.numChildren; i++) {
-                        AddFarme (List_Achieve.GetChildAt (i), true, 0f, -List_Achieve.scrollPane.posY);
+                        AddFarme (List_Achieve.GetChildAt (i), true, -30f, -List_Achieve.scrollPane.posY - 40f);
                     }
                     AddFarme (contentPane.GetChild ("Btn_Return"), false, 0f, -90f);
                     ShowFarme (List_Achieve.GetChildAt (num).asCom);
