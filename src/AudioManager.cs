@@ -267,6 +267,7 @@ public class AudioManager : MonoBehaviour
         {
             // Fires once the clip length plus the extra delay has passed. Example: a 3.5 s clip
             // with time 1 calls back after 4.5 s. Pausing B does not move this time.
+            CancelInvoke("EffectBPlayDoneAction2");
             Invoke("EffectBPlayDoneAction2",
                 _AudioSource_AudioEffectB.clip.length + DealyTime);
         }
