@@ -148,6 +148,11 @@ namespace dorronor
             Btn_Close.onClick.AddListener(() =>
             {
    
+                if (currentWebCam != null)
+                {
+                    currentWebCam.Stop();
+                    currentWebCam = null;
+                }
                 GlobalData.Instance.CameraCanvas.SetActive(false);
                 GRoot.inst.touchable = true;
                 Dispose(false);
@@ -331,6 +336,8 @@ namespace dorronor
                 {
                     // 800x800 at 60 fps is only a request; the device picks its nearest supported
                     // mode.
+                    if (currentWebCam != null)
+                        currentWebCam.Stop();
                     currentWebCam = new WebCamTexture(WebCamTexture.devices[0].name, 800, 800, 60);
                     rawImage.texture = currentWebCam;
                     currentWebCam.Play();
@@ -366,6 +373,8 @@ namespace dorronor
             if (Application.HasUserAuthorization(UserAuthorization.WebCam) && WebCamTexture.devices.Length != 0)
             {
                 // The front camera is taken as device index 1.
+                if (currentWebCam != null)
+                    currentWebCam.Stop();
                 currentWebCam = new WebCamTexture(WebCamTexture.devices[1].name, 800, 800, 60);
                 rawImage.texture = currentWebCam;
                 currentWebCam.Play();
