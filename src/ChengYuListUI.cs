@@ -117,17 +117,17 @@ namespace dorronor
 			{
 				return;
 			}
-			// Requires at least three children in view, since children 0 to 2 are used.
-			this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 0f, 0f);
+			// Children 0 to 2 are used when present; with fewer, focus goes to the last child.
+			this.AddFarme(this.TVFocusItem(), false, 0f, 0f);
 			this.RightDownAction = delegate()
 			{
 				if (this.raycom.parent == this.List_ChengYu)
 				{
 					this.List_ChengYu.scrollPane.ScrollRight();
 					this.RemoveAllFarme();
-					this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 1000f, 0f);
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = false;
-					this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = true;
+					this.AddFarme(this.TVFocusItem(), false, 1000f, 0f);
+					this.SetKuang(1, false);
+					this.SetKuang(2, true);
 				}
 			};
 			this.LeftDownAction = delegate()
@@ -136,9 +136,9 @@ namespace dorronor
 				{
 					this.List_ChengYu.scrollPane.ScrollLeft();
 					this.RemoveAllFarme();
-					this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 1000f, 0f);
-					this.List_ChengYu.GetChildAt(0).asCom.GetChild("Kuang").visible = true;
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = false;
+					this.AddFarme(this.TVFocusItem(), false, 1000f, 0f);
+					this.SetKuang(0, true);
+					this.SetKuang(1, false);
 				}
 			};
 			this.UpDownAction = delegate()
@@ -146,8 +146,8 @@ namespace dorronor
 				if (this.raycom.parent == this.List_ChengYu)
 				{
 					this.RemoveAllFarme();
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = false;
-					this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = false;
+					this.SetKuang(1, false);
+					this.SetKuang(2, false);
 					this.AddFarme(this.contentPane.GetChild("Btn_Return"), false, 0f, 0f);
 				}
 			};
@@ -156,15 +156,28 @@ namespace dorronor
 				if (this.raycom.parent != this.List_ChengYu)
 				{
 					this.RemoveAllFarme();
-					this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 0f, 0f);
-					this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = false;
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = true;
+					this.AddFarme(this.TVFocusItem(), false, 0f, 0f);
+					this.SetKuang(2, false);
+					this.SetKuang(Math.Min(1, this.List_ChengYu.numChildren - 1), true);
 				}
 			};
 			this.frame.alpha = 0f;
-			this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = true;
-			this.List_ChengYu.GetChildAt(0).asCom.GetChild("Kuang").visible = false;
-			this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = false;
+			this.SetKuang(0, false);
+			this.SetKuang(2, false);
+			this.SetKuang(Math.Min(1, this.List_ChengYu.numChildren - 1), true);
+		}
+
+		private GObject TVFocusItem()
+		{
+			return this.List_ChengYu.GetChildAt(Math.Min(1, this.List_ChengYu.numChildren - 1));
+		}
+
+		private void SetKuang(int index, bool visible)
+		{
+			if (index >= 0 && index < this.List_ChengYu.numChildren)
+			{
+				this.List_ChengYu.GetChildAt(index).asCom.GetChild("Kuang").visible = visible;
+			}
 		}
 
 		private void doSpecialEffect(EventContext e)
