@@ -199,7 +199,16 @@ namespace dorronor
             {
                 // Scrolls one page forward. The onScrollEnd handler then updates step and plays
                 // that page's narration, which continues the chain.
-                List_Story.ScrollToView(List_Story.GetFirstChildInView() + 1, true);
+                int next = List_Story.GetFirstChildInView() + 1;
+                if (next < List_Story.numChildren)
+                {
+                    List_Story.ScrollToView(next, true);
+                }
+                else
+                {
+                    // The next page is still downloading, so the turn is retried after the same delay.
+                    Invoke("TurnPage", 1.5f);
+                }
             }
         }
         #endregion
@@ -251,7 +260,7 @@ namespace dorronor
             GlobalData.Instance.StopAllCoroutines();
             SZPublicLoader.StopAllPublicLoad();
             // Releases each page's loader texture before the list is destroyed with the pane.
-            for (int i = 0; i < List_Story.numChildren; i++)
+            for (int i = 0; List_Story != null && i < List_Story.numChildren; i++)
             {
                 List_Story.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.Dispose();
             }
