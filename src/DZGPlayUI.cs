@@ -306,15 +306,16 @@ namespace dorronor
             {
                 // Scrolling triggers onScrollEnd, which updates step and plays the next clip, so
                 // paging continues page after page.
-                List_Story.ScrollToView(List_Story.GetFirstChildInView() + 1, true);
-                loadnum = -2;
-                if (step > 2)
+                int next = List_Story.GetFirstChildInView() + 1;
+                if (next < List_Story.numChildren)
                 {
-                    loader.GetTextureData("dzgImg" + currentnum + "_" + (step - 2), true);
-                    List_Story.GetChildAt(step - 3).asCom.GetChild("Loader_Story").asLoader.texture.Dispose();
+                    List_Story.ScrollToView(next, true);
                 }
-                imgCount = 0;
-                LoadImg();
+                else
+                {
+                    // The next page is still downloading, so the turn is retried after the same delay.
+                    Invoke("TurnPage", 1.5f);
+                }
 
                 Text_Page.text = step + "/" + maxcount;
             }
