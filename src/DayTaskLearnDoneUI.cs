@@ -53,8 +53,8 @@ namespace dorronor
             List_Zi3 = contentPane.GetChild("List_Zi3").asList;
             List_Zi4 = contentPane.GetChild("List_Zi4").asList;
 
-            // List_Zi4 is not cleared or filled. Its six cells come from the package, and the
-            // group4 branch only writes into them, so it assumes exactly six children.
+            // List_Zi4 is not cleared here. Its six cells come from the package, and the group4
+            // placeholder branch only writes into them, so it assumes exactly six children.
             List_Zi1.RemoveChildrenToPool();
             List_Zi2.RemoveChildrenToPool();
             List_Zi3.RemoveChildrenToPool();
@@ -205,10 +205,11 @@ namespace dorronor
                 {
                     if (jd["Data"]["group4"] != null)
                     {
-                        // Group 4 always writes six cells. If the group has fewer than six
-                        // entries, the Split index goes out of range.
-                        for (int j = 0; j < 6; j++)
+                        // Group 4 rebuilds its row, sized by the number of entries in Word.
+                        List_Zi4.RemoveChildrenToPool();
+                        for (int j = 0; j < jd["Data"]["group4"]["Word"].ValueAsString().Split('|').Length; j++)
                         {
+                            List_Zi4.AddItemFromPool();
                             if (GlobalData.ISTangShi)
                             {
                                 List_Zi4.GetChildAt(j).asCom.GetChild("n1").asTextField.text = jd["Data"]["group4"]["Word"].ValueAsString().Split('|')[j];
