@@ -44,7 +44,7 @@ namespace dorronor
                 {
                     AddGuiResByStream(loader.GetAssetBundle(GlobalData.WebServer + "diziguilistui.unity3d"));
                     loader.StartLoad(ShowUI, () => { Dispose(true); });
-                });
+                }, () => { Dispose(true); });
             }
             else
             {
