@@ -122,6 +122,14 @@ namespace dorronor
             {
                 loader.AddList(LoadFileType.Audio, GlobalData.Zi(int.Parse(ziIdArray[i]), 1), "ZI" + ziIdArray[i], false, "", "");
             }
+            string[] peichenIdArray = GlobalData.LearnJson["Data"]["PeichenziId"].ValueAsString().Split('|');
+            for (int i = 0; i < peichenIdArray.Length; i++)
+            {
+                if (Array.IndexOf(ziIdArray, peichenIdArray[i]) < 0 && Array.IndexOf(peichenIdArray, peichenIdArray[i]) == i)
+                {
+                    loader.AddList(LoadFileType.Audio, GlobalData.Zi(int.Parse(peichenIdArray[i]), 1), "ZI" + peichenIdArray[i], false, "", "");
+                }
+            }
             foreach (var item in m_RightMP3)
             {
                 loader.AddList(LoadFileType.Audio, gameSound + item, item, false, "", "");
