@@ -197,8 +197,8 @@ namespace dorronor
                 // from the names used for data items.
                 obj.asCom.GetChild("Loader_ShiBg").asLoader.url = "";
                 obj.asCom.GetChild("Text_ShiName").asTextField.text = "Null";
-                // The ZuId is read at an index not below the data count.
-                obj.asCom.name = "LW" + jd["Data"].ValueAsArray()[index]["ZuId"];
+                // Items past the data count carry no ZuId.
+                obj.asCom.name = "Null";
             }
             // On TV devices every rendered item rebuilds the frames, so the highlight follows
             // recycled children at positions 0 to 2.
