@@ -58,9 +58,10 @@ namespace dorronor
             audioSource.clip = null;
             if (IsWeb)
             {
-                // The web build queues only the full recording; other builds also queue the title
-                // clip. FollowDu reads "TSBT" + zuid + "_bt", so follow-along expects that clip.
+                // Every build queues the full recording and the title clip. FollowDu reads
+                // "TSBT" + zuid + "_bt", so follow-along expects that clip.
                 loader.AddList(LoadFileType.Audio, GlobalData.LibRemote + "tangshi/mp3/" + zuid + ".mp3", "TSAll" + zuid);
+                loader.AddList(LoadFileType.Audio, GlobalData.LibRemote + "tangshi/mp3/" + zuid + "_bt.mp3", "TSBT" + zuid + "_bt");
             }
             else
             {
@@ -356,10 +357,10 @@ namespace dorronor
                 AudioManager.AddAudioEffectBAudio(loader.GetAudio("TSJu" + zuid + "_" + (i + 1)), dealyTime, () =>
                 {
                     ShiScrollNum++;
-                    // This key has no "_" separator, unlike the keys loaded in Start. The value is
+                    // This key uses the "_" separator, like the keys loaded in Start. The value is
                     // assigned after that line's clip is queued, so the delay passed for the next
                     // line is the value set in the previous callback.
-                    dealyTime = loader.GetAudio("TSJu" + zuid + (ShiScrollNum + 1)).length + 1;
+                    dealyTime = loader.GetAudio("TSJu" + zuid + "_" + (ShiScrollNum + 1)).length + 1;
                     if (ShiScrollNum == 0)
                     {
                         for (var j = 0; j < List_Title.numChildren; j++)
