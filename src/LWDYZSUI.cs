@@ -59,7 +59,7 @@ namespace dorronor
         private void SetIntroduceHeight()
         {
             // Matches the item height to the text so the list can scroll the whole text. It runs
-            // only once, for the text set in ShowUI, so later tab switches keep this height.
+            // after the text set in ShowUI and after each tab switch.
             contentPane.GetChild("List_Introduce").asList.GetChildAt(0).asCom.height = Text_Introduce.height;
         }
         public void ShowYiWen()
@@ -106,6 +106,7 @@ namespace dorronor
                     selectedBtn.touchable = false;
 
                     Text_Introduce.text = jd["Data"]["zhushi"].ValueAsString();
+                    Invoke("SetIntroduceHeight", 0.2f);
                     break;
                 }
 
@@ -123,6 +124,7 @@ namespace dorronor
                     selectedBtn.touchable = false;
 
                     Text_Introduce.text = jd["Data"]["yiwen"].ValueAsString();
+                    Invoke("SetIntroduceHeight", 0.2f);
                     break;
                 }
             }
