@@ -137,7 +137,7 @@ namespace dorronor
         private void SetZi()
         {
             // When advancing in order, only the previous button needs deselecting. OnClick
-            // deselects the current button itself before jumping.
+            // deselects every button itself before jumping.
             if (currentZiNum > 0)
                 List_Com.GetChildAt(currentZiNum - 1).asCom.GetChildAt(0).asButton.selected = false;
             List_Com.GetChildAt(currentZiNum).asCom.GetChildAt(0).asButton.selected = true;
@@ -206,7 +206,9 @@ namespace dorronor
             {
                 // Keeps only the digits (and dots) of the name, so "Btn_Zi12" parses to 12.
                 int num = int.Parse(Regex.Replace(name, "[^0-9.]+", ""));
-                List_Com.GetChildAt(currentZiNum).asCom.GetChildAt(0).asButton.selected = false;
+                CancelInvoke("SetZi");
+                for (int i = 0; i < List_Com.numChildren; i++)
+                    List_Com.GetChildAt(i).asCom.GetChildAt(0).asButton.selected = false;
                 currentZiNum = num - 1;
                 isClick = true;
                 SetZi();
