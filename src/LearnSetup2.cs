@@ -265,7 +265,7 @@ namespace dorronor
                 // Finds where the target character's text sits in the shuffled candidate text so
                 // its label can lead newword in the same order as ListZi; temp keeps that index so
                 // the label is not added twice.
-                for (int i = 0; i < randomword.Split('|').Length; i++)
+                for (int i = 0; i < randyword.Split('|').Length; i++)
                 {
                     temp++;
                     if (randyword.Split('|')[i] == randomword.Split('|')[currentZiNum])
