@@ -194,6 +194,7 @@ namespace dorronor
             }
             AddFarme(Btn_Last);
             AddFarme(Btn_Next);
+            AddFarme(Btn_MyWork);
             AddFarme(contentPane.GetChild("Btn_TongYao"));
             AddFarme(contentPane.GetChild("Btn_RaoKouLing"));
             AddFarme(contentPane.GetChild("Btn_ErGe"));
