@@ -64,7 +64,7 @@ namespace dorronor
             Btn_Last.onClick.Add(OnClick);
             Btn_Next.onClick.Add(OnClick);
             // Start is always page 1, so Last begins hidden. Init only manages Next; Last is
-            // changed only by the page buttons.
+            // changed only by the page and tab buttons.
             Btn_Last.visible = false;
             List_Works = contentPane.GetChild("List_Works").asList;
             // The count is not part of this text; it reads after Text_ZPCount.
@@ -224,8 +224,8 @@ namespace dorronor
                     Dispose(false);
                     break;
 
-                // Switching tabs keeps CurrentPage, so the new type is fetched at the page already
-                // shown.
+                // Switching tabs returns to page 1, so the new type is fetched from its first
+                // page.
                 case "Btn_PaiHang":
                     PlayClickSound();
                     if (SelectBtn != null)
@@ -237,6 +237,8 @@ namespace dorronor
                     SelectBtn.selected = true;
                     SelectBtn.touchable = false;
                     currentType = 0;
+                    CurrentPage = 1;
+                    Btn_Last.visible = false;
                     introduceText = "位同学上传了《" + BTName + "》，加油！";
                     XmlCommand.GetZuWorks(CurrentPage, zuid, currentType, loader);
                     loader.StartLoad(Init, () => { Dispose(false); });
@@ -252,6 +254,8 @@ namespace dorronor
                     SelectBtn.selected = true;
                     SelectBtn.touchable = false;
                     currentType = 1;
+                    CurrentPage = 1;
+                    Btn_Last.visible = false;
                     introduceText = "位同学上传了《" + BTName + "》，加油！";
                     XmlCommand.GetZuWorks(CurrentPage, zuid, currentType, loader);
                     loader.StartLoad(Init, () => { Dispose(false); });
@@ -267,6 +271,8 @@ namespace dorronor
                     SelectBtn.selected = true;
                     SelectBtn.touchable = false;
                     currentType = 2;
+                    CurrentPage = 1;
+                    Btn_Last.visible = false;
                     // The featured tab changes the wording to the "rated as a featured reading"
                     // message.
                     introduceText = "位同学的《" + BTName + "》被评为领读作品！";
