@@ -75,7 +75,7 @@ namespace dorronor
             Btn_Last.onClick.Add(OnClick);
             Btn_Next.onClick.Add(OnClick);
             // On page 1 there is nothing before, so the back button starts hidden; later
-            // visibility is managed by the page handlers, not by Init.
+            // visibility is managed by the page and tab handlers, not by Init.
             Btn_Last.visible = false;
 
             List_Works = contentPane.GetChild("List_Works").asList;
@@ -97,11 +97,14 @@ namespace dorronor
                 totalPage = 1;
             }
             Text_ZPCount.text = jd["Data"]["total"].ValueAsInt().ToString();
-            // Only hides the next button; it is made visible again by the back handler, so Init
-            // alone never re-shows it.
+            // Shows the next button only while later pages remain.
             if (CurrentPage >= totalPage)
             {
                 Btn_Next.visible = false;
+            }
+            else
+            {
+                Btn_Next.visible = true;
             }
             Text_Page.text = CurrentPage + "/" + totalPage;
             List_Works.RemoveChildrenToPool();
@@ -255,8 +258,9 @@ namespace dorronor
                     SelectBtn = e.sender as GButton;
                     SelectBtn.selected = true;
                     SelectBtn.touchable = false;
-                    // Switching tab keeps CurrentPage, so the new tab is asked for the same page
-                    // number.
+                    // Switching tab starts the new tab from its first page.
+                    CurrentPage = 1;
+                    Btn_Last.visible = false;
                     currentType = 0;
                     introduceText = "位同学上传了《" + BTName + "》，加油！";
                     XmlCommand.GetZuWorks(CurrentPage, zuid, currentType, loader);
@@ -272,6 +276,8 @@ namespace dorronor
                     SelectBtn = e.sender as GButton;
                     SelectBtn.selected = true;
                     SelectBtn.touchable = false;
+                    CurrentPage = 1;
+                    Btn_Last.visible = false;
                     currentType = 1;
                     introduceText = "位同学上传了《" + BTName + "》，加油！";
                     XmlCommand.GetZuWorks(CurrentPage, zuid, currentType, loader);
@@ -287,6 +293,8 @@ namespace dorronor
                     SelectBtn = e.sender as GButton;
                     SelectBtn.selected = true;
                     SelectBtn.touchable = false;
+                    CurrentPage = 1;
+                    Btn_Last.visible = false;
                     currentType = 2;
                     introduceText = "位同学的《" + BTName + "》被评为领读作品！";
                     XmlCommand.GetZuWorks(CurrentPage, zuid, currentType, loader);
