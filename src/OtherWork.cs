@@ -899,6 +899,7 @@ namespace dorronor
                         BuildWeiXin.Dispose();
                     }
                     GlobalData.isBuildWeiXin = true;
+                    Btn_GuanZhu.selected = !Btn_GuanZhu.selected;
                     GuanZhuClick();
                 }
                 else {
