@@ -840,6 +840,7 @@ namespace dorronor
                     BuildWeiXin.Dispose();
                         }
                     GlobalData.isBuildWeiXin = true;
+                    Btn_GuanZhu.selected = !isguanzhu;
                     GuanZhuClick();
                 }
                 else
