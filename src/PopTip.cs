@@ -6,8 +6,8 @@ using System;
 namespace dorronor
 {
     /// <summary>
-    /// Modal pop-up with one or two buttons and an optional countdown that confirms when it reaches
-    /// zero.
+    /// Modal pop-up with one or two buttons and an optional countdown that ends it when it reaches
+    /// zero (Yes, or No on a close-only pop-up).
     /// </summary>
     public class PopTip : FGUI
     {
@@ -124,11 +124,14 @@ namespace dorronor
             }
             timer--;
             contentPane.GetChild("timetext").asTextField.text = timer.ToString();
-            // When the countdown ends it acts like Yes even for a pop-up that has only a No
-            // button, and it runs yeFun, which is null in that case.
+            // When the countdown ends it acts like Yes, or like No for a pop-up that has only a
+            // No button.
             if (timer <= 0)
             {
-                YesExe();
+                if (contentPane.GetChild("Btn_Yes") == null)
+                    NoExe();
+                else
+                    YesExe();
             }
         }
 
