@@ -428,7 +428,10 @@ namespace dorronor
 				PlayClickSound();
 
 
-				XmlCommand.GetZuWordInfo(i, loader);
+				if (MainUI.currentMapID > 4)
+				{
+					XmlCommand.GetZuWordInfo(i, loader);
+				}
 				loader.StartLoad(() =>
 				{
 						GRoot.inst.touchable = true;
