@@ -749,7 +749,7 @@ namespace dorronor
                          {
                              Com_Result1.visible = false;
                              Resert();
-                             AddTVFarme();
+                             if (IsTv) StartCoroutine(AddTVFarme());
                          });
                      });
                      Com_Result1.GetChild("Btn_Exit").onClick.Add(() =>
@@ -814,7 +814,7 @@ namespace dorronor
                          {
                              Com_Result2.visible = false;
                              Resert();
-                             AddTVFarme();
+                             if (IsTv) StartCoroutine(AddTVFarme());
                          });
                      });
                      Com_Result2.GetChild("Btn_Exit").onClick.Add(() =>
