@@ -117,8 +117,12 @@ namespace dorronor
                         {
                             name = name + "|" + wordid[j];
                         }
-                        zi.GetChild("Text_AddTime1").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["AddTime"].ValueAsString().Split('|')[j].Split(' ')[0];
-                        zi.GetChild("Text_AddTime2").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["AddTime"].ValueAsString().Split('|')[j].Split(' ')[1];
+                        try
+                        {
+                            zi.GetChild("Text_AddTime1").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["AddTime"].ValueAsString().Split('|')[j].Split(' ')[0];
+                            zi.GetChild("Text_AddTime2").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["AddTime"].ValueAsString().Split('|')[j].Split(' ')[1];
+                        }
+                        catch { }
                     }
                     com.GetChild("Btn_Clear").onClick.Add(OnClick);
                     com.GetChild("Btn_Clear").name = name;
