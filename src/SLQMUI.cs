@@ -36,11 +36,12 @@ namespace dorronor
             audioSource.clip = null;
            
             // Keys given here ("TSAll", "TSBT", "TSJu") must match the keys read back in LingDu
-            // and FollowDu. The web build queues only the full recital and per-line clips, not the
-            // title clip.
+            // and FollowDu. Every build queues the full recital, the title clip and the per-line
+            // clips.
             if (IsWeb)
             {
                 loader.AddList(LoadFileType.Audio, GlobalData.LibRemote + "tangshi/mp3/" + zuid + ".mp3", "TSAll" + zuid, false);
+                loader.AddList(LoadFileType.Audio, GlobalData.LibRemote + "tangshi/mp3/" + zuid + "_bt.mp3", "TSBT" + zuid + "_bt", false);
             }
             else
             {
