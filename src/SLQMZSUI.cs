@@ -95,6 +95,7 @@ namespace dorronor
                     ShowFarme(Btn_ZhuShi);
                     selectedBtn.touchable = false;
                     Text_Introduce.text = jd["Data"]["zhushi"].ValueAsString();
+                    Invoke("SetIntroduceHeight", 0.2f);
                     break;
                 case "Btn_YiWen":
                     PlayClickSound();
@@ -107,6 +108,7 @@ namespace dorronor
                     ShowFarme(Btn_YiWen);
                     selectedBtn.touchable = false;
                     Text_Introduce.text = jd["Data"]["yiwen"].ValueAsString();
+                    Invoke("SetIntroduceHeight", 0.2f);
                     break;
 
             }
