@@ -260,6 +260,7 @@ namespace SZ
                 contentPane.GetChild("Btn_TimeSwitch2").asButton.selected = true;
                 contentPane.GetChild("Btn_TimeSwitch2").asButton.touchable = false;
                 contentPane.GetChild("Btn_TimeSwitch1").asButton.selected = false;
+                contentPane.GetChild("Btn_TimeSwitch3").asButton.selected = false;
             }
             else
             {
