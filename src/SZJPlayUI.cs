@@ -334,8 +334,8 @@ namespace dorronor
 
 
         /// <summary>
-        /// Auto turn only runs when the reader has not gone back. It does the same release and
-        /// window reload as a forward swipe.
+        /// Auto turn only runs when the reader has not gone back. It only scrolls; onScrollEnd
+        /// then does the release and window reload, as for a forward swipe.
         /// </summary>
         void TurnPage()
         {
@@ -343,16 +343,17 @@ namespace dorronor
             {
                 // The scroll is animated; onScrollEnd then updates step and plays the next page's
                 // audio.
-                List_Story.ScrollToView(List_Story.GetFirstChildInView() + 1, true);
-                
-                loadnum = -2;
-                if (step > 2)
+                int next = List_Story.GetFirstChildInView() + 1;
+                if (next < List_Story.numChildren)
                 {
-                    loader.GetTextureData("szjImg" + currentnum + "_" + (step - 2), true);
-                    List_Story.GetChildAt(step - 3).asCom.GetChild("Loader_Story").asLoader.texture.Dispose();
+                    List_Story.ScrollToView(next, true);
                 }
-                imgCount = 0;
-                LoadImg();
+                else
+                {
+                    // The next page is still downloading, so the turn is retried after the same delay.
+                    Invoke("TurnPage", 1.5f);
+                }
+                
                 Text_Page.text = step + "/" + maxcount;
             }
 
@@ -410,9 +411,12 @@ namespace dorronor
             SZPublicLoader.StopAllPublicLoad();
             // Each page loader is freed when the screen closes, whether or not its texture was
             // already released.
-            for (int i = 0; i < List_Story.numChildren; i++)
+            if (List_Story != null)
             {
-                List_Story.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.Dispose();
+                for (int i = 0; i < List_Story.numChildren; i++)
+                {
+                    List_Story.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.Dispose();
+                }
             }
             
             // Returning brings the list screen's frames and content back into view.
