@@ -444,11 +444,12 @@ namespace dorronor
 		}
 
 		/// <summary>
-		/// Game1 uses ziIdArray as it was last set, because this method does not assign it.
+		/// Refills ziIdArray from WordId before queueing Game1's character clips.
 		/// </summary>
 		public void Game1Load()
 		{
 			Game1Loader.Init();
+			ziIdArray = GlobalData.LearnJson["Data"]["WordId"].ValueAsString().Split('|');
 			game1Num = UnityEngine.Random.Range(1, 1);
 			int ackon =1;
 
