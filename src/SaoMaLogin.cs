@@ -234,8 +234,8 @@ namespace dorronor
             {
                 if (WebCamTexture.devices.Length == 0)
                 {
+                    dorronor.GlobalData.Instance.popTip.Show("该设备没有摄像头功能！", PopType.POPTYPE_RIGTH_CLOSE, null, null, "", 0);
                     Dispose(false);
-                    GlobalData.Instance.gameObject.AddComponent<SaoMaLogin>().ShowSaoSao();
                     yield break;
                 }
             }
@@ -294,6 +294,7 @@ namespace dorronor
             if (qrResult != null) {
                 //获取解析结果
                 Debug.Log("二维码信息:" + qrResult.Text);
+                CancelInvoke("CheckQRCode");
                 #region 
                 //将密钥发给服务器
                 JsonData jd = new JsonData
