@@ -70,10 +70,10 @@ namespace dorronor
             {
                 if (WebCamTexture.devices.Length == 0)
                 {
-                    // With permission granted but no camera listed, this component is disposed and
-                    // a new one reopens the screen, which asks again.
+                    // With permission granted but no camera listed, the no-camera notice is shown and
+                    // this component is disposed.
+                    GlobalData.Instance.popTip.Show("该设备没有摄像头功能！", PopType.POPTYPE_RIGTH_CLOSE);
                     Dispose(false);
-                    GlobalData.Instance.gameObject.AddComponent<SaoMaTangShi>().ShowSaoSao();
                     yield break;
                 }
             }
