@@ -78,7 +78,7 @@ namespace dorronor
       /// </summary>
       public void LoadAd()
         {
-            JsonData jd = JsonMapper.ToObject(loader.GetString("AppConfig", false));
+            JsonData jd = null;
             GlobalData.Instance.gameObject.AddComponent<LoginView>();
             AudioManager.AddAudioEffectBAudio(Resources.Load<AudioClip>("xbmsz"), 0, null);
             AudioManager.Play_AudioEffectBDic(() =>
@@ -90,6 +90,7 @@ namespace dorronor
             // keep their previous values.
             try
             {
+                jd = JsonMapper.ToObject(loader.GetString("AppConfig", false));
                 GlobalData.ISServerOpen = jd["Data"]["server"].ValueAsBoolean();
                 GlobalData.HuoDongCount = jd["Data"]["huodong"].ValueAsInt();
                 GlobalData.ISShowGuangGao = jd["Data"]["guanggao"].ValueAsBoolean();
