@@ -308,6 +308,7 @@ namespace dorronor
         private void StoryNext()
         {
             step++;
+            Btn_Last.visible = true;
             PlayMp3();
             LoadImg();
         }
