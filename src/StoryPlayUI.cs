@@ -231,7 +231,15 @@ namespace dorronor
         {
             if (iSAutoPlay)
             {
-                List_Story.ScrollToView(List_Story.GetFirstChildInView() + 1, true);
+                int next = List_Story.GetFirstChildInView() + 1;
+                if (next < List_Story.numChildren)
+                {
+                    List_Story.ScrollToView(next, true);
+                }
+                else
+                {
+                    Invoke("TurnPage", 1.5f);
+                }
             }
         }
         void OnStroyDone()
