@@ -115,6 +115,7 @@ namespace dorronor
 					ShowFarme(Btn_ZhuShi);
 					selectedBtn.touchable = false ;
 					Text_Introduce.text = jd["Data"]["zhushi"].ValueAsString();
+					Invoke("SetIntroduceHeight",0.2f);
 				}
 					break;
 				case "Btn_YiWen":
@@ -129,6 +130,7 @@ namespace dorronor
 					ShowFarme(Btn_YiWen);
 					selectedBtn.touchable = false;
 					Text_Introduce.text = jd["Data"]["yiwen"].ValueAsString();
+					Invoke("SetIntroduceHeight",0.2f);
 				}
 					break;
 				case "Btn_ShangXi":
@@ -143,6 +145,7 @@ namespace dorronor
 					selectedBtn = Btn_ShangXi;
 					selectedBtn.touchable = false;
 					Text_Introduce.text = jd["Data"]["jianshang"].ValueAsString();
+					Invoke("SetIntroduceHeight",0.2f);
 				}
 					break;
 				case "Btn_ZuoZhe":
