@@ -71,6 +71,7 @@ namespace dorronor
                 // A row's List_Zi must have at least as many children as the group has characters.
                 GComponent zi = com.GetChild("List_Zi").asList.GetChildAt(i).asCom;
                 zi.GetChild("Text_Zi").asTextField.color = Color.black;
+                zi.onClick.Remove(OnClick);
                 // Once every character is learned, all are shown red and none take clicks, so
                 // nothing can be marked to skip.
                 if (GlobalData.ZiAllLearnDone) //判断能不能跳字
