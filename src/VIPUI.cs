@@ -209,6 +209,11 @@ namespace dorronor
                         GlobalData.Instance.GetComponent<LWDYListUI>().ShowAllFarme();
                         GlobalData.Instance.GetComponent<LWDYListUI>().contentPane.visible = true;
                     }
+                    else if (GlobalData.Instance.GetComponent<SLQMListUI>() != null)
+                    {
+                        GlobalData.Instance.GetComponent<SLQMListUI>().ShowAllFarme();
+                        GlobalData.Instance.GetComponent<SLQMListUI>().contentPane.visible = true;
+                    }
                     else
                     {
                         GlobalData.Instance.GetComponent<MainUI>().ShowAllFarme();
@@ -613,6 +618,7 @@ namespace dorronor
                 PlayExitSound();
                 RemoveAllFarme();
                 ForgetWordPanelUI.Dispose();
+                ForgetWordPanelUI = null;
                 StartCoroutine(AddTVFarme());
                     
                
@@ -634,6 +640,7 @@ namespace dorronor
                         GlobalData.Instance.popTip.Show("修改密码密码成功！", PopType.POPTYPE_CONFIRM, () =>
                         {
                             ForgetWordPanelUI.Dispose();
+                            ForgetWordPanelUI = null;
                             StartCoroutine(AddTVFarme());
                         }, null,"", 3);
                     }
@@ -718,15 +725,18 @@ namespace dorronor
         public override void OnDestroy()
         {
             base.OnDestroy();
-            // Disposing shows the screen underneath again: TangShiList if it is present, otherwise
-            // MainUI with its background music.
-            if (GlobalData.Instance.GetComponent<TangShiList>() == null)
+            // Disposing shows the screen underneath again: TangShiList if it is present (the
+            // Btn_Return case shows the other list screens); MainUI with its background music when
+            // no list screen is present.
+            if (GlobalData.Instance.GetComponent<TangShiList>() == null && GlobalData.Instance.GetComponent<SZJListUI>() == null
+                && GlobalData.Instance.GetComponent<DiZiGuiListUI>() == null && GlobalData.Instance.GetComponent<LWDYListUI>() == null
+                && GlobalData.Instance.GetComponent<SLQMListUI>() == null)
             {
                 GlobalData.Instance.GetComponent<MainUI>().contentPane.visible = true;
                 GlobalData.Instance.GetComponent<MainUI>().ShowAllFarme();
                 GlobalData.Instance.GetComponent<MainUI>().PlayBackGround();
             }
-            else
+            else if (GlobalData.Instance.GetComponent<TangShiList>() != null)
             {
                 GlobalData.Instance.GetComponent<TangShiList>().ShowAllFarme();
                 GlobalData.Instance.GetComponent<TangShiList>().contentPane.visible = true;
