@@ -34,19 +34,17 @@ namespace dorronor
                 // was current when the screen opened.
                 XmlCommand.WordList(MainUI.currentMapID, loader);
 
-                // No failure callback is passed here, so a failed load never reaches ShowUI and
-                // the screen stays empty.
                 loader.StartLoad(() =>
                 {
                     AddGuiResByStream(loader.GetAssetBundle(GlobalData.WebServer + "ziku1.unity3d"));
                     ShowUI();
-                });
+                }, () => { Dispose(false); });
             }
             else
             {
                 AddGuiResByLocal("ziku1");
                 XmlCommand.WordList(MainUI.currentMapID, loader);
-                loader.StartLoad(ShowUI);
+                loader.StartLoad(ShowUI, () => { Dispose(false); });
             }
         }
         /// <summary>
@@ -212,7 +210,7 @@ namespace dorronor
                     {
                         if (TiaoZi[j] == wordId[i])
                         {
-                            com1.GetChild("Text_Zi").asTextField.color = Color.blue;
+                            com1.GetChild("Text_Zi").asTextField.text = "[color=#0000FF]" + word[i] + "[/color]";
                         }
                     }
                 }
@@ -262,6 +260,8 @@ namespace dorronor
                 () =>
                 {
                     GRoot.inst.touchable = true;
+                    contentPane.visible = true;
+                    ShowAllFarme();
                 }, false, false);
 
             }
