@@ -198,7 +198,7 @@ namespace dorronor
                     {
                         if (TiaoZi[j] == wordId[i])
                         {
-                            com1.GetChild("Text_Zi").asTextField.color = Color.blue;
+                            com1.GetChild("Text_Zi").asTextField.text = "[color=#0000FF]" + word[i] + "[/color]";
                         }
                     }
                 }
@@ -248,6 +248,8 @@ namespace dorronor
                 () =>
                 {
                     GRoot.inst.touchable = true;
+                    contentPane.visible = true;
+                    ShowAllFarme();
                 }, false, false);
 
             }
