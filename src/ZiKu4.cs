@@ -166,7 +166,9 @@ namespace dorronor
                 {
                     for (int j = 0; j < GlobalData.TiaoZi.Split('|').Length; j++)
                         if (GlobalData.TiaoZi.Split('|')[j] == zichuan.Split('|')[i])
-                            list.GetChildAt(i).asCom.GetChild("Text_Zi").asTextField.color = Color.blue;
+                            list.GetChildAt(i).asCom.GetChild("Text_Zi").asTextField.text = "[color=#0000FF]" +
+                                zi.Split('|')[i] +
+                                "[/color]";
                 }
             }
             
@@ -211,7 +213,12 @@ namespace dorronor
                 {
                     GRoot.inst.touchable = true;
                     EnterLearnSetup1();
-                }, () => { GRoot.inst.touchable = true; }, false);
+                }, () =>
+                {
+                    GRoot.inst.touchable = true;
+                    contentPane.visible = true;
+                    ShowAllFarme();
+                }, false);
             }
 
             switch (currentName)
