@@ -183,8 +183,10 @@ namespace dorronor
                 {
                     XmlCommand.GetZuWordInfo(currentClickGroup + ((MainUI.currentMapID - 1) * 90 + 630), loader);
                 }
-
-                XmlCommand.GetZuWordInfo(currentClickGroup, loader);
+                else
+                {
+                    XmlCommand.GetZuWordInfo(currentClickGroup, loader);
+                }
                 loader.StartLoad(() =>
                 {
                     GRoot.inst.touchable = true;
