@@ -327,6 +327,7 @@ namespace dorronor
 		private void StoryNext()
 		{
 			ChengYuLearnUI.step++;
+			this.Btn_Last.visible = true;
 			this.PlayMp3();
 			this.LoadImg();
 		}
