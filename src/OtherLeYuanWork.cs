@@ -201,6 +201,10 @@ namespace dorronor
             }
             AddFarme(Btn_Last);
             AddFarme(Btn_Next);
+            AddFarme(contentPane.GetChild("Btn_TongYao"));
+            AddFarme(contentPane.GetChild("Btn_RaoKouLing"));
+            AddFarme(contentPane.GetChild("Btn_ErGe"));
+            AddFarme(contentPane.GetChild("Btn_TangShi"));
             AddFarme(contentPane.GetChild("Btn_Return"));
         }
 
