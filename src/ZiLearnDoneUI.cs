@@ -131,6 +131,7 @@ namespace dorronor
             List_Zi = obj.asCom.GetChild("List_Zi").asList;
             obj.asCom.name = "List" + (index + 1);
             obj.asCom.GetChild("Text_Group").asTextField.text = "第" + (index + 1) + "组";
+            obj.asCom.onClick.Remove(OnClick);
 
             if (index < CurrentZiListLength)
             {
