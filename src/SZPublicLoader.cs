@@ -341,27 +341,27 @@ namespace dorronor
 			// UnityEngine.Random.Range(int, int) excludes the upper bound, but when both bounds
 			// are equal it returns the minimum. So this is always 1.
 			game0Num = UnityEngine.Random.Range(1, 1);
-			int ackon = 1;
+			int learnDay = 1;
 			// In review the group id is taken straight from LoadZuId. Otherwise the lesson's ZuId
 			// is folded onto one running range: 501–590 becomes 181–270, and 901 and above becomes
 			// 271 and up.
 			if (GlobalData.IsReview)
-				ackon = GlobalData.LoadZuId;
+				learnDay = GlobalData.LoadZuId;
 			else
 			{
-				ackon = GlobalData.LearnJson["Data"]["ZuId"].ValueAsInt();
-				if (ackon >= 501 && ackon <= 590)
-					ackon -= 320;
-				else if (ackon >= 901)
-					ackon -= 630;
+				learnDay = GlobalData.LearnJson["Data"]["ZuId"].ValueAsInt();
+				if (learnDay >= 501 && learnDay <= 590)
+					learnDay -= 320;
+				else if (learnDay >= 901)
+					learnDay -= 630;
 			}
 			// A non-zero TestLearnay overrides every other source of the group id.
 			if (GlobalData.TestLearnay != 0)
-				ackon = GlobalData.TestLearnay;
-			// The game bundles use the same five-per-set naming as the stories. For example, ackon
+				learnDay = GlobalData.TestLearnay;
+			// The game bundles use the same five-per-set naming as the stories. For example, learnDay
 			// 13 gives r=3 and position 3, so the file is learngame3_3_1.unity3d. The final _1, _2
 			// or _3 selects the game.
-			int r = (int)Mathf.Ceil(ackon / 5f);
+			int r = (int)Mathf.Ceil(learnDay / 5f);
 			// Windows builds fetch the Android bundle folder. On Windows the game1turn UI bundle
 			// is added only for web mode.
 			if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
@@ -370,7 +370,7 @@ namespace dorronor
 				{
 					Game0Loader.AddList(LoadFileType.AssetBundles, GlobalData.WebServer + "game1turn.unity3d");
 				}
-				Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d");
+				Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d");
 			}
 			else if (Application.platform == RuntimePlatform.Android)
 			{
@@ -378,20 +378,20 @@ namespace dorronor
 				// takes the Android folder.
 				if (IsWeb)
 				{
-					Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (ackon - 5 * (r - 1)) +"_1.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d");
+					Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (learnDay - 5 * (r - 1)) +"_1.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d");
 				}
 				else
 				{
-					Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (ackon - 5 * (r - 1)) +"_1.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d");
+					Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (learnDay - 5 * (r - 1)) +"_1.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d");
 				}
 			}
 			else if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor)
 			{
-				Game0Loader.AddList(LoadFileType.AssetBundles, gameSound+ "Ios/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d");
+				Game0Loader.AddList(LoadFileType.AssetBundles, gameSound+ "Ios/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d");
 			}
 			else if (Application.platform == RuntimePlatform.WebGLPlayer)
 			{
-				Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_1.unity3d");
+				Game0Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_1.unity3d");
 				Game0Loader.AddList(LoadFileType.AssetBundles, GlobalData.WebServer + "game1turn.unity3d");
 			}
 
@@ -451,48 +451,48 @@ namespace dorronor
 			Game1Loader.Init();
 			ziIdArray = GlobalData.LearnJson["Data"]["WordId"].ValueAsString().Split('|');
 			game1Num = UnityEngine.Random.Range(1, 1);
-			int ackon =1;
+			int learnDay =1;
 
 			if (GlobalData.IsReview)
-				ackon = GlobalData.LoadZuId;
+				learnDay = GlobalData.LoadZuId;
 			else
 			{
-				ackon = GlobalData.LearnJson["Data"]["ZuId"].ValueAsInt();
-				if (ackon >= 501 && ackon <= 590)
-					ackon -= 320;
-				else if (ackon >= 901)
-					ackon -= 630;
+				learnDay = GlobalData.LearnJson["Data"]["ZuId"].ValueAsInt();
+				if (learnDay >= 501 && learnDay <= 590)
+					learnDay -= 320;
+				else if (learnDay >= 901)
+					learnDay -= 630;
 			}
 			if (GlobalData.TestLearnay != 0)
-				ackon = GlobalData.TestLearnay;
+				learnDay = GlobalData.TestLearnay;
 
-			int r = (int)Mathf.Ceil(ackon / 5f);
+			int r = (int)Mathf.Ceil(learnDay / 5f);
 			if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
 			{
 				if (IsWeb)
 				{
 					Game1Loader.AddList(LoadFileType.AssetBundles, GlobalData.WebServer + "game2turn.unity3d");
 				}
-				Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d");
+				Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d");
 			}
 			else if (Application.platform == RuntimePlatform.Android)
 			{
 				if (IsWeb)
 				{
-					Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d");
+					Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d");
 				}
 				else
 				{
-					Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d");
+					Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d");
 				}
 			}
 			else if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor)
 			{
-				Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Ios/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d");
+				Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Ios/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d");
 			}
 			else if (Application.platform == RuntimePlatform.WebGLPlayer)
 			{
-				Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_2.unity3d");
+				Game1Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_2.unity3d");
 				Game1Loader.AddList(LoadFileType.AssetBundles, GlobalData.WebServer + "game2turn.unity3d");
 			}
 
@@ -540,43 +540,43 @@ namespace dorronor
 		{
 			Game2Loader.Init();
 			game1Num = UnityEngine.Random.Range(1, 1);
-			int ackon = 1;
+			int learnDay = 1;
 			if (GlobalData.IsReview)
-				ackon = GlobalData.LoadZuId;
+				learnDay = GlobalData.LoadZuId;
 			else
 			{
-				ackon = GlobalData.LearnJson["Data"]["ZuId"].ValueAsInt();
-				if (ackon >= 501 && ackon <= 590)
-					ackon -= 320;
-				else if (ackon >= 901)
-					ackon -= 630;
+				learnDay = GlobalData.LearnJson["Data"]["ZuId"].ValueAsInt();
+				if (learnDay >= 501 && learnDay <= 590)
+					learnDay -= 320;
+				else if (learnDay >= 901)
+					learnDay -= 630;
 			}
 			if (GlobalData.TestLearnay != 0)
-				ackon = GlobalData.TestLearnay;
-			int r= (int)Mathf.Ceil(ackon / 5f);
+				learnDay = GlobalData.TestLearnay;
+			int r= (int)Mathf.Ceil(learnDay / 5f);
 			if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
 			{
 				// Game 3 queues no turn UI package on any platform.
-				Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d");
+				Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d");
 			}
 			else if (Application.platform == RuntimePlatform.Android)
 			{
 				if (IsWeb)
 				{
-					Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d");
+					Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d");
 				}
 				else
 				{
-					Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d");
+					Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Android/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d");
 				}
 			}
 			else if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor)
 			{
-				Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Ios/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d");
+				Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Ios/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d");
 			}
 			else if (Application.platform == RuntimePlatform.WebGLPlayer)
 			{
-				Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d", r + "_" + (ackon - 5 * (r - 1)) + "_3.unity3d");
+				Game2Loader.AddList(LoadFileType.AssetBundles, gameSound + "Web/learngame" + r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d", r + "_" + (learnDay - 5 * (r - 1)) + "_3.unity3d");
 			}
 
 			// Only the word clip, type 2 keyed "ci"+id, is queued for game 3.
