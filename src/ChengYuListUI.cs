@@ -184,20 +184,20 @@ namespace dorronor
 		{
 			// Scales each item by its distance from the view centre: at the centre scale is 1.15,
 			// falling linearly to 1 at one item width away.
-			float num = this.List_ChengYu.scrollPane.posX + this.List_ChengYu.viewWidth / 2f;
+			float midX = this.List_ChengYu.scrollPane.posX + this.List_ChengYu.viewWidth / 2f;
 			int numChildren = this.List_ChengYu.numChildren;
 			for (int i = 0; i < numChildren; i++)
 			{
-				GObject childAt = this.List_ChengYu.GetChildAt(i);
-				float num2 = Math.Abs(num - childAt.x - childAt.width / 2f);
-				if (num2 > childAt.width)
+				GObject obj = this.List_ChengYu.GetChildAt(i);
+				float dist = Math.Abs(midX - obj.x - obj.width / 2f);
+				if (dist > obj.width)
 				{
-					childAt.SetScale(1f, 1f);
+					obj.SetScale(1f, 1f);
 				}
 				else
 				{
-					float num3 = (float)(1.0 + (1.0f - num2 / childAt.width) * 0.15);
-					childAt.SetScale(num3, num3);
+					float scale = (float)(1.0 + (1.0f - dist / obj.width) * 0.15);
+					obj.SetScale(scale, scale);
 				}
 			}
 		}
