@@ -109,16 +109,16 @@ namespace dorronor
 		private void LoadImg()
 		{
 			this.List_Story.RemoveChildrenToPool();
-			GComponent asCom = this.List_Story.AddItemFromPool().asCom;
-			asCom.GetChild("Loader_Story").asLoader.texture = new NTexture(this.loader.GetTextureData(string.Concat(new object[]
+			GComponent item = this.List_Story.AddItemFromPool().asCom;
+			item.GetChild("Loader_Story").asLoader.texture = new NTexture(this.loader.GetTextureData(string.Concat(new object[]
 			{
 				"chengyuImg",
 				GlobalData.LoadZuId - 90,
 				"_",
 				ChengYuLearnUI.step
 			}), false));
-			asCom.width = this.contentPane.width;
-			asCom.height = this.contentPane.height;
+			item.width = this.contentPane.width;
+			item.height = this.contentPane.height;
 		}
 
 		/// <summary>

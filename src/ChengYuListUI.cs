@@ -64,14 +64,14 @@ namespace dorronor
 				this.List_ChengYu.RemoveChildrenToPool();
 				for (int i = 0; i < this.jd["Data"].ValueAsArray().Count; i++)
 				{
-					GComponent asCom = this.List_ChengYu.AddItemFromPool().asCom;
-					asCom.GetChild("Text_ChengYu").asTextField.text = this.jd["Data"].ValueAsArray()[i]["Title"].ValueAsString();
+					GComponent item = this.List_ChengYu.AddItemFromPool().asCom;
+					item.GetChild("Text_ChengYu").asTextField.text = this.jd["Data"].ValueAsArray()[i]["Title"].ValueAsString();
 					// Strips spaces, brackets and both ASCII and full-width punctuation from the
 					// title.
-					asCom.GetChild("Text_ChengYu").asTextField.text = Regex.Replace(asCom.GetChild("Text_ChengYu").asTextField.text, "[ \\[ \\] \\^ \\-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;\"‘’“”()（）-]", "");
-					asCom.GetChild("Text_Num").asTextField.text = string.Concat(i + 1);
-					asCom.GetChild("Kuang").visible = false;
-					(asCom.GetChild("Loader_Img").asLoader as MyGLoader).AddUrl(string.Concat(new object[]
+					item.GetChild("Text_ChengYu").asTextField.text = Regex.Replace(item.GetChild("Text_ChengYu").asTextField.text, "[ \\[ \\] \\^ \\-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;\"‘’“”()（）-]", "");
+					item.GetChild("Text_Num").asTextField.text = string.Concat(i + 1);
+					item.GetChild("Kuang").visible = false;
+					(item.GetChild("Loader_Img").asLoader as MyGLoader).AddUrl(string.Concat(new object[]
 					{
 						GlobalData.LibRemote,
 						"chengyu/pic/",
@@ -80,23 +80,23 @@ namespace dorronor
 					}), false);
 					// The name "CY" + number is what OnClick parses to find the story, so it must
 					// stay 1-based.
-					asCom.name = "CY" + (i + 1);
+					item.name = "CY" + (i + 1);
 					// Removing before adding keeps a pooled item from getting OnClick twice.
-					asCom.onClick.Remove(new EventCallback1(this.OnClick));
+					item.onClick.Remove(new EventCallback1(this.OnClick));
 					// Story i (0-based) is open when LearnZuId - 90 > i, e.g. LearnZuId 93 opens
 					// items 0, 1 and 2.
 					if (GlobalData.LearnZuId - 90 > i || GlobalData.ZiAllLearnDone)
 					{
-						asCom.GetChild("Mask").visible = false;
-						asCom.GetChild("Text_Mask").visible = false;
+						item.GetChild("Mask").visible = false;
+						item.GetChild("Text_Mask").visible = false;
 					}
 					else
 					{
-						asCom.GetChild("Mask").visible = true;
-						asCom.GetChild("Text_Mask").visible = true;
+						item.GetChild("Mask").visible = true;
+						item.GetChild("Text_Mask").visible = true;
 					}
-					asCom.GetChild("Text_Tip").asTextField.text = "识字进度到第" + (91 + i) + "组时候打开";
-					asCom.onClick.Add(new EventCallback1(this.OnClick));
+					item.GetChild("Text_Tip").asTextField.text = "识字进度到第" + (91 + i) + "组时候打开";
+					item.onClick.Add(new EventCallback1(this.OnClick));
 				}
 				this.AddTVFarme();
 				return;
