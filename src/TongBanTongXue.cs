@@ -160,61 +160,61 @@ namespace dorronor
 				for (int i = 12 * (CurrentPage - 1 - (PostPage - 1) * 5); i < 12 * (CurrentPage - 1 - (PostPage - 1) * 5) + 12; i++)
 				{
 					num++;
-					GComponent gComponent = null;
+					GComponent item = null;
 					// The last page of a fetch may have fewer than 12 items. An index past the end
 					// of the array, or a missing field, throws, and the half-filled pooled item is
 					// then removed, so a short page shows only real works.
 					try
 					{
-						gComponent = List_Works.AddItemFromPool().asCom;
-						gComponent.GetChild("Com_Head").asCom.GetChild("Loader_Head").asLoader.texture = null;
+						item = List_Works.AddItemFromPool().asCom;
+						item.GetChild("Com_Head").asCom.GetChild("Loader_Head").asLoader.texture = null;
 						// A face value of 2 or more shows the uploaded avatar to everyone. A value
 						// of 1 shows it only to the user who owns the work. Any other value shows
 						// the default image.
 						if (jd["Data"]["item"].ValueAsArray()[i]["IsFace"].ValueAsInt() >= 2 || (jd["Data"]["item"].ValueAsArray()[i]["IsFace"].ValueAsInt() == 1 && GlobalData.Uid == jd["Data"]["item"].ValueAsArray()[i]["UserId"].ValueAsString()))
 						{
-							((MyGLoader)gComponent.GetChild("Com_Head").asCom.GetChild("Loader_Head").asLoader).AddUrl(jd["Data"]["item"].ValueAsArray()[i]["Face"].ValueAsString(), false);
+							((MyGLoader)item.GetChild("Com_Head").asCom.GetChild("Loader_Head").asLoader).AddUrl(jd["Data"]["item"].ValueAsArray()[i]["Face"].ValueAsString(), false);
 						}
 						else
 						{
-							((MyGLoader)gComponent.GetChild("Com_Head").asCom.GetChild("Loader_Head").asLoader).AddUrl(GlobalData.LibRemote + "default.png", false);
+							((MyGLoader)item.GetChild("Com_Head").asCom.GetChild("Loader_Head").asLoader).AddUrl(GlobalData.LibRemote + "default.png", false);
 						}
 						if (jd["Data"]["item"].ValueAsArray()[i]["Birthday"] != null)
 						{
 							int.Parse(jd["Data"]["item"].ValueAsArray()[i]["Birthday"].ValueAsString().Substring(0, 4));
 						}
-						gComponent.GetChild("Text_AgeAndName").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["NickName"].ValueAsString();
+						item.GetChild("Text_AgeAndName").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["NickName"].ValueAsString();
 						if (!string.IsNullOrEmpty(jd["Data"]["item"].ValueAsArray()[i]["biaoti"].ValueAsString()))
 						{
-							gComponent.GetChild("Text_City").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["biaoti"].ValueAsString();
+							item.GetChild("Text_City").asTextField.text = jd["Data"]["item"].ValueAsArray()[i]["biaoti"].ValueAsString();
 						}
 						else
 						{
-							gComponent.GetChild("Text_City").asTextField.text = "未知标题";
+							item.GetChild("Text_City").asTextField.text = "未知标题";
 						}
 						if (jd["Data"]["item"].ValueAsArray()[i]["IsLingDu"] != null)
 						{
 							if (jd["Data"]["item"].ValueAsArray()[i]["IsLingDu"].ValueAsBoolean())
 							{
-								gComponent.GetChild("Img_LingDu").visible = true;
+								item.GetChild("Img_LingDu").visible = true;
 							}
 							else
 							{
-								gComponent.GetChild("Img_LingDu").visible = false;
+								item.GetChild("Img_LingDu").visible = false;
 							}
 						}
 						Debug.Log(num);
 						// The name carries the row index within the current fetch, not within the
 						// screen page. OnClick reads the digits back out and uses them to index
 						// the same jd array, so both places must use the same offset.
-						gComponent.name = "ZP" + (12 * (CurrentPage - 1 - (PostPage - 1) * 5) + num);
-						gComponent.onClick.Add(OnClick);
+						item.name = "ZP" + (12 * (CurrentPage - 1 - (PostPage - 1) * 5) + num);
+						item.onClick.Add(OnClick);
 					}
 					catch
 					{
-						if (gComponent != null)
+						if (item != null)
 						{
-							List_Works.RemoveChild(gComponent);
+							List_Works.RemoveChild(item);
 						}
 					}
 				}
@@ -235,12 +235,12 @@ namespace dorronor
 				contentPane.visible = true;
 				// Every character except digits and dots is removed, so "ZP17" becomes 17.
 				int num = int.Parse(Regex.Replace(name, "[^0-9.]+", ""));
-				int num2 = jd["Data"]["item"].ValueAsArray()[num]["ZuId"].ValueAsInt();
-				Debug.Log("temp" + num2);
+				int zuId = jd["Data"]["item"].ValueAsArray()[num]["ZuId"].ValueAsInt();
+				Debug.Log("temp" + zuId);
 				// ZuId above 600 opens the MyWorkTwo/OtherWorkTwo screens, and lower values open
 				// MyWork/OtherWork. In both cases ownership is decided by comparing UserId with
 				// GlobalData.Uid.
-				if (num2 > 600)
+				if (zuId > 600)
 				{
 					if (GlobalData.Uid == jd["Data"]["item"].ValueAsArray()[num]["UserId"].ValueAsInt().ToString())
 					{
@@ -267,20 +267,19 @@ namespace dorronor
 				}
 				return;
 			}
-			string a = name;
-			if (!(a == "Btn_Last"))
+			if (!(name == "Btn_Last"))
 			{
-				if (!(a == "Btn_Next"))
+				if (!(name == "Btn_Next"))
 				{
-					if (!(a == "Btn_Return"))
+					if (!(name == "Btn_Return"))
 					{
-						if (!(a == "Btn_PaiHang"))
+						if (!(name == "Btn_PaiHang"))
 						{
-							if (!(a == "Btn_NewPost"))
+							if (!(name == "Btn_NewPost"))
 							{
-								if (!(a == "Btn_LingDu"))
+								if (!(name == "Btn_LingDu"))
 								{
-									if (a == "Btn_LingDuBiaoZhun")
+									if (name == "Btn_LingDuBiaoZhun")
 									{
 										PlayClickSound();
 										HideAllFarme();
