@@ -1211,9 +1211,9 @@ namespace dorronor
                     if (!IsTv)
                     {
                         Com_DianDian.visible = true;
-                        GComponent gComponent = List_Map.GetChildAt(currentMapID - 1).asCom.GetChild("Btn_LearnCenter").asCom;
+                        GComponent learnCenter = List_Map.GetChildAt(currentMapID - 1).asCom.GetChild("Btn_LearnCenter").asCom;
                         // The dot is centred on the learn button of the current map.
-                        Com_DianDian.position = new Vector3(gComponent.position.x + gComponent.width / 2, gComponent.position.y + gComponent.height / 2, 0);
+                        Com_DianDian.position = new Vector3(learnCenter.position.x + learnCenter.width / 2, learnCenter.position.y + learnCenter.height / 2, 0);
                     }
                     AudioManager.Clear_AudioEffectBDic();
                     // Looked up by the same full URL it was queued with in Start, because that
