@@ -113,11 +113,11 @@ namespace dorronor
             contentPane.GetChild("Btn_Return").onClick.Add(OnClick);
             contentPane.GetChild("Btn_Next").onClick.Add(OnClick);
             StartCoroutine(AddTVFarme());
-            SZPublicLoader component = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
+            SZPublicLoader publicLoader = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
             // Preloads the next step in the background unless it is already running or this is a
             // TV build.
             if (!SZPublicLoader.learnSetup2Loader.GetIsRuning() && !IsTv)
-                component.LearnSetup2Load();
+                publicLoader.LearnSetup2Load();
         }
 
         private IEnumerator AddTVFarme()

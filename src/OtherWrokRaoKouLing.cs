@@ -398,12 +398,12 @@ namespace dorronor
 		public override void OnDestroy()
 		{
 			base.OnDestroy();
-			RaoKouLingUI component = GlobalData.Instance.GetComponent<RaoKouLingUI>();
-			component.isFollow = false;
-			component.StopAllCoroutines();
-			component.ShowAllFarme();
-			component.StartCoroutine(component.LingDu());
-			component.contentPane.visible = true;
+			RaoKouLingUI rkl = GlobalData.Instance.GetComponent<RaoKouLingUI>();
+			rkl.isFollow = false;
+			rkl.StopAllCoroutines();
+			rkl.ShowAllFarme();
+			rkl.StartCoroutine(rkl.LingDu());
+			rkl.contentPane.visible = true;
 		}
 
 		private GList List_Works;

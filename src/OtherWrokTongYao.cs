@@ -378,12 +378,12 @@ namespace dorronor
 		public override void OnDestroy()
 		{
 			base.OnDestroy();
-			TongYaoUI component = GlobalData.Instance.GetComponent<TongYaoUI>();
-			component.StopAllCoroutines();
-			component.isFollow = false;
-			component.contentPane.visible = true;
-			component.ShowAllFarme();
-			component.StartCoroutine(component.LingDu());
+			TongYaoUI ty = GlobalData.Instance.GetComponent<TongYaoUI>();
+			ty.StopAllCoroutines();
+			ty.isFollow = false;
+			ty.contentPane.visible = true;
+			ty.ShowAllFarme();
+			ty.StartCoroutine(ty.LingDu());
 		}
 
 		private GList List_Works;

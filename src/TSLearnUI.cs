@@ -227,7 +227,7 @@ namespace dorronor
 			Invoke("AddTVFarme", 0.1f);
 			PlayMp3();
 
-			var a = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
+			var publicLoader = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
 			if (GlobalData.Instance.GetComponent<TangShiList>() == null)
 			{
 				// Group ids up to 90 lead into StoryLearnUI, and ids from 91 to 180 lead into
@@ -237,14 +237,14 @@ namespace dorronor
 				{
 					if (!SZPublicLoader.storyLearn1Load.GetIsRuning() && !IsTv)
 					{
-						a.StoryLearn1Load(null);
+						publicLoader.StoryLearn1Load(null);
 					}
 				}
 				else if (GlobalData.LoadZuId > 90 && GlobalData.LoadZuId <= 180)
 				{
 					if (!SZPublicLoader.chengyuLearnLoad.GetIsRuning() && !IsTv)
 					{
-						a.ChengYuLearnLoad(null);
+						publicLoader.ChengYuLearnLoad(null);
 					}
 				}
 			}
@@ -733,10 +733,10 @@ namespace dorronor
 			{
 				// In TangShiList mode, control goes back to the TangShi screen. That component
 				// must exist, or this will throw.
-				TangShi a = GlobalData.Instance.GetComponent<TangShi>();
-				a.StartCoroutine(a.TangShiLingDu());
-				a.ShowAllFarme();
-				a.contentPane.visible = true;
+				TangShi tangShi = GlobalData.Instance.GetComponent<TangShi>();
+				tangShi.StartCoroutine(tangShi.TangShiLingDu());
+				tangShi.ShowAllFarme();
+				tangShi.contentPane.visible = true;
 			}
 		}
 		private void ReturnFun()
