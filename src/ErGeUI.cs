@@ -669,27 +669,27 @@ namespace dorronor
         /// </summary>
         private string ChangeTime(float time)
         {
-            string str2 = "", str3 = "";
+            string minStr = "", secStr = "";
             int hour = ((int)time) / 3600;
             int minute = ((int)time - hour * 3600) / 60;
             int second = ((int)time - hour * 3600) % 60;
             if (minute < 10)
             {
-                str2 = "0" + minute;
+                minStr = "0" + minute;
             }
             else
             {
-                str2 = "" + minute;
+                minStr = "" + minute;
             }
             if (second < 10)
             {
-                str3 = "0" + second;
+                secStr = "0" + second;
             }
             else
             {
-                str3 = "" + second;
+                secStr = "" + second;
             }
-            return str2 + ":" + str3;
+            return minStr + ":" + secStr;
         }
 
 
