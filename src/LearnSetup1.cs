@@ -102,10 +102,10 @@ namespace dorronor
                 List_Com.RemoveChildrenToPool();
                 for (int j = 0; j < GlobalData.LearnZiCount; j++)
                 {
-                    GComponent item2 = List_Com.AddItemFromPool().asCom;
-                    item2.GetChild("Btn_Zi").asCom.GetChild("Text_Zi").asTextField.text = word.Split('|')[j];
-                    item2.name = "Btn_Zi" + (j + 1);
-                    item2.onClick.Add(OnClick);
+                    GComponent item = List_Com.AddItemFromPool().asCom;
+                    item.GetChild("Btn_Zi").asCom.GetChild("Text_Zi").asTextField.text = word.Split('|')[j];
+                    item.name = "Btn_Zi" + (j + 1);
+                    item.onClick.Add(OnClick);
                 }
             }
 
