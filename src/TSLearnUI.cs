@@ -164,7 +164,7 @@ namespace dorronor
 				for (int i = 0; i < jd["Data"]["biaoti"].ValueAsString().Length; i++)
 				{
 					bool wordOrNot = false;
-					bool newWord = false;
+					bool alreadyListed = false;
 					for (int j = 0; j < jd["Data"]["TWord"].ValueAsString().Split('|').Length; j++)
 					{
 						// Each char of the text is compared as a one-character string, so only
@@ -181,14 +181,13 @@ namespace dorronor
 							{
 								if (pointZi[k] == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
 								{
-									// Despite its name, newWord is true when the character is
-									// already in pointZi. A character that repeats in the text is
-									// highlighted each time but listed only once.
-									newWord = true;
+									// A character that repeats in the text is highlighted each
+									// time but listed only once.
+									alreadyListed = true;
 									break;
 								}
 							}
-							if (!newWord)
+							if (!alreadyListed)
 							{
 								pointZi.Add(jd["Data"]["TWord"].ValueAsString().Split('|')[j]);
 								// TWord and TWordId are read as parallel '|' lists. The id is
@@ -299,7 +298,7 @@ namespace dorronor
 						for (int i = 0; i < jd["Data"]["biaoti"].ValueAsString().Length; i++)
 						{
 							bool wordOrNot = false;
-							bool newWord = false;
+							bool alreadyListed = false;
 							for (int j = 0; j < jd["Data"]["TWord"].ValueAsString().Split('|').Length; j++)
 							{
 								if (jd["Data"]["biaoti"].ValueAsString().ToCharArray()[i] + "" == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
@@ -318,11 +317,11 @@ namespace dorronor
 									{
 										if (pointZi[k] == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
 										{
-											newWord = true;
+											alreadyListed = true;
 											break;
 										}
 									}
-									if (!newWord)
+									if (!alreadyListed)
 									{
 										pointZi.Add(jd["Data"]["TWord"].ValueAsString().Split('|')[j]);
 										pointId.Add(int.Parse(jd["Data"]["TWordId"].ValueAsString().Split('|')[j]));
@@ -358,7 +357,7 @@ namespace dorronor
 						for (int i = 0; i < jd["Data"]["zuozhe"].ValueAsString().Length; i++)
 						{
 							bool wordOrNot2 = false;
-							bool newWord = false;
+							bool alreadyListed = false;
 							for (int j = 0; j < jd["Data"]["TWord"].ValueAsString().Split('|').Length; j++)
 							{
 								if (jd["Data"]["zuozhe"].ValueAsString().ToCharArray()[i] + "" == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
@@ -377,11 +376,11 @@ namespace dorronor
 									{
 										if (pointZi[k] == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
 										{
-											newWord = true;
+											alreadyListed = true;
 											break;
 										}
 									}
-									if (!newWord)
+									if (!alreadyListed)
 									{
 										pointZi.Add(jd["Data"]["TWord"].ValueAsString().Split('|')[j]);
 										pointId.Add(int.Parse(jd["Data"]["TWordId"].ValueAsString().Split('|')[j]));
@@ -419,7 +418,7 @@ namespace dorronor
 						for (int i = 0; i < jd["Data"]["ju1"].ValueAsString().Split('$')[step - 3].Length; i++)
 						{
 							bool wordOrNot = false;
-							bool newWord = false;
+							bool alreadyListed = false;
 							for (int j = 0; j < jd["Data"]["TWord"].ValueAsString().Split('|').Length; j++)
 							{
 								if (jd["Data"]["ju1"].ValueAsString().Split('$')[step - 3].ToCharArray()[i] + "" == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
@@ -438,11 +437,11 @@ namespace dorronor
 									{
 										if (pointZi[k] == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
 										{
-											newWord = true;
+											alreadyListed = true;
 											break;
 										}
 									}
-									if (!newWord)
+									if (!alreadyListed)
 									{
 										pointZi.Add(jd["Data"]["TWord"].ValueAsString().Split('|')[j]);
 										pointId.Add(int.Parse(jd["Data"]["TWordId"].ValueAsString().Split('|')[j]));
@@ -549,7 +548,7 @@ namespace dorronor
 							for (int i = 0; i < jd["Data"]["zuozhe"].ValueAsString().Length; i++)
 							{
 								bool wordOrNot2 = false;
-								bool newWord = false;
+								bool alreadyListed = false;
 								for (int j = 0; j < jd["Data"]["TWord"].ValueAsString().Split('|').Length; j++)
 								{
 									if (jd["Data"]["zuozhe"].ValueAsString().ToCharArray()[i] + "" == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
@@ -568,11 +567,11 @@ namespace dorronor
 										{
 											if (pointZi[k] == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
 											{
-												newWord = true;
+												alreadyListed = true;
 												break;
 											}
 										}
-										if (!newWord)
+										if (!alreadyListed)
 										{
 											pointZi.Add(jd["Data"]["TWord"].ValueAsString().Split('|')[j]);
 											pointId.Add(int.Parse(jd["Data"]["TWordId"].ValueAsString().Split('|')[j]));
@@ -608,7 +607,7 @@ namespace dorronor
 							for (int i = 0; i < jd["Data"]["ju1"].ValueAsString().Split('$')[step - 3].Length; i++)
 							{
 								bool wordOrNot = false;
-								bool newWord = false;
+								bool alreadyListed = false;
 								for (int j = 0; j < jd["Data"]["TWord"].ValueAsString().Split('|').Length; j++)
 								{
 									if (jd["Data"]["ju1"].ValueAsString().Split('$')[step - 3].ToCharArray()[i] + "" == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
@@ -627,11 +626,11 @@ namespace dorronor
 										{
 											if (pointZi[k] == jd["Data"]["TWord"].ValueAsString().Split('|')[j])
 											{
-												newWord = true;
+												alreadyListed = true;
 												break;
 											}
 										}
-										if (!newWord)
+										if (!alreadyListed)
 										{
 											pointZi.Add(jd["Data"]["TWord"].ValueAsString().Split('|')[j]);
 											pointId.Add(int.Parse(jd["Data"]["TWordId"].ValueAsString().Split('|')[j]));
