@@ -60,13 +60,13 @@ namespace dorronor
 			{
 				// The bounds pick one session's block of 30 units. Example: Session 2 gives rows
 				// 30 to 59. Both branches are the same, so the map ID does not change the range.
-				upperlimit = GlobalData.Session*(int)(Mathf.Ceil(30f));
-				lowerlimit = (GlobalData.Session - 1)*(int)(Mathf.Ceil(30f));
+				upperlimit = GlobalData.Session*30;
+				lowerlimit = (GlobalData.Session - 1)*30;
 			}
 			else
 			{
-				upperlimit = GlobalData.Session*(int)(Mathf.Ceil(30f));
-				lowerlimit = (GlobalData.Session - 1)*(int)(Mathf.Ceil(30f));
+				upperlimit = GlobalData.Session*30;
+				lowerlimit = (GlobalData.Session - 1)*30;
 			}
 			// Index of the first row with no AddTime. It stays -1 when every row has a date, and
 			// then the list scrolls to the last row instead.
@@ -167,7 +167,7 @@ namespace dorronor
 			}
 			// Upper bound for num in the right-press handler. It is the session's last row number,
 			// not the list's child count.
-			int len = GlobalData.Session*(int)(Mathf.Ceil(30f));
+			int len = GlobalData.Session*30;
 			RightDownAction=()=>{
 				if(raycom.name.Substring(0,2) == "ZP"){
 					num += 1;
@@ -369,13 +369,13 @@ namespace dorronor
 				int lowerlimit = 0;
 				if (MainUI.currentMapID <= 2)
 				{
-					upperlimit = GlobalData.Session*(int)(Mathf.Ceil(30f));
-					lowerlimit = (GlobalData.Session - 1)*(int)(Mathf.Ceil(30f));
+					upperlimit = GlobalData.Session*30;
+					lowerlimit = (GlobalData.Session - 1)*30;
 				}
 				else
 				{
-					upperlimit = GlobalData.Session*(int)(Mathf.Ceil(30f));
-					lowerlimit = (GlobalData.Session - 1)*(int)(Mathf.Ceil(30f));
+					upperlimit = GlobalData.Session*30;
+					lowerlimit = (GlobalData.Session - 1)*30;
 				}
 
 				for (int i = lowerlimit; i < upperlimit; i++)
