@@ -225,13 +225,13 @@ namespace dorronor
                         }
                     }
                     Debug.Log(num);
-                    ziJsonData["Data"]["WordId"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["WordId"].ValueAsString().Split('|')[num];
-                    ziJsonData["Data"]["Word"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["Word"].ValueAsString().Split('|')[num];
-                    ziJsonData["Data"]["Zipingyin"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["Zipingyin"].ValueAsString().Split('|')[num];
-                    ziJsonData["Data"]["Zipingyint"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["Zipingyint"].ValueAsString().Split('$')[num];
-                    ziJsonData["Data"]["Zipingyinc"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["Zipingyinc"].ValueAsString().Split('$')[num];
-                    ziJsonData["Data"]["Ciyu"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["Ciyu"].ValueAsString().Split('|')[num];
-                    ziJsonData["Data"]["Juzi"] = (JsonData)wrongJson["Data"]["item"].ValueAsArray()[group]["Juzi"].ValueAsString().Split('$')[num];
+                    ziJsonData["Data"]["WordId"] = wrongJson["Data"]["item"].ValueAsArray()[group]["WordId"].ValueAsString().Split('|')[num];
+                    ziJsonData["Data"]["Word"] = wrongJson["Data"]["item"].ValueAsArray()[group]["Word"].ValueAsString().Split('|')[num];
+                    ziJsonData["Data"]["Zipingyin"] = wrongJson["Data"]["item"].ValueAsArray()[group]["Zipingyin"].ValueAsString().Split('|')[num];
+                    ziJsonData["Data"]["Zipingyint"] = wrongJson["Data"]["item"].ValueAsArray()[group]["Zipingyint"].ValueAsString().Split('$')[num];
+                    ziJsonData["Data"]["Zipingyinc"] = wrongJson["Data"]["item"].ValueAsArray()[group]["Zipingyinc"].ValueAsString().Split('$')[num];
+                    ziJsonData["Data"]["Ciyu"] = wrongJson["Data"]["item"].ValueAsArray()[group]["Ciyu"].ValueAsString().Split('|')[num];
+                    ziJsonData["Data"]["Juzi"] = wrongJson["Data"]["item"].ValueAsArray()[group]["Juzi"].ValueAsString().Split('$')[num];
                     GlobalData.LearnJson = ziJsonData;
                     GlobalData.LearnZiCount = 1;
                 }
