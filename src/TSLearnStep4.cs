@@ -90,9 +90,9 @@ namespace dorronor
                     // Return and Next both close the lesson page and give control back to TangShi,
                     // reopening its screen and restarting its reading coroutine.
                     GlobalData.Instance.gameObject.GetComponent<TSLearnUI>().Dispose(false);
-                    (GlobalData.Instance.GetComponent<TangShi>() as TangShi).StartCoroutine((GlobalData.Instance.GetComponent<TangShi>() as TangShi).TangShiLingDu());
-                    (GlobalData.Instance.GetComponent<TangShi>() as TangShi).ShowAllFarme();
-                    (GlobalData.Instance.GetComponent<TangShi>() as TangShi).contentPane.visible = true;
+                    GlobalData.Instance.GetComponent<TangShi>().StartCoroutine(GlobalData.Instance.GetComponent<TangShi>().TangShiLingDu());
+                    GlobalData.Instance.GetComponent<TangShi>().ShowAllFarme();
+                    GlobalData.Instance.GetComponent<TangShi>().contentPane.visible = true;
                     break;
                 case "Btn_Last":
                     // Back keeps the lesson page open, plays its audio again and shows it.
@@ -106,9 +106,9 @@ namespace dorronor
                     Dispose(false);
                     isNextClick = true;
                     GlobalData.Instance.gameObject.GetComponent<TSLearnUI>().Dispose(false);
-                    (GlobalData.Instance.GetComponent<TangShi>() as TangShi).StartCoroutine((GlobalData.Instance.GetComponent<TangShi>() as TangShi).TangShiLingDu());
-                    (GlobalData.Instance.GetComponent<TangShi>() as TangShi).ShowAllFarme();
-                    (GlobalData.Instance.GetComponent<TangShi>() as TangShi).contentPane.visible = true;
+                    GlobalData.Instance.GetComponent<TangShi>().StartCoroutine(GlobalData.Instance.GetComponent<TangShi>().TangShiLingDu());
+                    GlobalData.Instance.GetComponent<TangShi>().ShowAllFarme();
+                    GlobalData.Instance.GetComponent<TangShi>().contentPane.visible = true;
                     break;
                 case "Btn_LearnAgain":
                     Dispose(false);
@@ -253,9 +253,9 @@ namespace dorronor
             // user does not lose their place.
             if (!isNextClick && !isLastClick &&!isReturnClick)
             {
-                (GlobalData.Instance.GetComponent<TangShi>() as TangShi).StartCoroutine((GlobalData.Instance.GetComponent<TangShi>() as TangShi).TangShiLingDu());
-                (GlobalData.Instance.GetComponent<TangShi>() as TangShi).ShowAllFarme();
-                (GlobalData.Instance.GetComponent<TangShi>() as TangShi).contentPane.visible = true;
+                GlobalData.Instance.GetComponent<TangShi>().StartCoroutine(GlobalData.Instance.GetComponent<TangShi>().TangShiLingDu());
+                GlobalData.Instance.GetComponent<TangShi>().ShowAllFarme();
+                GlobalData.Instance.GetComponent<TangShi>().contentPane.visible = true;
             }
         }
     }
