@@ -35,7 +35,7 @@ namespace dorronor
             canvasScaler.referenceResolution = new Vector2(Screen.width, Screen.height);
             // Screens narrower than 16:9 scale the panel by width, and wider ones by height. For
             // example, 1080x2340 gives 1080/1280 = 0.84375, and 2400x1080 gives 1080/720 = 1.5.
-            if ((float)Screen.width / (float)Screen.height < (float)1280 / (float)720)              //判断屏幕适配模式
+            if ((float)Screen.width / Screen.height < 1280f / 720f)              //判断屏幕适配模式
             {
                 GlobalData.Instance.CameraCanvas.gameObject.transform.Find("Panel").GetComponent<Transform>().localScale = new Vector3((float)Screen.width / 1280, (float)Screen.width / 1280, 1);         //根据屏幕分辨率调节比例因子，保证按钮不会变形且位置相对正确 
 
@@ -104,7 +104,7 @@ namespace dorronor
                     // This grabs a 380-unit square centred on rawImage, scaled by the panel scale,
                     // with the origin truncated to whole pixels. At scale 1.5 the square is
                     // 570x570 px, starting 285 px left of and below the centre.
-                    StartCoroutine(CaptureScreenshot2(new Rect((float)(int)(vector.x - 190 * rawImage.transform.parent.localScale.x), (float)(int)(vector.y - 190 * rawImage.transform.parent.localScale.y), 380 * rawImage.transform.parent.localScale.x, 380 * rawImage.transform.parent.localScale.y)));
+                    StartCoroutine(CaptureScreenshot2(new Rect((int)(vector.x - 190 * rawImage.transform.parent.localScale.x), (int)(vector.y - 190 * rawImage.transform.parent.localScale.y), 380 * rawImage.transform.parent.localScale.x, 380 * rawImage.transform.parent.localScale.y)));
                 }
                 else
                 {
@@ -304,15 +304,15 @@ namespace dorronor
         {
             // The result keeps the source format and has no mipmaps.
             Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, false);
-            float incX = 1.0f / (float)targetWidth;
-            float incY = 1.0f / (float)targetHeight;
+            float incX = 1.0f / targetWidth;
+            float incY = 1.0f / targetHeight;
             for (int i = 0; i < result.height; ++i)
             {
                 for (int j = 0; j < result.width; ++j)
                 {
                     // Bilinear sampling uses normalised coordinates j/width and i/height, which
                     // run from 0 to (n-1)/n. With width 400 that is 0 to 0.9975.
-                    Color newColor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height);
+                    Color newColor = source.GetPixelBilinear((float)j / result.width, (float)i / result.height);
                     result.SetPixel(j, i, newColor);
                 }
             }

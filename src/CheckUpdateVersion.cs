@@ -112,7 +112,7 @@ namespace dorronor
         {
             GlobalData.Instance.StartLogoCanvas.GetComponent<CanvasScaler>().referenceResolution = new Vector2(Screen.width, Screen.height);
             // Both ratios are rounded to two decimals, so 1.78 for 16:9 counts as wide.
-            if (float.Parse((((float)Screen.width / (float)Screen.height)).ToString("F2")) >= float.Parse((16.0f / 9.0f).ToString("F2")))
+            if (float.Parse((((float)Screen.width / Screen.height)).ToString("F2")) >= float.Parse((16.0f / 9.0f).ToString("F2")))
             {
                 // Wide screens fit the width and keep 1280x720 proportions, e.g. 2340 wide gives
                 // 1316.25 high.

@@ -99,7 +99,7 @@ namespace dorronor
             }
             // Total works over twelve per page, rounded up: 25 works give 3 pages; zero works give
             // 0, raised to 1 below so the label never reads "1/0".
-            totalPage = (int)Mathf.Ceil((float)jd["Data"]["total"].ValueAsInt() / 12.0f);
+            totalPage = (int)Mathf.Ceil(jd["Data"]["total"].ValueAsInt() / 12.0f);
             Text_ZPCount.text = jd["Data"]["total"].ValueAsInt().ToString();
             Text_ZanCount.text = jd["Data"]["zan"].ValueAsInt().ToString();
             Text_WeiXinZanCount.text = jd["Data"]["wxzan"].ValueAsInt().ToString();

@@ -86,7 +86,7 @@ namespace dorronor
 			}
 			// The total counts every work, not only the fetched block. Example: 30 works gives
 			// Ceil(30/12) = 3 pages.
-			this.totalPage = (int)Mathf.Ceil((float)this.jd["Data"]["total"].ValueAsInt() / 12f);
+			this.totalPage = (int)Mathf.Ceil(this.jd["Data"]["total"].ValueAsInt() / 12f);
 			if (this.totalPage == 0)
 			{
 				// With no works the page still reads "1/1" rather than "1/0".
@@ -353,7 +353,7 @@ namespace dorronor
 					// page 5 to 6 gives 6 % 5 == 1, so PostPage = 2.
 					if (this.CurrentPage % 5 == 1)
 					{
-						this.PostPage = (int)Mathf.Ceil((float)this.CurrentPage / 5f);
+						this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 						XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 					}
 					this.loader.StartLoad(new Action(this.Init), delegate
@@ -370,7 +370,7 @@ namespace dorronor
 			// PostPage = Ceil(5/5) = 1.
 			if (this.CurrentPage % 5 == 0)
 			{
-				this.PostPage = (int)Mathf.Ceil((float)this.CurrentPage / 5f);
+				this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 				XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 			}
 			this.loader.StartLoad(new Action(this.Init), delegate

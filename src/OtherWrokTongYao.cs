@@ -78,7 +78,7 @@ namespace dorronor
 				this.jd = JsonMapper.ToObject(this.loader.GetString("GetZuWorks", true));
 			}
 			// Example: 25 works gives Ceil(25/12) = 3 pages; 0 works is raised to 1 below.
-			this.totalPage = (int)Mathf.Ceil((float)this.jd["Data"]["total"].ValueAsInt() / 12f);
+			this.totalPage = (int)Mathf.Ceil(this.jd["Data"]["total"].ValueAsInt() / 12f);
 			if (this.totalPage == 0)
 			{
 				this.totalPage = 1;
@@ -334,7 +334,7 @@ namespace dorronor
 					// Example: page 11 gives PostPage = Ceil(11/5) = 3.
 					if (this.CurrentPage % 5 == 1)
 					{
-						this.PostPage = (int)Mathf.Ceil((float)this.CurrentPage / 5f);
+						this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 						XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 					}
 					this.loader.StartLoad(new Action(this.Init), delegate
@@ -350,7 +350,7 @@ namespace dorronor
 			// Going back onto page 10 gives 10 % 5 == 0, so block Ceil(10/5) = 2 is fetched again.
 			if (this.CurrentPage % 5 == 0)
 			{
-				this.PostPage = (int)Mathf.Ceil((float)this.CurrentPage / 5f);
+				this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 				XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 			}
 			this.loader.StartLoad(new Action(this.Init), delegate

@@ -115,7 +115,7 @@ namespace dorronor
 			// This uses jd even when the GetAllWorks string was absent, so it relies on jd having
 			// been filled by an earlier load. Example: a total of 25 gives ceil(25 / 12) = 3
 			// pages.
-			totalPage = (int)Mathf.Ceil((float)jd["Data"]["total"].ValueAsInt() / 12f);
+			totalPage = (int)Mathf.Ceil(jd["Data"]["total"].ValueAsInt() / 12f);
 			if (currentType == 0)
 			{
 				// The most-active tab always shows 100 pages, which is 1200 works at 12 per page
@@ -364,7 +364,7 @@ namespace dorronor
 				// 5) = 2.
 				if (CurrentPage % 5 == 1)
 				{
-					PostPage = (int)Mathf.Ceil((float)CurrentPage / 5f);
+					PostPage = (int)Mathf.Ceil(CurrentPage / 5f);
 					XmlCommand.GetAllWorks(PostPage, currentType, loader);
 				}
 			}
@@ -376,7 +376,7 @@ namespace dorronor
 				// block. Example: page 5 gives PostPage = ceil(5 / 5) = 1, which is fetched again.
 				if (CurrentPage % 5 == 0)
 				{
-					PostPage = (int)Mathf.Ceil((float)CurrentPage / 5f);
+					PostPage = (int)Mathf.Ceil(CurrentPage / 5f);
 					XmlCommand.GetAllWorks(PostPage, currentType, loader);
 				}
 			}

@@ -110,7 +110,7 @@ namespace dorronor
             // Assets are grouped five days per bundle. For example, ZuId 903 maps to day 273, so g
             // = ceil(273/5) = 55, the position within the group is 273 - 5*54 = 3, and the bundle
             // key is "55_3_3.unity3d". ShowUI must rebuild this same key to fetch the bundle.
-            int g = (int)Mathf.Ceil((float)learnDay / 5.0f);
+            int g = (int)Mathf.Ceil(learnDay / 5.0f);
             // 添加游戏包
             if (Application.platform == RuntimePlatform.WindowsEditor)
             {
@@ -186,7 +186,7 @@ namespace dorronor
             {
                 learnDay = GlobalData.TestLearnay;
             }
-            group = (int)Mathf.Ceil((float)learnDay / 5.0f);
+            group = (int)Mathf.Ceil(learnDay / 5.0f);
             AddGuiResByStream(loader.GetAssetBundle(group + "_" + (learnDay - 5 * (group - 1)) + "_3.unity3d"));
             AddGuiToScreen("LearnGame" + group + "_" + (learnDay - 5 * (group - 1)) + "_3", "LearnGame");
             MovieNormal = contentPane.GetChild("Movie_Normal");
