@@ -79,12 +79,12 @@ namespace dorronor
 			// size.
 			this.contentPane.GetChild("Btn_Last").y = 0.8333333f * this.contentPane.height;
 			this.contentPane.GetChild("Btn_Next").y = 0.8333333f * this.contentPane.height;
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.Btn_Last = this.contentPane.GetChild("Btn_Last").asButton;
 			this.Btn_Next = this.contentPane.GetChild("Btn_Next").asButton;
 			this.Btn_Last.visible = false;
-			this.Btn_Last.onClick.Add(new EventCallback1(this.OnClick));
-			this.Btn_Next.onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_Last.onClick.Add(this.OnClick);
+			this.Btn_Next.onClick.Add(this.OnClick);
 			this.List_Story = this.contentPane.GetChild("List_Story").asList;
 			if (!GlobalData.IsReview)
 			{

@@ -36,7 +36,7 @@ namespace dorronor
 				this.loader.StartLoad(delegate
 				{
 					this.AddGuiResByStream(this.loader.GetAssetBundle(GlobalData.WebServer + "chengyulistui.unity3d", false));
-					this.loader.StartLoad(new System.Action(this.ShowUI), null, true, false);
+					this.loader.StartLoad(this.ShowUI, null, true, false);
 				}, delegate
 				{
 					this.Dispose(true);
@@ -44,7 +44,7 @@ namespace dorronor
 				return;
 			}
 			this.AddGuiResByLocal("chengyulistui");
-			this.loader.StartLoad(new System.Action(this.ShowUI), delegate
+			this.loader.StartLoad(this.ShowUI, delegate
 			{
 				this.Dispose(true);
 			}, true, false);
@@ -55,7 +55,7 @@ namespace dorronor
 			this.AddGuiToScreen("ChengYuListUI", "ChengYuListUI");
 			AudioManager.PlayAudioEffectA(this.loader.GetAudio("cygs", false));
 			this.List_ChengYu = this.contentPane.GetChild("List_ChengYu").asList;
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.jd = JsonMapper.ToObject(this.loader.GetString("GetChengyuList", true));
 			// Fewer than 7 stories fill a plain list; 7 or more use a virtual looping list
 			// rendered by renderListItem.
@@ -82,7 +82,7 @@ namespace dorronor
 					// stay 1-based.
 					item.name = "CY" + (i + 1);
 					// Removing before adding keeps a pooled item from getting OnClick twice.
-					item.onClick.Remove(new EventCallback1(this.OnClick));
+					item.onClick.Remove(this.OnClick);
 					// Story i (0-based) is open when LearnZuId - 90 > i, e.g. LearnZuId 93 opens
 					// items 0, 1 and 2.
 					if (GlobalData.LearnZuId - 90 > i || GlobalData.ZiAllLearnDone)
@@ -96,15 +96,15 @@ namespace dorronor
 						item.GetChild("Text_Mask").visible = true;
 					}
 					item.GetChild("Text_Tip").asTextField.text = "识字进度到第" + (91 + i) + "组时候打开";
-					item.onClick.Add(new EventCallback1(this.OnClick));
+					item.onClick.Add(this.OnClick);
 				}
 				this.AddTVFarme();
 				return;
 			}
 			this.List_ChengYu.SetVirtualAndLoop();
-			this.List_ChengYu.itemRenderer = new ListItemRenderer(this.renderListItem);
+			this.List_ChengYu.itemRenderer = this.renderListItem;
 			this.List_ChengYu.numItems = this.jd["Data"].ValueAsArray().Count;
-			this.List_ChengYu.scrollPane.onScroll.Add(new EventCallback1(this.doSpecialEffect));
+			this.List_ChengYu.scrollPane.onScroll.Add(this.doSpecialEffect);
 		}
 
 		/// <summary>
@@ -221,7 +221,7 @@ namespace dorronor
 				}
 				obj.asCom.GetChild("Text_Num").asTextField.text = string.Concat(index + 1);
 				obj.asCom.name = "CY" + (index + 1);
-				obj.asCom.onClick.Remove(new EventCallback1(this.OnClick));
+				obj.asCom.onClick.Remove(this.OnClick);
 				if (GlobalData.LearnZuId - 90 > index || GlobalData.ZiAllLearnDone)
 				{
 					obj.asCom.GetChild("Mask").visible = false;
@@ -232,7 +232,7 @@ namespace dorronor
 					obj.asCom.GetChild("Mask").visible = true;
 					obj.asCom.GetChild("Text_Mask").visible = true;
 				}
-				obj.asCom.onClick.Add(new EventCallback1(this.OnClick));
+				obj.asCom.onClick.Add(this.OnClick);
 			}
 			else
 			{

@@ -37,7 +37,7 @@ namespace dorronor
 				return;
 			}
 			this.AddGuiResByLocal("otherwrokraokouling");
-			this.loader.StartLoad(new Action(this.ShowUI), delegate
+			this.loader.StartLoad(this.ShowUI, delegate
 			{
 				this.Dispose(false);
 			}, true, false);
@@ -46,24 +46,24 @@ namespace dorronor
 		private void ShowUI()
 		{
 			this.AddGuiToScreen("OtherWrokRaoKouLing", "OtherWrokRaoKouLing");
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.Btn_PaiHang = this.contentPane.GetChild("Btn_PaiHang").asButton;
 			// The ranking tab starts selected and untouchable, so pressing the active tab again
 			// never sends a new request.
 			this.SelectBtn = this.Btn_PaiHang;
 			this.SelectBtn.selected = true;
 			this.SelectBtn.touchable = false;
-			this.Btn_PaiHang.onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_NewPost").onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_LingDuYuan").onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_LingDuBiaoZhun").onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_PaiHang.onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_NewPost").onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_LingDuYuan").onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_LingDuBiaoZhun").onClick.Add(this.OnClick);
 			this.Btn_Last = this.contentPane.GetChild("Btn_Last").asButton;
 			this.Btn_Next = this.contentPane.GetChild("Btn_Next").asButton;
 			this.Text_ZPCount = this.contentPane.GetChild("Text_ZPCount").asTextField;
 			this.Text_Page = this.contentPane.GetChild("Text_Page").asTextField;
 			this.Text_Introduce = this.contentPane.GetChild("Text_Introduce").asTextField;
-			this.Btn_Last.onClick.Add(new EventCallback1(this.OnClick));
-			this.Btn_Next.onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_Last.onClick.Add(this.OnClick);
+			this.Btn_Next.onClick.Add(this.OnClick);
 			this.Btn_Last.visible = false;
 			this.List_Works = this.contentPane.GetChild("List_Works").asList;
 			// The text shown starts with the work count from Text_ZPCount, so it opens with the
@@ -172,7 +172,7 @@ namespace dorronor
 						// The item name keeps its index within the block, and OnClick reads that
 						// number back to find the work in jd.
 						item.name = "ZP" + (12 * (this.CurrentPage - 1 - (this.PostPage - 1) * 5) + slot);
-						item.onClick.Add(new EventCallback1(this.OnClick));
+						item.onClick.Add(this.OnClick);
 					}
 					catch
 					{
@@ -288,7 +288,7 @@ namespace dorronor
 									this.PostPage = 1;
 									this.introduceText = "位同学的《" + this.BTName + "》被评为领读作品！";
 									XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-									this.loader.StartLoad(new Action(this.Init), delegate
+									this.loader.StartLoad(this.Init, delegate
 									{
 										this.Dispose(false);
 									}, false, true);
@@ -310,7 +310,7 @@ namespace dorronor
 								this.CurrentPage = 1;
 								this.PostPage = 1;
 								XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-								this.loader.StartLoad(new Action(this.Init), delegate
+								this.loader.StartLoad(this.Init, delegate
 								{
 									this.Dispose(false);
 								}, false, true);
@@ -333,7 +333,7 @@ namespace dorronor
 							this.PostPage = 1;
 							this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
 							XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-							this.loader.StartLoad(new Action(this.Init), delegate
+							this.loader.StartLoad(this.Init, delegate
 							{
 								this.Dispose(false);
 							}, false, true);
@@ -356,7 +356,7 @@ namespace dorronor
 						this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 						XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 					}
-					this.loader.StartLoad(new Action(this.Init), delegate
+					this.loader.StartLoad(this.Init, delegate
 					{
 						this.Dispose(false);
 					}, false, true);
@@ -373,7 +373,7 @@ namespace dorronor
 				this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 				XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 			}
-			this.loader.StartLoad(new Action(this.Init), delegate
+			this.loader.StartLoad(this.Init, delegate
 			{
 				this.Dispose(false);
 			}, false, true);
@@ -385,7 +385,7 @@ namespace dorronor
 		public void RefreshState()
 		{
 			XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-			this.loader.StartLoad(new Action(this.Init), delegate
+			this.loader.StartLoad(this.Init, delegate
 			{
 				this.Dispose(false);
 			}, false, true);

@@ -35,7 +35,7 @@ namespace dorronor
 				return;
 			}
 			this.AddGuiResByLocal("otherwroktongyao");
-			this.loader.StartLoad(new Action(this.ShowUI), delegate
+			this.loader.StartLoad(this.ShowUI, delegate
 			{
 				this.Dispose(false);
 			}, true, false);
@@ -44,22 +44,22 @@ namespace dorronor
 		private void ShowUI()
 		{
 			this.AddGuiToScreen("OtherWrokTongYao", "OtherWrokTongYao");
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.Btn_PaiHang = this.contentPane.GetChild("Btn_PaiHang").asButton;
 			this.SelectBtn = this.Btn_PaiHang;
 			this.SelectBtn.selected = true;
 			this.SelectBtn.touchable = false;
-			this.Btn_PaiHang.onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_NewPost").onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_LingDuYuan").onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_LingDuBiaoZhun").onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_PaiHang.onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_NewPost").onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_LingDuYuan").onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_LingDuBiaoZhun").onClick.Add(this.OnClick);
 			this.Btn_Last = this.contentPane.GetChild("Btn_Last").asButton;
 			this.Btn_Next = this.contentPane.GetChild("Btn_Next").asButton;
 			this.Text_ZPCount = this.contentPane.GetChild("Text_ZPCount").asTextField;
 			this.Text_Page = this.contentPane.GetChild("Text_Page").asTextField;
 			this.Text_Introduce = this.contentPane.GetChild("Text_Introduce").asTextField;
-			this.Btn_Last.onClick.Add(new EventCallback1(this.OnClick));
-			this.Btn_Next.onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_Last.onClick.Add(this.OnClick);
+			this.Btn_Next.onClick.Add(this.OnClick);
 			this.Btn_Last.visible = false;
 			this.List_Works = this.contentPane.GetChild("List_Works").asList;
 			this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
@@ -161,7 +161,7 @@ namespace dorronor
 						Debug.Log(slot);
 						// The name holds the index within the block, and OnClick parses it back.
 						item.name = "ZP" + (12 * (this.CurrentPage - 1 - (this.PostPage - 1) * 5) + slot);
-						item.onClick.Add(new EventCallback1(this.OnClick));
+						item.onClick.Add(this.OnClick);
 					}
 					catch
 					{
@@ -268,7 +268,7 @@ namespace dorronor
 									this.PostPage = 1;
 									this.introduceText = "位同学的《" + this.BTName + "》被评为领读作品！";
 									XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-									this.loader.StartLoad(new Action(this.Init), delegate
+									this.loader.StartLoad(this.Init, delegate
 									{
 										this.Dispose(false);
 									}, false, true);
@@ -291,7 +291,7 @@ namespace dorronor
 								this.PostPage = 1;
 								this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
 								XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-								this.loader.StartLoad(new Action(this.Init), delegate
+								this.loader.StartLoad(this.Init, delegate
 								{
 									this.Dispose(false);
 								}, false, true);
@@ -314,7 +314,7 @@ namespace dorronor
 							this.PostPage = 1;
 							this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
 							XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-							this.loader.StartLoad(new Action(this.Init), delegate
+							this.loader.StartLoad(this.Init, delegate
 							{
 								this.Dispose(false);
 							}, false, true);
@@ -337,7 +337,7 @@ namespace dorronor
 						this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 						XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 					}
-					this.loader.StartLoad(new Action(this.Init), delegate
+					this.loader.StartLoad(this.Init, delegate
 					{
 						this.Dispose(false);
 					}, false, true);
@@ -353,7 +353,7 @@ namespace dorronor
 				this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 				XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 			}
-			this.loader.StartLoad(new Action(this.Init), delegate
+			this.loader.StartLoad(this.Init, delegate
 			{
 				this.Dispose(false);
 			}, false, true);
@@ -365,7 +365,7 @@ namespace dorronor
 		public void RefreshState()
 		{
 			XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-			this.loader.StartLoad(new Action(this.Init), delegate
+			this.loader.StartLoad(this.Init, delegate
 			{
 				this.Dispose(false);
 			}, false, true);

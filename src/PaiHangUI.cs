@@ -30,7 +30,7 @@ namespace dorronor
 			}
 			this.AddGuiResByLocal("paihangui");
 			XmlCommand.GetRankingList(this.id, this.loader);
-			this.loader.StartLoad(new Action(this.ShowUI), delegate
+			this.loader.StartLoad(this.ShowUI, delegate
 			{
 				this.Dispose(false);
 			}, true, false);
@@ -40,7 +40,7 @@ namespace dorronor
 		{
 			this.AddGuiToScreen("PaiHangBang", "PaiHangBang");
 			this.List_PaiHang = this.contentPane.GetChild("List_PaiHang").asList;
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.contentPane.GetChild("Text_Tip").asTextField.text = "第" + this.id + "单元";
 			this.jd = JsonMapper.ToObject(this.loader.GetString("GetRankingList", true));
 			this.List_PaiHang.RemoveChildrenToPool();
