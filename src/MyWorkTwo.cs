@@ -61,8 +61,7 @@ namespace dorronor
 			mp3url = ZPObj["FileUrl"].ValueAsString();
 
 			string url = "https://share.example/ReaderShareApp/" + zpid + "/";
-			string md5 = url + "&sign=" + GlobalData.BuildMd5("id=zpid" );
-			shareurl = md5;
+			shareurl = url + "&sign=" + GlobalData.BuildMd5("id=zpid" );
 			// These requests are only queued here. They go out with the first StartLoad
 			// below, so ShowUI can read all the results by command name.
 			XmlCommand.GetZuWordInfo(zuid,loader);

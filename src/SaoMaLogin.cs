@@ -72,8 +72,7 @@ namespace dorronor
                 ["Type"] = "getimg",
                 ["Data"] = ""
             };
-            string aa = Jsonlist.ToJson();
-            WebSocket(aa);
+            WebSocket(Jsonlist.ToJson());
         }
 
         IEnumerator LoginFarmeShow() {
@@ -165,8 +164,7 @@ namespace dorronor
                         ["Type"] = "getimg",
                         ["Data"] = ""
                     };
-                    string aa = Jsonlist.ToJson();
-                    WebSocket(aa);
+                    WebSocket(Jsonlist.ToJson());
                 }
                 erweimaInfo = "";
             }
