@@ -50,6 +50,14 @@ namespace Tests
                 game.WaitFor("Btn_SixYear");
                 Assert.NotNull(game.Screen<VIPUI>());
                 Assert.Null(game.Screen<SZJPlayUI>());
+                //return from the VIP page shows the list again, not the main screen with its music
+                AudioManager._AudioSource_BackgroundAudio.clip = null;
+                game.Click("Btn_Return");
+                PlayerLoop.Run(0.5f);
+                Assert.Null(game.Screen<VIPUI>());
+                Assert.True(game.Screen<SZJListUI>().contentPane.visible);
+                Assert.False(game.Screen<MainUI>().contentPane.visible);
+                Assert.Null(AudioManager._AudioSource_BackgroundAudio.clip);
             }
             using (Game game = new Game())
             {
@@ -93,6 +101,12 @@ namespace Tests
                 Assert.NotNull(game.Screen<DZGPlayUI>());
                 Assert.Equal(new[] { "1/5", "2/5", "3/5", "4/5", "5/5" }, PagesUntilPopUp(game));
                 Assert.Equal(5, game.Screen<DZGPlayUI>().contentPane.GetChild("List_Story").asList.numChildren);
+                //played through, every page still has its picture
+                GList dzg = game.Screen<DZGPlayUI>().contentPane.GetChild("List_Story").asList;
+                for (int i = 0; i < dzg.numChildren; i++)
+                {
+                    Assert.NotNull(dzg.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.texture.nativeTexture);
+                }
             }
         }
 

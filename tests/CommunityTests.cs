@@ -70,6 +70,31 @@ namespace Tests
             }
         }
 
+        //following from a classmate's work asks to bind WeChat first; once bound the follow is sent
+        [Fact]
+        public void FollowFromAWorkIsSentOnceWeChatIsBound()
+        {
+            using (Game game = new Game(weiXin: "xiaoming"))
+            {
+                game.SignIn();
+                game.Click("Btn_TBTX");
+                game.Click("ZP0");
+                game.WaitFor("Btn_GuanZhu");
+                PlayerLoop.Run(1);
+                OtherWork work = game.Screen<OtherWork>();
+                int author = int.Parse(work.userid);
+                game.Click("Btn_GuanZhu");
+                game.Click("Btn_BuildWeiXin");
+                PlayerLoop.Run(2);
+                lock (game.Server.Gate)
+                {
+                    Assert.Contains(author, game.Server.Users[1001].Follows);
+                }
+                Assert.True(work.contentPane.GetChild("Btn_GuanZhu").asButton.selected);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         [Fact]
         public void PhoneWithoutWeChatCannotFollow()
         {

@@ -91,6 +91,17 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(MainShowsUser, 20), "MainUI did not show the user:\n" + Player.Program.Screen() + string.Join("\n", PlayerLoop.Exceptions));
         }
 
+        /// <summary>Closes the unread badges that show after sign-in, each once it has loaded.</summary>
+        public void CloseBadges()
+        {
+            for (int i = 0; i < 3 && GObject.FindTopmost("Text_GetCondition") != null; i++)
+            {
+                PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Introduce")?.text.Length > 0, 5);
+                Click("Btn_Close");
+                PlayerLoop.Run(1);
+            }
+        }
+
         /// <summary>Signs in on the TV with the account's number and password (the account button, then the tip's confirm).</summary>
         public void SignInOnTv(string tel, string password)
         {

@@ -206,13 +206,7 @@ namespace Tests
             using (Game game = new Game())
             {
                 game.SignIn("13900000001", "111111");
-                // the unread medals show first
-                for (int i = 0; i < 3 && GObject.FindTopmost("Text_GetCondition") != null; i++)
-                {
-                    PlayerLoop.RunUntil(() => GObject.FindTopmost("Text_Introduce")?.text.Length > 0, 5);
-                    game.Click("Btn_Close");
-                    PlayerLoop.Run(1);
-                }
+                game.CloseBadges();
                 Assert.True(GlobalData.ZiAllLearnDone);
                 Assert.Equal("学习进度:360/360天", GObject.FindTopmost("Text_LearnProgress").text);
                 game.Click("Btn_LearnCenter");
@@ -226,6 +220,58 @@ namespace Tests
                 game.WaitFor("Btn_LearnCenter");
                 Assert.False(GlobalData.IsReview);
                 Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //on the second map the done group list reviews that map's group, not the first map's
+        [Fact]
+        public void DoneGroupOnTheSecondMapReviewsThatMapsGroup()
+        {
+            using (Game game = new Game())
+            {
+                lock (game.Server.Gate)
+                {
+                    game.Server.Users[2001].Finished.AddRange(Enumerable.Range(91, 5));
+                }
+                game.SignIn("13900000001", "111111");
+                game.CloseBadges();
+                // the second map's learn centre, group 5 of that map
+                game.Click("Btn_Next");
+                PlayerLoop.Run(0.5f);
+                game.Click("Btn_LearnCenter");
+                game.Click("List5");
+                Assert.True(PlayerLoop.RunUntil(() => game.Screen<LearnSetup1>() != null, 10));
+                Assert.Equal(95, GlobalData.LoadZuId);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
+        //a character tapped in the pause after a character's sound is the only one selected, and stays so;
+        //after the last character's sound a tap still picks it
+        [Fact]
+        public void TappingACharacterInThePauseSelectsOnlyThatOne()
+        {
+            // the pause after the first character (the third is tapped), then after the last (the first is tapped)
+            foreach (int after in new[] { 0, 5 })
+            {
+                using (Game game = new Game())
+                {
+                    game.SignIn();
+                    game.Click("Btn_LearnCenter");
+                    game.WaitFor("Text_Ju");
+                    GList list = Pane<LearnSetup1>(game).GetChild("List_Com1").asList;
+                    Func<int[]> selected = () => Enumerable.Range(0, list.numChildren).Where(i => list.GetChildAt(i).asCom.GetChildAt(0).asButton.selected).ToArray();
+                    float quiet = 0;
+                    Assert.True(PlayerLoop.RunUntil(() => selected().SequenceEqual(new[] { after }), 60));
+                    // the character's sound is over: the 3 s pause before the next one
+                    Assert.True(PlayerLoop.RunUntil(() => (quiet = AudioManager._AudioSource_AudioEffectB.isPlaying ? 0 : quiet + Time.deltaTime) >= 1, 30));
+                    int tap = after == 0 ? 2 : 0;
+                    game.Click("Btn_Zi" + (tap + 1));
+                    Assert.Equal(new[] { tap }, selected());
+                    PlayerLoop.Run(4);
+                    Assert.Equal(new[] { tap }, selected());
+                    Assert.Empty(PlayerLoop.Exceptions);
+                }
             }
         }
     }

@@ -233,6 +233,29 @@ namespace Tests
             }
         }
 
+        //电视上考完再来一次：框回到字上
+        [Fact]
+        public void AgainOnTheTvPutsTheFocusBackOnTheCharacters()
+        {
+            using (Game game = new Game("dbtv"))
+            {
+                game.SignInOnTv("13900000004", "444444");
+                PlayerLoop.Run(2);
+                game.Click("Btn_Review");
+                game.Click("ZP0");
+                game.Click("Btn_Test");
+                ReserveStartUI test = game.Screen<ReserveStartUI>();
+                Answer(game, test, -1);
+                Assert.True(test.contentPane.GetChild("Com_Result1").visible, Log());
+                PlayerLoop.Run(3);
+                game.Click("Btn_Again");
+                PlayerLoop.RunUntil(() => !test.contentPane.GetChild("Com_Result1").visible, 5);
+                PlayerLoop.Run(0.5f);
+                Assert.StartsWith("Zi_", test.raycom?.name ?? "");
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         //错字练习：学习三步和三个游戏，每次都选对，直到服务器收到 RemoveCuoZi
         static void Practise(Game game)
         {

@@ -104,6 +104,32 @@ namespace Tests
             }
         }
 
+        //a learned group's cell scrolled out and back in takes no skip click
+        [Fact]
+        public void LearnedCharacterScrolledBackIntoViewStaysRedWhenTapped()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn("13900000002", "222222");
+                game.CloseBadges();
+                game.Click("Btn_ZiKu");
+                game.Click("Btn_TiaoZi");
+                GList groups = game.WaitFor("List_LineZi").asList;
+                PlayerLoop.Run(1);
+                groups.scrollPane.ScrollDown();
+                PlayerLoop.Run(0.5f);
+                groups.scrollPane.ScrollUp();
+                PlayerLoop.Run(0.5f);
+                GComponent row = Enumerable.Range(0, groups.numChildren).Select(i => groups.GetChildAt(i).asCom).First(r => r.GetChild("Text_Group").text == "第1组");
+                GComponent zi = row.GetChild("List_Zi").asList.GetChildAt(0).asCom;
+                zi.SimulateClick();
+                PlayerLoop.Run(1);
+                Assert.Equal(Color.red, zi.GetChild("Text_Zi").asTextField.color);
+                Assert.Equal(0, Requests(game, "/api/Home/UpdateTiaoZi"));
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         //a skipped character is left out of the lesson from the next start on
         [Fact]
         public void SkippedCharacterLeavesTheLesson()

@@ -179,12 +179,38 @@ namespace Tests
                     {
                         Assert.Equal(game.Server.Users[1001].Token, (string)login["Data"]["Token"]);
                     }
+                    // 扫到一次就不再扫：之后不再发 postkey
+                    PlayerLoop.Run(3);
+                    Thread.Sleep(500);
+                    lock (game.Server.Gate)
+                    {
+                        Assert.Single(game.Server.Requests, r => r.Body.Contains("postkey"));
+                    }
                 }
             }
             finally
             {
                 Environment.SetEnvironmentVariable("WEBCAM_IMAGE", null);
                 File.Delete(image);
+            }
+        }
+
+        //没有摄像头的手机：扫一扫提示没有摄像头，关掉扫码画面后界面又能点
+        [Fact]
+        public void ScanOnAPhoneWithoutCameraSaysSoAndCloses()
+        {
+            using (Game game = new Game())
+            {
+                game.SignIn();
+                game.Click("Btn_SaoSao");
+                PlayerLoop.Run(1);
+                Assert.Equal("该设备没有摄像头功能！", game.PopUp());
+                Assert.Null(game.Screen<SaoMaLogin>());
+                GlobalData.Instance.QRCodeCanvas.transform.GetChild(0).Find("Btn_Close").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                PlayerLoop.Run(0.2f);
+                Assert.False(GlobalData.Instance.QRCodeCanvas.activeSelf);
+                Assert.True(GRoot.inst.touchable);
+                Assert.Empty(PlayerLoop.Exceptions);
             }
         }
 

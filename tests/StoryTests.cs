@@ -187,7 +187,11 @@ namespace Tests
                 game.WaitFor("Btn_Next");
                 Assert.NotNull(game.Screen<StoryLearnUI>());
                 Assert.Equal(4, PlayerPrefs.GetInt("LearnSetup"));
-                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Btn_Continue") != null, 60), Player.Program.Screen());
+                //once the narration has turned to page 2 by itself, the back button shows and goes back to page 1
+                Assert.True(PlayerLoop.RunUntil(() => StoryLearnUI.step == 2, 20));
+                game.Click("Btn_Last");
+                Assert.Equal(1, StoryLearnUI.step);
+                Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Btn_Continue") != null, 90), Player.Program.Screen());
                 Assert.Equal(7, StoryLearnUI.step);
                 lock (game.Server.Gate)
                 {

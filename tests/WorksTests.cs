@@ -160,6 +160,54 @@ namespace Tests
             }
         }
 
+        //on the TV, another child's recitation works: a tab switched to from page 2 starts on its own first page
+        [Fact]
+        public void SwitchingTabsInOthersRecitationWorksStartsFromTheFirstPage()
+        {
+            using (Game game = new Game("dbtv"))
+            {
+                lock (game.Server.Gate)
+                {
+                    for (int i = 0; i < 12; i++)
+                    {
+                        game.Server.Works.Add(new GameServer.Work { Id = 9000 + i, UserId = 2002, ZuId = 631, Type = 5, biaoti = "上卷·一东", AddTime = System.DateTime.Now.AddDays(-30) });
+                    }
+                }
+                game.Server.MarkPaid(2004);
+                game.SignInOnTv("13900000004", "444444");
+                PlayerLoop.Run(2);
+                //the TV shows one map at a time: the recitations are on the third
+                game.Click("Btn_Next");
+                PlayerLoop.Run(0.5f);
+                game.Click("Btn_Next");
+                PlayerLoop.Run(0.5f);
+                game.Click("Btn_SLQM");
+                game.Click("SL631");
+                game.WaitFor("List_Shi");
+                PlayerLoop.Run(1);
+                //the focus starts on the others' works button
+                Game.Key(KeyCode.Return);
+                GTextField page = game.WaitFor("Text_Page").asTextField;
+                PlayerLoop.Run(1);
+                OtherSLQMWork others = game.Screen<OtherSLQMWork>();
+                game.Click("Btn_NewPost");
+                PlayerLoop.Run(1);
+                Assert.Equal("1/2", page.text);
+                game.Click("Btn_Next");
+                PlayerLoop.Run(1);
+                Assert.Equal("2/2", page.text);
+                game.Click("Btn_LingDuYuan");
+                PlayerLoop.Run(1);
+                Assert.Equal("1/1", page.text);
+                Assert.False(others.contentPane.GetChild("Btn_Last").visible);
+                game.Click("Btn_NewPost");
+                PlayerLoop.Run(1);
+                Assert.Equal("1/2", page.text);
+                Assert.True(others.contentPane.GetChild("Btn_Next").visible);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         [Fact]
         public void AnotherChildsWorkTakesAMessageAndFlowers()
         {
