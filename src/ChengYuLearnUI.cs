@@ -79,12 +79,12 @@ namespace dorronor
 			// size.
 			this.contentPane.GetChild("Btn_Last").y = 0.8333333f * this.contentPane.height;
 			this.contentPane.GetChild("Btn_Next").y = 0.8333333f * this.contentPane.height;
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.Btn_Last = this.contentPane.GetChild("Btn_Last").asButton;
 			this.Btn_Next = this.contentPane.GetChild("Btn_Next").asButton;
 			this.Btn_Last.visible = false;
-			this.Btn_Last.onClick.Add(new EventCallback1(this.OnClick));
-			this.Btn_Next.onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_Last.onClick.Add(this.OnClick);
+			this.Btn_Next.onClick.Add(this.OnClick);
 			this.List_Story = this.contentPane.GetChild("List_Story").asList;
 			if (!GlobalData.IsReview)
 			{
@@ -109,16 +109,16 @@ namespace dorronor
 		private void LoadImg()
 		{
 			this.List_Story.RemoveChildrenToPool();
-			GComponent asCom = this.List_Story.AddItemFromPool().asCom;
-			asCom.GetChild("Loader_Story").asLoader.texture = new NTexture(this.loader.GetTextureData(string.Concat(new object[]
+			GComponent item = this.List_Story.AddItemFromPool().asCom;
+			item.GetChild("Loader_Story").asLoader.texture = new NTexture(this.loader.GetTextureData(string.Concat(new object[]
 			{
 				"chengyuImg",
 				GlobalData.LoadZuId - 90,
 				"_",
 				ChengYuLearnUI.step
 			}), false));
-			asCom.width = this.contentPane.width;
-			asCom.height = this.contentPane.height;
+			item.width = this.contentPane.width;
+			item.height = this.contentPane.height;
 		}
 
 		/// <summary>
@@ -327,6 +327,7 @@ namespace dorronor
 		private void StoryNext()
 		{
 			ChengYuLearnUI.step++;
+			this.Btn_Last.visible = true;
 			this.PlayMp3();
 			this.LoadImg();
 		}

@@ -36,7 +36,7 @@ namespace dorronor
 				this.loader.StartLoad(delegate
 				{
 					this.AddGuiResByStream(this.loader.GetAssetBundle(GlobalData.WebServer + "chengyulistui.unity3d", false));
-					this.loader.StartLoad(new System.Action(this.ShowUI), null, true, false);
+					this.loader.StartLoad(this.ShowUI, null, true, false);
 				}, delegate
 				{
 					this.Dispose(true);
@@ -44,7 +44,7 @@ namespace dorronor
 				return;
 			}
 			this.AddGuiResByLocal("chengyulistui");
-			this.loader.StartLoad(new System.Action(this.ShowUI), delegate
+			this.loader.StartLoad(this.ShowUI, delegate
 			{
 				this.Dispose(true);
 			}, true, false);
@@ -55,7 +55,7 @@ namespace dorronor
 			this.AddGuiToScreen("ChengYuListUI", "ChengYuListUI");
 			AudioManager.PlayAudioEffectA(this.loader.GetAudio("cygs", false));
 			this.List_ChengYu = this.contentPane.GetChild("List_ChengYu").asList;
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.jd = JsonMapper.ToObject(this.loader.GetString("GetChengyuList", true));
 			// Fewer than 7 stories fill a plain list; 7 or more use a virtual looping list
 			// rendered by renderListItem.
@@ -64,14 +64,14 @@ namespace dorronor
 				this.List_ChengYu.RemoveChildrenToPool();
 				for (int i = 0; i < this.jd["Data"].ValueAsArray().Count; i++)
 				{
-					GComponent asCom = this.List_ChengYu.AddItemFromPool().asCom;
-					asCom.GetChild("Text_ChengYu").asTextField.text = this.jd["Data"].ValueAsArray()[i]["Title"].ValueAsString();
+					GComponent item = this.List_ChengYu.AddItemFromPool().asCom;
+					item.GetChild("Text_ChengYu").asTextField.text = this.jd["Data"].ValueAsArray()[i]["Title"].ValueAsString();
 					// Strips spaces, brackets and both ASCII and full-width punctuation from the
 					// title.
-					asCom.GetChild("Text_ChengYu").asTextField.text = Regex.Replace(asCom.GetChild("Text_ChengYu").asTextField.text, "[ \\[ \\] \\^ \\-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;\"‘’“”()（）-]", "");
-					asCom.GetChild("Text_Num").asTextField.text = string.Concat(i + 1);
-					asCom.GetChild("Kuang").visible = false;
-					(asCom.GetChild("Loader_Img").asLoader as MyGLoader).AddUrl(string.Concat(new object[]
+					item.GetChild("Text_ChengYu").asTextField.text = Regex.Replace(item.GetChild("Text_ChengYu").asTextField.text, "[ \\[ \\] \\^ \\-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;\"‘’“”()（）-]", "");
+					item.GetChild("Text_Num").asTextField.text = string.Concat(i + 1);
+					item.GetChild("Kuang").visible = false;
+					(item.GetChild("Loader_Img").asLoader as MyGLoader).AddUrl(string.Concat(new object[]
 					{
 						GlobalData.LibRemote,
 						"chengyu/pic/",
@@ -80,31 +80,31 @@ namespace dorronor
 					}), false);
 					// The name "CY" + number is what OnClick parses to find the story, so it must
 					// stay 1-based.
-					asCom.name = "CY" + (i + 1);
+					item.name = "CY" + (i + 1);
 					// Removing before adding keeps a pooled item from getting OnClick twice.
-					asCom.onClick.Remove(new EventCallback1(this.OnClick));
+					item.onClick.Remove(this.OnClick);
 					// Story i (0-based) is open when LearnZuId - 90 > i, e.g. LearnZuId 93 opens
 					// items 0, 1 and 2.
 					if (GlobalData.LearnZuId - 90 > i || GlobalData.ZiAllLearnDone)
 					{
-						asCom.GetChild("Mask").visible = false;
-						asCom.GetChild("Text_Mask").visible = false;
+						item.GetChild("Mask").visible = false;
+						item.GetChild("Text_Mask").visible = false;
 					}
 					else
 					{
-						asCom.GetChild("Mask").visible = true;
-						asCom.GetChild("Text_Mask").visible = true;
+						item.GetChild("Mask").visible = true;
+						item.GetChild("Text_Mask").visible = true;
 					}
-					asCom.GetChild("Text_Tip").asTextField.text = "识字进度到第" + (91 + i) + "组时候打开";
-					asCom.onClick.Add(new EventCallback1(this.OnClick));
+					item.GetChild("Text_Tip").asTextField.text = "识字进度到第" + (91 + i) + "组时候打开";
+					item.onClick.Add(this.OnClick);
 				}
 				this.AddTVFarme();
 				return;
 			}
 			this.List_ChengYu.SetVirtualAndLoop();
-			this.List_ChengYu.itemRenderer = new ListItemRenderer(this.renderListItem);
+			this.List_ChengYu.itemRenderer = this.renderListItem;
 			this.List_ChengYu.numItems = this.jd["Data"].ValueAsArray().Count;
-			this.List_ChengYu.scrollPane.onScroll.Add(new EventCallback1(this.doSpecialEffect));
+			this.List_ChengYu.scrollPane.onScroll.Add(this.doSpecialEffect);
 		}
 
 		/// <summary>
@@ -117,17 +117,17 @@ namespace dorronor
 			{
 				return;
 			}
-			// Requires at least three children in view, since children 0 to 2 are used.
-			this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 0f, 0f);
+			// Children 0 to 2 are used when present; with fewer, focus goes to the last child.
+			this.AddFarme(this.TVFocusItem(), false, 0f, 0f);
 			this.RightDownAction = delegate()
 			{
 				if (this.raycom.parent == this.List_ChengYu)
 				{
 					this.List_ChengYu.scrollPane.ScrollRight();
 					this.RemoveAllFarme();
-					this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 1000f, 0f);
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = false;
-					this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = true;
+					this.AddFarme(this.TVFocusItem(), false, 1000f, 0f);
+					this.SetKuang(1, false);
+					this.SetKuang(2, true);
 				}
 			};
 			this.LeftDownAction = delegate()
@@ -136,9 +136,9 @@ namespace dorronor
 				{
 					this.List_ChengYu.scrollPane.ScrollLeft();
 					this.RemoveAllFarme();
-					this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 1000f, 0f);
-					this.List_ChengYu.GetChildAt(0).asCom.GetChild("Kuang").visible = true;
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = false;
+					this.AddFarme(this.TVFocusItem(), false, 1000f, 0f);
+					this.SetKuang(0, true);
+					this.SetKuang(1, false);
 				}
 			};
 			this.UpDownAction = delegate()
@@ -146,8 +146,8 @@ namespace dorronor
 				if (this.raycom.parent == this.List_ChengYu)
 				{
 					this.RemoveAllFarme();
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = false;
-					this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = false;
+					this.SetKuang(1, false);
+					this.SetKuang(2, false);
 					this.AddFarme(this.contentPane.GetChild("Btn_Return"), false, 0f, 0f);
 				}
 			};
@@ -156,35 +156,48 @@ namespace dorronor
 				if (this.raycom.parent != this.List_ChengYu)
 				{
 					this.RemoveAllFarme();
-					this.AddFarme(this.List_ChengYu.GetChildAt(1), false, 0f, 0f);
-					this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = false;
-					this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = true;
+					this.AddFarme(this.TVFocusItem(), false, 0f, 0f);
+					this.SetKuang(2, false);
+					this.SetKuang(Math.Min(1, this.List_ChengYu.numChildren - 1), true);
 				}
 			};
 			this.frame.alpha = 0f;
-			this.List_ChengYu.GetChildAt(1).asCom.GetChild("Kuang").visible = true;
-			this.List_ChengYu.GetChildAt(0).asCom.GetChild("Kuang").visible = false;
-			this.List_ChengYu.GetChildAt(2).asCom.GetChild("Kuang").visible = false;
+			this.SetKuang(0, false);
+			this.SetKuang(2, false);
+			this.SetKuang(Math.Min(1, this.List_ChengYu.numChildren - 1), true);
+		}
+
+		private GObject TVFocusItem()
+		{
+			return this.List_ChengYu.GetChildAt(Math.Min(1, this.List_ChengYu.numChildren - 1));
+		}
+
+		private void SetKuang(int index, bool visible)
+		{
+			if (index >= 0 && index < this.List_ChengYu.numChildren)
+			{
+				this.List_ChengYu.GetChildAt(index).asCom.GetChild("Kuang").visible = visible;
+			}
 		}
 
 		private void doSpecialEffect(EventContext e)
 		{
 			// Scales each item by its distance from the view centre: at the centre scale is 1.15,
 			// falling linearly to 1 at one item width away.
-			float num = this.List_ChengYu.scrollPane.posX + this.List_ChengYu.viewWidth / 2f;
+			float midX = this.List_ChengYu.scrollPane.posX + this.List_ChengYu.viewWidth / 2f;
 			int numChildren = this.List_ChengYu.numChildren;
 			for (int i = 0; i < numChildren; i++)
 			{
-				GObject childAt = this.List_ChengYu.GetChildAt(i);
-				float num2 = Math.Abs(num - childAt.x - childAt.width / 2f);
-				if (num2 > childAt.width)
+				GObject obj = this.List_ChengYu.GetChildAt(i);
+				float dist = Math.Abs(midX - obj.x - obj.width / 2f);
+				if (dist > obj.width)
 				{
-					childAt.SetScale(1f, 1f);
+					obj.SetScale(1f, 1f);
 				}
 				else
 				{
-					float num3 = (float)(1.0 + (1.0f - num2 / childAt.width) * 0.15);
-					childAt.SetScale(num3, num3);
+					float scale = (float)(1.0 + (1.0f - dist / obj.width) * 0.15);
+					obj.SetScale(scale, scale);
 				}
 			}
 		}
@@ -208,7 +221,7 @@ namespace dorronor
 				}
 				obj.asCom.GetChild("Text_Num").asTextField.text = string.Concat(index + 1);
 				obj.asCom.name = "CY" + (index + 1);
-				obj.asCom.onClick.Remove(new EventCallback1(this.OnClick));
+				obj.asCom.onClick.Remove(this.OnClick);
 				if (GlobalData.LearnZuId - 90 > index || GlobalData.ZiAllLearnDone)
 				{
 					obj.asCom.GetChild("Mask").visible = false;
@@ -219,7 +232,7 @@ namespace dorronor
 					obj.asCom.GetChild("Mask").visible = true;
 					obj.asCom.GetChild("Text_Mask").visible = true;
 				}
-				obj.asCom.onClick.Add(new EventCallback1(this.OnClick));
+				obj.asCom.onClick.Add(this.OnClick);
 			}
 			else
 			{

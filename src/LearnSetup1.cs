@@ -102,10 +102,10 @@ namespace dorronor
                 List_Com.RemoveChildrenToPool();
                 for (int j = 0; j < GlobalData.LearnZiCount; j++)
                 {
-                    GComponent item2 = List_Com.AddItemFromPool().asCom;
-                    item2.GetChild("Btn_Zi").asCom.GetChild("Text_Zi").asTextField.text = word.Split('|')[j];
-                    item2.name = "Btn_Zi" + (j + 1);
-                    item2.onClick.Add(OnClick);
+                    GComponent item = List_Com.AddItemFromPool().asCom;
+                    item.GetChild("Btn_Zi").asCom.GetChild("Text_Zi").asTextField.text = word.Split('|')[j];
+                    item.name = "Btn_Zi" + (j + 1);
+                    item.onClick.Add(OnClick);
                 }
             }
 
@@ -113,11 +113,11 @@ namespace dorronor
             contentPane.GetChild("Btn_Return").onClick.Add(OnClick);
             contentPane.GetChild("Btn_Next").onClick.Add(OnClick);
             StartCoroutine(AddTVFarme());
-            SZPublicLoader component = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
+            SZPublicLoader publicLoader = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
             // Preloads the next step in the background unless it is already running or this is a
             // TV build.
             if (!SZPublicLoader.learnSetup2Loader.GetIsRuning() && !IsTv)
-                component.LearnSetup2Load();
+                publicLoader.LearnSetup2Load();
         }
 
         private IEnumerator AddTVFarme()
@@ -137,7 +137,7 @@ namespace dorronor
         private void SetZi()
         {
             // When advancing in order, only the previous button needs deselecting. OnClick
-            // deselects the current button itself before jumping.
+            // deselects every button itself before jumping.
             if (currentZiNum > 0)
                 List_Com.GetChildAt(currentZiNum - 1).asCom.GetChildAt(0).asButton.selected = false;
             List_Com.GetChildAt(currentZiNum).asCom.GetChildAt(0).asButton.selected = true;
@@ -206,7 +206,9 @@ namespace dorronor
             {
                 // Keeps only the digits (and dots) of the name, so "Btn_Zi12" parses to 12.
                 int num = int.Parse(Regex.Replace(name, "[^0-9.]+", ""));
-                List_Com.GetChildAt(currentZiNum).asCom.GetChildAt(0).asButton.selected = false;
+                CancelInvoke("SetZi");
+                for (int i = 0; i < List_Com.numChildren; i++)
+                    List_Com.GetChildAt(i).asCom.GetChildAt(0).asButton.selected = false;
                 currentZiNum = num - 1;
                 isClick = true;
                 SetZi();

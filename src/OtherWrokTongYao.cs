@@ -35,7 +35,7 @@ namespace dorronor
 				return;
 			}
 			this.AddGuiResByLocal("otherwroktongyao");
-			this.loader.StartLoad(new Action(this.ShowUI), delegate
+			this.loader.StartLoad(this.ShowUI, delegate
 			{
 				this.Dispose(false);
 			}, true, false);
@@ -44,22 +44,22 @@ namespace dorronor
 		private void ShowUI()
 		{
 			this.AddGuiToScreen("OtherWrokTongYao", "OtherWrokTongYao");
-			this.contentPane.GetChild("Btn_Return").onClick.Add(new EventCallback1(this.OnClick));
+			this.contentPane.GetChild("Btn_Return").onClick.Add(this.OnClick);
 			this.Btn_PaiHang = this.contentPane.GetChild("Btn_PaiHang").asButton;
 			this.SelectBtn = this.Btn_PaiHang;
 			this.SelectBtn.selected = true;
 			this.SelectBtn.touchable = false;
-			this.Btn_PaiHang.onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_NewPost").onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_LingDuYuan").onClick.Add(new EventCallback1(this.OnClick));
-			this.contentPane.GetChild("Btn_LingDuBiaoZhun").onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_PaiHang.onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_NewPost").onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_LingDuYuan").onClick.Add(this.OnClick);
+			this.contentPane.GetChild("Btn_LingDuBiaoZhun").onClick.Add(this.OnClick);
 			this.Btn_Last = this.contentPane.GetChild("Btn_Last").asButton;
 			this.Btn_Next = this.contentPane.GetChild("Btn_Next").asButton;
 			this.Text_ZPCount = this.contentPane.GetChild("Text_ZPCount").asTextField;
 			this.Text_Page = this.contentPane.GetChild("Text_Page").asTextField;
 			this.Text_Introduce = this.contentPane.GetChild("Text_Introduce").asTextField;
-			this.Btn_Last.onClick.Add(new EventCallback1(this.OnClick));
-			this.Btn_Next.onClick.Add(new EventCallback1(this.OnClick));
+			this.Btn_Last.onClick.Add(this.OnClick);
+			this.Btn_Next.onClick.Add(this.OnClick);
 			this.Btn_Last.visible = false;
 			this.List_Works = this.contentPane.GetChild("List_Works").asList;
 			this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
@@ -78,7 +78,7 @@ namespace dorronor
 				this.jd = JsonMapper.ToObject(this.loader.GetString("GetZuWorks", true));
 			}
 			// Example: 25 works gives Ceil(25/12) = 3 pages; 0 works is raised to 1 below.
-			this.totalPage = (int)Mathf.Ceil((float)this.jd["Data"]["total"].ValueAsInt() / 12f);
+			this.totalPage = (int)Mathf.Ceil(this.jd["Data"]["total"].ValueAsInt() / 12f);
 			if (this.totalPage == 0)
 			{
 				this.totalPage = 1;
@@ -161,7 +161,7 @@ namespace dorronor
 						Debug.Log(slot);
 						// The name holds the index within the block, and OnClick parses it back.
 						item.name = "ZP" + (12 * (this.CurrentPage - 1 - (this.PostPage - 1) * 5) + slot);
-						item.onClick.Add(new EventCallback1(this.OnClick));
+						item.onClick.Add(this.OnClick);
 					}
 					catch
 					{
@@ -268,7 +268,7 @@ namespace dorronor
 									this.PostPage = 1;
 									this.introduceText = "位同学的《" + this.BTName + "》被评为领读作品！";
 									XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-									this.loader.StartLoad(new Action(this.Init), delegate
+									this.loader.StartLoad(this.Init, delegate
 									{
 										this.Dispose(false);
 									}, false, true);
@@ -291,7 +291,7 @@ namespace dorronor
 								this.PostPage = 1;
 								this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
 								XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-								this.loader.StartLoad(new Action(this.Init), delegate
+								this.loader.StartLoad(this.Init, delegate
 								{
 									this.Dispose(false);
 								}, false, true);
@@ -314,7 +314,7 @@ namespace dorronor
 							this.PostPage = 1;
 							this.introduceText = "位同学上传了《" + this.BTName + "》，加油！";
 							XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-							this.loader.StartLoad(new Action(this.Init), delegate
+							this.loader.StartLoad(this.Init, delegate
 							{
 								this.Dispose(false);
 							}, false, true);
@@ -334,10 +334,10 @@ namespace dorronor
 					// Example: page 11 gives PostPage = Ceil(11/5) = 3.
 					if (this.CurrentPage % 5 == 1)
 					{
-						this.PostPage = (int)Mathf.Ceil((float)this.CurrentPage / 5f);
+						this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 						XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 					}
-					this.loader.StartLoad(new Action(this.Init), delegate
+					this.loader.StartLoad(this.Init, delegate
 					{
 						this.Dispose(false);
 					}, false, true);
@@ -350,10 +350,10 @@ namespace dorronor
 			// Going back onto page 10 gives 10 % 5 == 0, so block Ceil(10/5) = 2 is fetched again.
 			if (this.CurrentPage % 5 == 0)
 			{
-				this.PostPage = (int)Mathf.Ceil((float)this.CurrentPage / 5f);
+				this.PostPage = (int)Mathf.Ceil(this.CurrentPage / 5f);
 				XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
 			}
-			this.loader.StartLoad(new Action(this.Init), delegate
+			this.loader.StartLoad(this.Init, delegate
 			{
 				this.Dispose(false);
 			}, false, true);
@@ -365,7 +365,7 @@ namespace dorronor
 		public void RefreshState()
 		{
 			XmlCommand.GetZuWorks(this.PostPage, this.zuid, this.currentType, this.loader);
-			this.loader.StartLoad(new Action(this.Init), delegate
+			this.loader.StartLoad(this.Init, delegate
 			{
 				this.Dispose(false);
 			}, false, true);
@@ -378,12 +378,12 @@ namespace dorronor
 		public override void OnDestroy()
 		{
 			base.OnDestroy();
-			TongYaoUI component = GlobalData.Instance.GetComponent<TongYaoUI>();
-			component.StopAllCoroutines();
-			component.isFollow = false;
-			component.contentPane.visible = true;
-			component.ShowAllFarme();
-			component.StartCoroutine(component.LingDu());
+			TongYaoUI ty = GlobalData.Instance.GetComponent<TongYaoUI>();
+			ty.StopAllCoroutines();
+			ty.isFollow = false;
+			ty.contentPane.visible = true;
+			ty.ShowAllFarme();
+			ty.StartCoroutine(ty.LingDu());
 		}
 
 		private GList List_Works;

@@ -131,6 +131,7 @@ namespace dorronor
             List_Zi = obj.asCom.GetChild("List_Zi").asList;
             obj.asCom.name = "List" + (index + 1);
             obj.asCom.GetChild("Text_Group").asTextField.text = "第" + (index + 1) + "组";
+            obj.asCom.onClick.Remove(OnClick);
 
             if (index < CurrentZiListLength)
             {
@@ -183,8 +184,10 @@ namespace dorronor
                 {
                     XmlCommand.GetZuWordInfo(currentClickGroup + ((MainUI.currentMapID - 1) * 90 + 630), loader);
                 }
-
-                XmlCommand.GetZuWordInfo(currentClickGroup, loader);
+                else
+                {
+                    XmlCommand.GetZuWordInfo(currentClickGroup, loader);
+                }
                 loader.StartLoad(() =>
                 {
                     GRoot.inst.touchable = true;
