@@ -260,9 +260,12 @@ namespace dorronor
             GlobalData.Instance.StopAllCoroutines();
             SZPublicLoader.StopAllPublicLoad();
             // Releases each page's loader texture before the list is destroyed with the pane.
-            for (int i = 0; List_Story != null && i < List_Story.numChildren; i++)
+            if (List_Story != null)
             {
-                List_Story.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.Dispose();
+                for (int i = 0; i < List_Story.numChildren; i++)
+                {
+                    List_Story.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.Dispose();
+                }
             }
             // Returning to the idiom list screen assumes a ChengYuListUI component is still on the
             // GlobalData object.
