@@ -140,6 +140,8 @@ namespace dorronor
             }else
             {
                 IsCreateFile.Add(false);
+                CreateFilePath.Add("");
+                CreateFileName.Add("");
             }
             fileTypeList.Add(fileType);
         }
@@ -186,15 +188,20 @@ namespace dorronor
         {
             if (DownLoadAss.ContainsKey(resname))
             {
-                // Lookups write into the shared static holder. On a miss, the value from the
-                // previous lookup is returned, not null.
+                // Lookups write into the shared static holder; a miss gives null.
                 DownLoadAss.TryGetValue(resname, out assetBundle);
+            }
+            else
+            {
+                assetBundle = null;
             }
 
             AssetBundle ab = assetBundle;
             if (isClearMemory)
             {
-                RemoveAssetBundle(resname);
+                // The bundle is handed over, not unloaded: the screen that adds it unloads it
+                // when it closes.
+                DownLoadAss.Remove(resname);
             }
             return ab;
         }
@@ -225,9 +232,11 @@ namespace dorronor
         {
             if (DownLoadStr.ContainsKey(resname))
             {
-                // On a miss this returns the last string held in str, which may belong to another
-                // key.
                 DownLoadStr.TryGetValue(resname, out str);
+            }
+            else
+            {
+                str = null;
             }
 
             string a = str;
@@ -264,8 +273,11 @@ namespace dorronor
         {
             if (DownLoadTex.ContainsKey(resname))
             {
-                // On a miss this returns the last texture held in the static holder.
                 DownLoadTex.TryGetValue(resname, out texture);
+            }
+            else
+            {
+                texture = null;
             }
 
             Texture a = texture;
@@ -366,8 +378,8 @@ namespace dorronor
                 }
                 else
                 {
-                    // An entry with empty post data is never sent and never counted. With such an
-                    // entry in the list, the file stage never starts.
+                    // An entry with empty post data is not sent; it is counted as done, so the file
+                    // stage still starts.
                     if (!string.IsNullOrEmpty(PostData[i]))
                     {
                         if (postTypes[i] == PostType.POST_JSON_TYPE)
@@ -412,6 +424,18 @@ namespace dorronor
                         }
                         Debug.Log(PostNameList[i]);
                         GlobalData.Instance.StartCoroutine(PostDataFinsh(m_webRequest, i));
+                    }
+                    else
+                    {
+                        postnum++;
+                        if (postnum >= PostNameList.Count)
+                        {
+                            postnum = 0;
+                            PostList.Clear();
+                            PostData.Clear();
+                            PostNameList.Clear();
+                            FileStartDownLoad();
+                        }
                     }
                 }
             }
@@ -687,9 +711,8 @@ namespace dorronor
                         }
                         break;
                 }
-                // IsCreateFile has one entry per added file. CreateFilePath and CreateFileName get
-                // entries only for files saved to disk, so len indexes those two lists correctly
-                // only when every earlier entry in the batch was also saved.
+                // IsCreateFile, CreateFilePath and CreateFileName have one entry per added file,
+                // so len indexes all three.
                 if (IsCreateFile[len])
                 {
                     FileTool.CreateDirectory(CreateFilePath[len]);
