@@ -12,6 +12,7 @@ namespace dorronor
 	{
 		public void Awake()
 		{
+			ChengYuLearnUI.step = 1;
 			if (this.IsWeb)
 			{
 				this.loader.AddList(LoadFileType.AssetBundles, GlobalData.WebServer + "game0turn.unity3d", "", false, "", "");
@@ -154,8 +155,8 @@ namespace dorronor
 					{
 						this.List_Story.GetChildAt(i).asCom.GetChild("Loader_Story").asLoader.Dispose();
 					}
-					// Return goes back to the first screen found in this order; StoryLearnUI.step,
-					// not this class's step, is reset to 1.
+					// Return goes back to the first screen found in this order; StoryLearnUI.step
+					// is reset to 1 there, and this class's step when the screen opens again.
 					if (GlobalData.Instance.GetComponent<ReserveWrongUI>() != null)
 					{
 						StoryLearnUI.step = 1;
@@ -245,9 +246,9 @@ namespace dorronor
 				{
 					ChengYuLearnUI.step++;
 					base.CancelInvoke("OnMp3PlayDone");
-					// Next past page 5 shows the game transition, regardless of maxcount; the
+					// Next past the last page (maxcount) shows the game transition; the
 					// Game0Turn null check keeps a second tap from building it twice.
-					if (ChengYuLearnUI.step > 5)
+					if (ChengYuLearnUI.step > ChengYuLearnUI.maxcount)
 					{
 						if (this.Game0Turn == null)
 						{
@@ -475,8 +476,7 @@ namespace dorronor
 		}
 
 		/// <summary>
-		/// step is static, so the page position carries over to the next instance unless something
-		/// resets it.
+		/// The page shown, from 1; every opening of the screen starts again at 1.
 		/// </summary>
 		public static int step = 1;
 

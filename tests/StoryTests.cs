@@ -245,5 +245,59 @@ namespace Tests
                 Assert.NotNull(game.Screen<Game0>());
             }
         }
+
+        //揠苗助长 has four pages: Next past the fourth opens the game overlay
+        [Fact]
+        public void NextPastAnIdiomsLastPageOpensTheGameOverlay()
+        {
+            using (Game game = new Game())
+            {
+                NextDay(game, 93);
+                game.Server.MarkPaid(1001);
+                game.SignIn();
+                PlayerPrefs.SetInt("LearnSetup", 4);
+                game.Click("Btn_LearnCenter");
+                game.WaitFor("Btn_Next");
+                for (int i = 0; i < 4; i++)
+                {
+                    game.Click("Btn_Next");
+                }
+                Assert.NotNull(GObject.FindTopmost("Btn_Continue"));
+            }
+        }
+
+        //an idiom left on page 3 starts again from page 1 when the day's poem leads into it
+        [Fact]
+        public void IdiomReachedFromThePoemStartsOnItsFirstPage()
+        {
+            using (Game game = new Game())
+            {
+                NextDay(game, 91);
+                lock (game.Server.Gate)
+                {
+                    //the day's lesson has the characters and poem of day 1
+                    game.Server.Data["groups"]["91"] = game.Server.Data["groups"]["1"].DeepClone();
+                }
+                game.Server.MarkPaid(1001);
+                game.SignIn();
+                PlayerPrefs.SetInt("LearnSetup", 4);
+                game.Click("Btn_LearnCenter");
+                game.Click("Btn_Next");
+                game.Click("Btn_Next");
+                game.Click("Btn_Return");
+                PlayerPrefs.SetInt("LearnSetup", 3);
+                game.Click("Btn_LearnCenter");
+                game.Click("Btn_Next");
+                PlayerLoop.RunUntil(() => game.Screen<TSLearnUI>() != null, 10);
+                for (int i = 0; i < 10 && GObject.FindTopmost("Btn_Continue") == null; i++)
+                {
+                    game.Click("Btn_Next");
+                }
+                game.Click("Btn_Continue");
+                AudioSource narration = AudioManager._AudioSource_AudioEffectB;
+                Assert.True(PlayerLoop.RunUntil(() => game.Screen<ChengYuLearnUI>() != null && narration.isPlaying, 20), Player.Program.Screen());
+                Assert.Equal("1_1", narration.clip.name);
+            }
+        }
     }
 }
