@@ -21,8 +21,7 @@ namespace dorronor
         GTextField Text_ZanCount;
         public void Start()
         {
-            // pageindex stays 1 and is what every request sends, so paging changes only the label
-            // and buttons while the same page of works is refetched.
+            // pageindex is the page that every request asks for; paging sets it to CurrentPage.
             XmlCommand.GetMyWorks(pageindex, 6, loader);
             if (IsWeb)
             {
@@ -146,6 +145,7 @@ namespace dorronor
                 case "Btn_Last":
                     PlayClickSound();
                     CurrentPage--;
+                    pageindex = CurrentPage;
                     Text_Page.text = CurrentPage + "/" + totalPage;
                     // Button visibility is set here from the new page number, not recomputed in
                     // RefreshUI.
@@ -163,6 +163,7 @@ namespace dorronor
                 case "Btn_Next":
                     PlayClickSound();
                     CurrentPage++;
+                    pageindex = CurrentPage;
                     Text_Page.text = CurrentPage + "/" + totalPage;
                     if(CurrentPage >= totalPage)
                     {

@@ -25,8 +25,8 @@ namespace dorronor
         int pageindex = 1;
         public void Start()
         {
-            // Every request here asks for pageindex, which stays 1. Btn_Last and Btn_Next only
-            // change the page label and trigger a reload.
+            // Every request here asks for pageindex; Btn_Last and Btn_Next set it to the new
+            // CurrentPage and reload.
             XmlCommand.GetMyWorks(pageindex, 5, loader);
 
             if (IsWeb)
@@ -176,6 +176,7 @@ namespace dorronor
                     {
                         PlayClickSound();
                         CurrentPage--;
+                        pageindex = CurrentPage;
                         Text_Page.text = CurrentPage + "/" + totalPage;
                         // Button visibility is set here, not in RefreshUI: Last is hidden on page
                         // 1 and Next once the last page is reached.
@@ -194,6 +195,7 @@ namespace dorronor
                     {
                         PlayClickSound();
                         CurrentPage++;
+                        pageindex = CurrentPage;
                         Text_Page.text = CurrentPage + "/" + totalPage;
                         if (CurrentPage >= totalPage)
                         {

@@ -133,7 +133,8 @@ namespace Tests
             }
         }
 
-        // 朵朵's two recitation works and eleven more make two pages; the label counts them from the first response
+        // 朵朵's two recitation works and eleven more make two pages; the label counts them from the first response,
+        // and each page lists its own works
         [Fact]
         public void OwnRecitationWorksCountTheirPages()
         {
@@ -152,11 +153,15 @@ namespace Tests
                 game.Click("Btn_MyWork");
                 Assert.Equal("13", game.WaitFor("Text_ZPCount").text);
                 Assert.Equal("1/2", GObject.FindTopmost("Text_Page").text);
+                GList works = GObject.FindTopmost("List_Work").asList;
+                Assert.Equal(12, works.numChildren);
                 game.Click("Btn_Next");
                 Assert.Equal("2/2", GObject.FindTopmost("Text_Page").text);
                 Assert.False(game.Screen<MYSLQMWork>().contentPane.GetChild("Btn_Next").visible);
+                Assert.True(PlayerLoop.RunUntil(() => works.numChildren == 1, 5));
                 game.Click("Btn_Last");
                 Assert.Equal("1/2", GObject.FindTopmost("Text_Page").text);
+                Assert.True(PlayerLoop.RunUntil(() => works.numChildren == 12, 5));
             }
         }
 

@@ -104,7 +104,8 @@ namespace GameServer
         void RegisterWorks()
         {
             // Type 4：全部作品（MyLeYuanWork 的“我的作品”，OtherLeYuanWork 打开时）；OtherLeYuanWork 每页 12 个
-            Route("/api/Works/GetMyWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.User.Id && (r.Int("Type") == 4 || w.Type == r.Int("Type"))).OrderByDescending(w => w.AddTime), r.Int("pageindex"), r.User)));
+            // Type 5 声律启蒙、6 笠翁对韵（MYSLQMWork、MYLWDYWork 每页 12 个，一次取一页）
+            Route("/api/Works/GetMyWorks", r => Ok(WorkBlock(Live().Where(w => w.UserId == r.User.Id && (r.Int("Type") == 4 || w.Type == r.Int("Type"))).OrderByDescending(w => w.AddTime), r.Int("pageindex"), r.User, r.Int("Type") >= 5 ? 12 : 60)));
             Route("/api/Works/GetUserAllWorks", r =>
             {
                 if (!Users.TryGetValue(r.Int("UserId"), out User u)) return Fail(1, "用户不存在！");
