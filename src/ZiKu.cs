@@ -133,11 +133,11 @@ namespace dorronor
         }
         void Init()
         {
-            // The looping list has exactly 90 items and renders index 0..89 directly into Data, so
-            // Data must hold at least 90 entries.
+            // The looping list has one item per group in Data (90 on a full map) and renders
+            // index i from Data[i].
             List_LineZi.SetVirtualAndLoop();
             List_LineZi.itemRenderer = renderListItem;
-            List_LineZi.numItems = 90;
+            List_LineZi.numItems = jd["Data"].Count;
             List_LineZi.scrollPane.ScrollLeft();
         }
         /// <summary>

@@ -127,11 +127,11 @@ namespace dorronor
         }
         void Init()
         {
-            // A fixed 90 looping items, indexed straight into jd["Data"], so the response must
-            // hold at least 90 groups.
+            // One looping item per group in jd["Data"] (90 on a full map), indexed straight into
+            // it.
             List_LineZi.SetVirtualAndLoop();
             List_LineZi.itemRenderer = renderListItem;
-            List_LineZi.numItems = 90;
+            List_LineZi.numItems = jd["Data"].Count;
             List_LineZi.scrollPane.ScrollLeft();
         }
         public void RefreshState()

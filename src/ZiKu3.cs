@@ -101,7 +101,7 @@ namespace dorronor
         {
             List_LineZi.SetVirtualAndLoop();
             List_LineZi.itemRenderer = RenderListItem;
-            List_LineZi.numItems = 90;
+            List_LineZi.numItems = jd["Data"].Count;
             List_LineZi.scrollPane.ScrollLeft();
         }
 
