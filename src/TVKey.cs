@@ -65,15 +65,14 @@ namespace dorronor
       switch (t)
       {
         case "Btn_Confirm"://确定
-          // Confirm disposes first, then runs ConfirmAction, then writes the typed text back into
-          // Choice_Key. A handler therefore still sees the old field text.
+          // Confirm writes the typed text back into Choice_Key first, so ConfirmAction sees it.
+          Choice_Key.text = Input_Key.text;
           Dispose();
           PlayExitSound();
           if (ConfirmAction != null)
           {
             ConfirmAction();
           }
-          Choice_Key.text = Input_Key.text;
           fGUI.ShowAllFarme();
           break;
         case "Btn_Exit"://退出
