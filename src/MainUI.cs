@@ -1567,20 +1567,20 @@ namespace dorronor
                        {
                            contentPane.GetChild("Btn_HuoDong").x = contentPane.GetChild("Btn_BBWork").x - 300;
                        }
+                       // A non-empty phone number marks binding as done. An empty one leaves the
+                       // flag as it was.
+                       if (!string.IsNullOrEmpty(jd["Data"]["Tel"].ValueAsString()))
+                       {
+                           GlobalData.PhoneNum = jd["Data"]["Tel"].ValueAsString();
+                           GlobalData.IsPhoneNumberConfirmed = true;
+                       }
+                       GlobalData.isBuildWeiXin = jd["Data"]["IsWeixin"].ValueAsBoolean();
                    }
                    // The poem list, if open, is redrawn so that VIP-dependent items update.
                    if (GlobalData.Instance.gameObject.GetComponent<TangShiList>() != null)
                    {
                        GlobalData.Instance.gameObject.GetComponent<TangShiList>().List_Shi.RefreshVirtualList();
                    }
-                   // A non-empty phone number marks binding as done. An empty one leaves the flag
-                   // as it was.
-                   if (!string.IsNullOrEmpty(jd["Data"]["Tel"].ValueAsString()))
-                   {
-                       GlobalData.PhoneNum = jd["Data"]["Tel"].ValueAsString();
-                       GlobalData.IsPhoneNumberConfirmed = true;
-                   }
-                   GlobalData.isBuildWeiXin = jd["Data"]["IsWeixin"].ValueAsBoolean();
                    Text_Zan.text = GlobalData.Zan + "";
                    Text_WXZan.text = GlobalData.WXZan + "";
                    Text_AgeAndName.text = GlobalData.Age + "岁  " + GlobalData.UserBbName;
