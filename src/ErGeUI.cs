@@ -651,11 +651,15 @@ namespace dorronor
                     else
                     {
                         // A fresh run of LingDu starts only when the clip is at position 0.
-                        // Otherwise, tapping play while paused does not start a new run.
+                        // Otherwise, tapping play while paused resumes the clip.
                         if (audioSource.time == 0)
                         {
                             StopAllCoroutines();
                             StartCoroutine(LingDu());
+                        }
+                        else
+                        {
+                            audioSource.Play();
                         }
                     }
                     break;

@@ -48,6 +48,14 @@ namespace Tests
                 PlayerLoop.Run(3f);
                 Assert.False(Lit(lines.GetChildAt(0).asCom, "Panel_Line"));
                 Assert.True(Lit(lines.GetChildAt(1).asCom, "Panel_Line"));
+                // paused and played again, the song goes on from where it stopped
+                AudioSource reading = GameObject.Find("AudioMananger").GetComponents<AudioSource>()[3];
+                game.Click("Btn_Play");
+                Assert.False(reading.isPlaying);
+                float at = reading.time;
+                game.Click("Btn_Play");
+                Assert.True(reading.isPlaying);
+                Assert.InRange(reading.time, at, at + 0.5f);
                 Assert.Empty(PlayerLoop.Exceptions);
             }
         }
