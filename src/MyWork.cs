@@ -717,15 +717,15 @@ namespace dorronor
                 }, true);
                 return;
             }
-            // The reply after a delete is read under the DeleteWorkMessage name here too. The list
-            // is then rebuilt from the GetWorkMessage result already loaded.
+            // After a delete the messages are loaded again and the list is rebuilt from them.
             if (str.Substring(0, 5) == "LYLiu")
             {
 
                 XmlCommand.DeleteMessage(int.Parse(Regex.Replace(str, "[^0-9.]+", "")), loader);
                 loader.StartLoad(() =>
                 {
-                    JsonData jaclass = JsonMapper.ToObject(loader.GetString("DeleteWorkMessage"));
+                    JsonData jaclass = JsonMapper.ToObject(loader.GetString("DeleteMessage"));
+                    XmlCommand.GetWorkMessage(zpid, loader);
                     loader.StartLoad(AddLiuYan, () =>
                     {
                         Dispose();

@@ -560,8 +560,8 @@ namespace dorronor
 				XmlCommand.DeleteMessage (int.Parse(Regex.Replace (a, "[^0-9.]+", "")), loader);
 
 				loader.StartLoad (() => {
-					JsonData jd = JsonMapper.ToObject (loader.GetString ("DeleteWorkMessage"));
-
+					JsonData jd = JsonMapper.ToObject (loader.GetString ("DeleteMessage"));
+					XmlCommand.GetWorkMessage (zpid, loader);
 					loader.StartLoad (AddLiuYan, () => {
 						Dispose (false);
 					}, false, true);
