@@ -199,9 +199,7 @@ namespace dorronor
             AssetBundle ab = assetBundle;
             if (isClearMemory)
             {
-                // The bundle is handed over, not unloaded: the screen that adds it unloads it
-                // when it closes.
-                DownLoadAss.Remove(resname);
+                RemoveAssetBundle(resname);
             }
             return ab;
         }
@@ -215,9 +213,9 @@ namespace dorronor
             if (DownLoadAss.ContainsKey(resname))
             {
                 DownLoadAss.TryGetValue(resname, out assetBundle);
-                // Unload(false) frees only the bundle data, so assets already loaded from it stay
-                // usable.
-                assetBundle.Unload(false);
+                // Only the cache lets go of the bundle, as for strings, textures and clips: it is
+                // handed to the caller of GetAssetBundle, whose screen unloads it when it closes.
+                assetBundle = null;
                 DownLoadAss.Remove(resname);
             }
         }
