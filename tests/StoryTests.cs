@@ -27,6 +27,17 @@ namespace Tests
             }
         }
 
+        //the learn centre reopens the idiom step of that day's lesson; past day 2 the lessons need VIP
+        static void OpenIdiomDay(Game game, int day)
+        {
+            NextDay(game, day);
+            game.Server.MarkPaid(1001);
+            game.SignIn();
+            PlayerPrefs.SetInt("LearnSetup", 4);
+            game.Click("Btn_LearnCenter");
+            game.WaitFor("Btn_Next");
+        }
+
         static bool Masked(string item, string mask = "Mask")
         {
             return GObject.FindTopmost(item).asCom.GetChild(mask).visible;
@@ -226,13 +237,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                NextDay(game, 91);
-                //past day 2 the lessons need VIP
-                game.Server.MarkPaid(1001);
-                game.SignIn();
-                PlayerPrefs.SetInt("LearnSetup", 4);
-                game.Click("Btn_LearnCenter");
-                game.WaitFor("Btn_Next");
+                OpenIdiomDay(game, 91);
                 Assert.NotNull(game.Screen<ChengYuLearnUI>());
                 Assert.Equal(5, ChengYuLearnUI.maxcount);
                 Assert.True(PlayerLoop.RunUntil(() => GObject.FindTopmost("Btn_Continue") != null, 60), Player.Program.Screen());
@@ -252,12 +257,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                NextDay(game, 93);
-                game.Server.MarkPaid(1001);
-                game.SignIn();
-                PlayerPrefs.SetInt("LearnSetup", 4);
-                game.Click("Btn_LearnCenter");
-                game.WaitFor("Btn_Next");
+                OpenIdiomDay(game, 93);
                 for (int i = 0; i < 4; i++)
                 {
                     game.Click("Btn_Next");
@@ -272,16 +272,12 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                NextDay(game, 91);
                 lock (game.Server.Gate)
                 {
                     //the day's lesson has the characters and poem of day 1
                     game.Server.Data["groups"]["91"] = game.Server.Data["groups"]["1"].DeepClone();
                 }
-                game.Server.MarkPaid(1001);
-                game.SignIn();
-                PlayerPrefs.SetInt("LearnSetup", 4);
-                game.Click("Btn_LearnCenter");
+                OpenIdiomDay(game, 91);
                 game.Click("Btn_Next");
                 game.Click("Btn_Next");
                 game.Click("Btn_Return");
