@@ -137,8 +137,8 @@ namespace dorronor
             yield return unityWebRequest.SendWebRequest();
             isRun = false;
 
-            // On a network error the loader keeps its previous texture.
-            if (unityWebRequest.isNetworkError)
+            // On a network or HTTP error the loader keeps its previous texture.
+            if (unityWebRequest.isNetworkError || unityWebRequest.isHttpError)
             {
                 unityWebRequest.Dispose();
             }

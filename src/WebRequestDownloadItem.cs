@@ -456,7 +456,7 @@ namespace dorronor
             m_isStartDownload = true;
             unityWebRequests.Add(unityWebRequest);
             yield return m_webRequest.SendWebRequest();
-            if (m_webRequest.isNetworkError)
+            if (m_webRequest.isNetworkError || m_webRequest.isHttpError)
             {
                 GlobalData.Instance.popTip.Show("网络错误，请检查网络后重新尝试！", PopType.POPTYPE_RIGTH_CLOSE);
                 // Stopping every coroutine on the shared GlobalData host also cancels unrelated
@@ -658,7 +658,7 @@ namespace dorronor
                 m_isStartDownload = false;
                 yield break;
             }
-            if (unityWebRequest.isNetworkError)
+            if (unityWebRequest.isNetworkError || unityWebRequest.isHttpError)
             {
                 GlobalData.Instance.popTip.Show("网络错误，请检查网络后重新尝试！", PopType.POPTYPE_RIGTH_CLOSE);
                 GlobalData.Instance.StopAllCoroutines();

@@ -94,6 +94,34 @@ namespace Tests
             }
         }
 
+        //an answer with an HTTP error status (the stand-in's 404) fails the load with the network tip and is not cached as the file or picture
+        [Fact]
+        public void HttpErrorAnswersFailTheLoad()
+        {
+            using (Game game = new Game())
+            {
+                game.WaitFor("Btn_Again");
+                int failed = 0;
+                WebRequestDownloadItem files = new WebRequestDownloadItem();
+                files.AddList(LoadFileType.AssetBundles, GlobalData.WebServer + "nothing.unity3d", "nothing");
+                files.StartLoad(null, () => failed++);
+                Assert.True(PlayerLoop.RunUntil(() => failed == 1, 10));
+                Assert.Equal("网络错误，请检查网络后重新尝试！", game.PopUp());
+                Assert.False(WebRequestDownloadItem.DownLoadAss.ContainsKey("nothing"));
+
+                WebRequestDownloadItem posts = new WebRequestDownloadItem();
+                posts.AddList(GlobalData.WebServer + "api/Nothing", "{}", PostType.POST_JSON_TYPE, "Nothing");
+                posts.StartLoad(null, () => failed++);
+                Assert.True(PlayerLoop.RunUntil(() => failed == 2, 10));
+
+                MyGLoader picture = new MyGLoader();
+                picture.AddUrl(GlobalData.WebServer + "nothing.gif");
+                PlayerLoop.Run(1);
+                Assert.False(MyGLoader.DownLoadTex.ContainsKey(GlobalData.WebServer + "nothing.gif"));
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         [Fact]
         public void FirstSmsSignInOpensModelChoice()
         {
