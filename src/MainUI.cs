@@ -173,6 +173,7 @@ namespace dorronor
             loader.StartLoad(() =>
              {
                  JsonData jsonData = JsonMapper.ToObject(loader.GetString("LearnWords"));
+                 if (jsonData["Data"] == null) return;
                  GlobalData.LearnZuId = jsonData["Data"]["ZuId"].ValueAsInt();
                  if (GlobalData.LearnZuId >= 501 && GlobalData.LearnZuId <= 590)
                  {
@@ -357,8 +358,8 @@ namespace dorronor
             }
             else
             {
-                // On an error code, LearnZuId keeps its earlier value, and the map and progress
-                // below are based on that.
+                // On an error code, LearnZuId keeps its earlier value, and the map below is based
+                // on that. The progress text is left as it was.
                 GlobalData.Instance.popTip.Show(LearnJson["Msg"].ValueAsString(), PopType.POPTYPE_RIGTH_CLOSE);
             }
             GlobalData.LearnJson = LearnJson;
@@ -388,7 +389,7 @@ namespace dorronor
             {
                 Text_LearnProgress.text = "学习进度:360/360天";
             }
-            else
+            else if (LearnJson["Data"] != null)
             {
                 if (GlobalData.IsTodayTaskDone)
                 {
@@ -456,8 +457,8 @@ namespace dorronor
 
             sZPublicLoader = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
 
-            // Only when a lesson is still open today, and never on TV.
-            if (!GlobalData.ZiAllLearnDone && !IsTv && !GlobalData.IsTodayTaskDone)
+            // Only when a lesson came and is still open today, and never on TV.
+            if (!GlobalData.ZiAllLearnDone && !IsTv && !GlobalData.IsTodayTaskDone && LearnJson["Data"] != null)
             {
                 sZPublicLoader.LearnSetup1Load(null);
             }
@@ -1419,14 +1420,14 @@ namespace dorronor
            {
                LearnJson = JsonMapper.ToObject(loader.GetString("LearnWords"));
                GlobalData.LearnJson = LearnJson;
-               if (LearnJson["Data"] == null)
+               if (LearnJson["Code"].ValueAsInt() == 0 && LearnJson["Data"] == null)
                {//全部学完
                    GlobalData.ZiAllLearnDone = true;
                    // This return leaves the whole callback, so user info, likes, avatar, version
                    // text and music are all skipped when every lesson is done.
                    return;
                }
-               else
+               else if (LearnJson["Data"] != null)
                {
                    if (LearnJson["Data"]["ZuId"].ValueAsInt() <= 90)
                    {
@@ -1471,7 +1472,7 @@ namespace dorronor
 
                sZPublicLoader = GlobalData.Instance.gameObject.GetComponent<SZPublicLoader>();
 
-               if (!GlobalData.ZiAllLearnDone && !GlobalData.IsTodayTaskDone)
+               if (!GlobalData.ZiAllLearnDone && !GlobalData.IsTodayTaskDone && LearnJson["Data"] != null)
                {
                    //开始上传学习的数据
                    sZPublicLoader.LearnSetup1Load(null);
@@ -1607,7 +1608,7 @@ namespace dorronor
                    {
                        Text_LearnProgress.text = "学习进度:360/360天";
                    }
-                   else
+                   else if (LearnJson["Data"] != null)
                    {
 
                        if (GlobalData.IsTodayTaskDone)

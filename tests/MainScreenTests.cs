@@ -80,6 +80,45 @@ namespace Tests
             }
         }
 
+        //a lessons answer with no Data: an error at sign-in, no lesson left at the periodic refresh, an expired session when the mode changes
+        [Fact]
+        public void LessonsAnswerWithoutDataKeepsTheMainScreen()
+        {
+            using (Game game = new Game())
+            {
+                game.Server.Route("/api/Home/LearnWords", r => GameServer.Server.Fail(1, "服务器繁忙"));
+                game.SignIn("13900000002", "222222");
+                Assert.Equal("服务器繁忙", game.PopUp());
+                game.CloseBadges();
+                game.WaitFor("Btn_LearnCenter");
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+            using (Game game = new Game())
+            {
+                game.SignIn("13900000001", "111111");
+                PlayerLoop.Run(601);
+                Assert.Equal("学习进度:360/360天", game.WaitFor("Text_LearnProgress").text);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+            using (Game game = new Game())
+            {
+                game.SignIn("13900000002", "222222");
+                game.CloseBadges();
+                lock (game.Server.Gate)
+                {
+                    game.Server.Users[2002].Token = "signed-in-elsewhere";
+                }
+                game.Click("Btn_Setting");
+                AnswerParentCheck(game);
+                game.Click("Btn_Model");
+                game.Click("Btn_ZiShi");
+                game.Click("Btn_Continue");
+                PlayerLoop.Run(2);
+                Assert.False(GlobalData.ZiAllLearnDone);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+        }
+
         [Fact]
         public void NoticesRotateAndScrollOnTheGameClock()
         {

@@ -85,7 +85,7 @@ namespace GameServer
         public readonly object Gate = new object();
 
         WebApplication app;
-        delegate JsonNode Handler(Req r);
+        public delegate JsonNode Handler(Req r);
         readonly Dictionary<string, Handler> routes = new Dictionary<string, Handler>(StringComparer.OrdinalIgnoreCase);
         readonly HashSet<string> open = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         int nextId = 1;
@@ -262,7 +262,7 @@ namespace GameServer
             return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
         }
 
-        void Route(string path, Handler h, bool isOpen = false)
+        public void Route(string path, Handler h, bool isOpen = false)
         {
             routes[path] = h;
             if (isOpen)
